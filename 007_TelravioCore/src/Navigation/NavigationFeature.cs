@@ -1,0 +1,11 @@
+namespace Telravio.Core.Navigation
+{
+    /// <summary>
+    /// None is the default value.
+    /// </summary>
+    public enum NavigationFeature
+    {
+        None,
+        Navigator
+    }
+}

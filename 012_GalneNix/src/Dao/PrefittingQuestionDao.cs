@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using GalneNix.Models;
+using Newtonsoft.Json;
+using SQLite.Net.Attributes;
+
+namespace GalneNix.Dao
+{
+    /// <summary>
+    /// Storage row for a prefitting question; options are kept as one JSON string column.
+    /// </summary>
+    public class PrefittingQuestionDao
+    {
+        [PrimaryKey]
+        public string Id { get; set; }
+        public string Text { get; set; }
+        public string Subtext { get; set; }
+        public int Order { get; set; }
+        public bool MultiSelection { get; set; }
+        public string SerializedPrefittingQuizOptions { get; set; }
+        public bool Finished { get; set; }
+
+        /// <summary>
+        /// Equality and hashing use Id only, so two rows with the same Id count as one item in sets
+        /// and lookups.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            // ReSharper disable once BaseObjectGetHashCodeCallInGetHashCode .. we know what we are doing :)
+            return Id.GetHashCode();
+        }
+
+        public override bool Equals(object obj)
+        {
+            var item = obj as PrefittingQuestionDao;
+
+            if (item == null)
+            {
+                return false;
+            }
+
+            return item.Id == Id;
+        }
+
+        /// <summary>
+        /// Without options the column holds the text of List.ToString(), not JSON, so reading it
+        /// back as JSON would not yield an empty list.
+        /// </summary>
+        public static PrefittingQuestionDao FromModel(PrefittingQuestion model)
+        {
+            var serializedPrefittingQuizOptions = model.Options == null
+                ? new List<PrefittingQuizOption>().ToString()
+                : JsonConvert.SerializeObject(model.Options);
+            // The anonymous object's hash depends only on its value, so every question without an
+            // Id gets the same key and they overwrite each other.
+            var id = model.Id.HasValue ? model.Id.ToString() : new { int.MaxValue }.GetHashCode().ToString();
+            return new PrefittingQuestionDao
+            {
+                Id = id,
+                Text = model.Text,
+                Subtext = model.Subtext,
+                Order = model.Order,
+                MultiSelection = model.MultiSelection,
+                SerializedPrefittingQuizOptions = serializedPrefittingQuizOptions,
+                Finished = model.Finished
+            };
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace GalneNix.Enums
+{
+    /// <summary>
+    /// None is the default and means no brand is set.
+    /// </summary>
+    public enum Brand
+    {
+        None,
+
+        SIEMENS,
+
+        WHITELABEL
+    }
+}

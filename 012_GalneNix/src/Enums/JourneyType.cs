@@ -1,0 +1,12 @@
+namespace GalneNix.Enums
+{
+    /// <summary>
+    /// None is the default and means no journey type.
+    /// </summary>
+    public enum JourneyType
+    {
+        None,
+        DEFAULT,
+        PREFITTING
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalneNix.Enums
+{
+    /// <summary>
+    /// None is the default and means no choice has been made yet.
+    /// </summary>
+    public enum MotionSensorState
+    {
+        None,
+        Activated,
+        Deactivated
+    }
+}

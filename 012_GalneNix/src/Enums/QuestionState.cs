@@ -1,0 +1,13 @@
+namespace GalneNix.Enums
+{
+    /// <summary>
+    /// None is the default and means no state.
+    /// </summary>
+    public enum QuestionState
+    {
+        None,
+        NoAnswerSelected,
+        HasNextQuestion,
+        Finished
+    }
+}

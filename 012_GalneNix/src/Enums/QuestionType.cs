@@ -1,0 +1,12 @@
+namespace GalneNix.Enums
+{
+    /// <summary>
+    /// None is the default and means no question type.
+    /// </summary>
+    public enum QuestionType
+    {
+        None,
+        DailySatisfaction,
+        HearingLesson
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalneNix.Messages
+{
+    /// <summary>
+    /// Preset change signal with no payload.
+    /// </summary>
+    public class PresetMessage
+    {
+        public PresetMessage()
+        {
+        }
+    }
+}

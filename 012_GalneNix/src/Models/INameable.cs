@@ -1,0 +1,10 @@
+namespace GalneNix.Models
+{
+	/// <summary>
+	/// Implemented by types that expose a display name, such as device programs and presets.
+	/// </summary>
+	public interface INameable
+	{
+		string Name { get; }
+	}
+}

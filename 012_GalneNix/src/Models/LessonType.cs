@@ -1,0 +1,11 @@
+namespace GalneNix.Models
+{
+	/// <summary>
+	/// This separates lessons that only teach from lessons that ask the user to do a task.
+	/// </summary>
+	public enum LessonType
+	{
+		Educational,
+		Task
+	}
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace GalneNix.Services
+{
+    public class ColorChangedEventArgs
+    {
+        public Color OldColor { get; set; }
+
+        public Color NewColor { get; set; }
+    }
+}

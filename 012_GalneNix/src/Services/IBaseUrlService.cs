@@ -1,0 +1,7 @@
+namespace GalneNix.Services
+{
+    public interface IBaseUrlService
+    {
+        string BaseUrl();
+    }
+}

@@ -1,0 +1,33 @@
+namespace GalneNix.Services
+{
+    using GalneNix.Enums;
+    using GalneNix.Models;
+
+    /// <summary>
+    /// Shows in-app notifications; at most one persistent notification is exposed at a time, and it
+    /// is null when none is shown.
+    /// </summary>
+    public interface IInAppNotificationService
+    {
+        ShowNotificationArgs? PersistentNotification { get; }
+
+        void ShowInfoNotification(string infoText);
+
+        void ShowActionNotification(ShowNotificationArgs notificationArgs);
+
+        /// <summary>
+        /// Each persistent notification is tagged with a cause so that only the matching cause can
+        /// clear it.
+        /// </summary>
+        void ShowPersistentNotification(string message, PersistentNotification notificationCause);
+
+        void ShowPersistentNotification(string title, string message, PersistentNotification notificationCause);
+
+        void ShowPersistentNotification(ShowNotificationArgs notificationArgs, PersistentNotification notificationCause);
+
+        /// <summary>
+        /// Clears the persistent notification only for the given cause.
+        /// </summary>
+        void ClearPersistentNotification(PersistentNotification notificationCause);
+    }
+}

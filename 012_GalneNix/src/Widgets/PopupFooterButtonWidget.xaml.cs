@@ -1,0 +1,51 @@
+using System.CodeDom.Compiler;
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace GalneNix.Widgets
+{
+    public class PopupFooterButtonWidget : ContentView
+    {
+        public static readonly BindableProperty TextProperty = BindableProperty.Create("TextProperty", typeof(string), typeof(PopupFooterButtonWidget));
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create("CommandProperty", typeof(ICommand), typeof(PopupFooterButtonWidget));
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColorProperty", typeof(string), typeof(PopupFooterButtonWidget));
+
+        public string TextColor
+        {
+            get { return (string)GetValue(TextColorProperty); }
+            set { SetValue(TextColorProperty, value); }
+        }
+
+        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColorProperty", typeof(string), typeof(PopupFooterButtonWidget));
+
+        public new string BackgroundColor
+        {
+            get { return (string)GetValue(BackgroundColorProperty); }
+            set { SetValue(BackgroundColorProperty, value); }
+        }
+
+        public PopupFooterButtonWidget()
+        {
+            InitializeComponent();
+        }
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
+        private void InitializeComponent() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupFooterButtonWidget));
+        }
+    }
+}

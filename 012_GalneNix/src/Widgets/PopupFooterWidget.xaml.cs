@@ -1,0 +1,35 @@
+using System.CodeDom.Compiler;
+using Telravio.Core.Notifications.ViewModels;
+using Xamarin.Forms;
+
+namespace GalneNix.Widgets
+{
+    public class PopupFooterWidget : ContentView
+    {
+        public static readonly BindableProperty PopupFooterButtonViewModel1Property = BindableProperty.Create("PopupFooterButtonViewModel1Property", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
+
+        public PopupFooterButtonViewModel PopupFooterButton1
+        {
+            get { return (PopupFooterButtonViewModel)GetValue(PopupFooterButtonViewModel1Property); }
+            set { SetValue(PopupFooterButtonViewModel1Property, value); }
+        }
+
+        public static readonly BindableProperty PopupFooterButtonViewModel2Property = BindableProperty.Create("PopupFooterButtonViewModel2Property", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
+
+        public PopupFooterButtonViewModel PopupFooterButton2
+        {
+            get { return (PopupFooterButtonViewModel)GetValue(PopupFooterButtonViewModel2Property); }
+            set { SetValue(PopupFooterButtonViewModel2Property, value); }
+        }
+
+        public PopupFooterWidget()
+        {
+            InitializeComponent();
+        }
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
+        private void InitializeComponent() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupFooterWidget));
+        }
+    }
+}

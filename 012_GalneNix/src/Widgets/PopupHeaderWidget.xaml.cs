@@ -1,0 +1,34 @@
+using System.CodeDom.Compiler;
+using Xamarin.Forms;
+
+namespace GalneNix.Widgets
+{
+    public class PopupHeaderWidget : ContentView
+    {
+        public string HeaderImageSource
+        {
+            get { return (string)GetValue(HeaderImageSourceProperty); }
+            set { SetValue(HeaderImageSourceProperty, value); }
+        }
+
+        public static readonly BindableProperty HeaderImageSourceProperty = BindableProperty.Create("HeaderImageSourceProperty", typeof(string), typeof(PopupHeaderWidget));
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create("TitleProperty", typeof(string), typeof(PopupHeaderWidget));
+
+        public PopupHeaderWidget()
+        {
+            InitializeComponent();
+        }
+
+        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
+        private void InitializeComponent() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupHeaderWidget));
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace GalneNix.Widgets
+{
+    public class WebCodeEntry : RoundedEntry
+    {
+        /// <summary>
+        /// Registered as "ConnectNowTapped", the name bindings use; renaming the property changes
+        /// it.
+        /// </summary>
+        public static readonly BindableProperty ConnectNowTappedCommandProperty = BindableProperty.Create(
+            nameof(ConnectNowTapped),
+            typeof(ICommand),
+            typeof(WebCodeEntry));
+
+        public ICommand ConnectNowTapped
+        {
+            get => (ICommand)GetValue(ConnectNowTappedCommandProperty);
+            set => SetValue(ConnectNowTappedCommandProperty, value);
+        }
+    }
+}

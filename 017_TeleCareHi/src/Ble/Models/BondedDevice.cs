@@ -1,0 +1,14 @@
+using TeleCare.Hi.Ble.Types;
+
+namespace TeleCare.Hi.Ble.Models
+{
+    /// <summary>
+    /// DeviceAddress is a raw byte array and is not copied or validated here.
+    /// </summary>
+    public class BondedDevice
+    {
+        public byte[] DeviceAddress;
+        public byte DeviceHandle;
+        public EnumBondedDeviceType DeviceType;
+    }
+}

@@ -1,0 +1,11 @@
+namespace TeleCare.Hi.Ble.Services
+{
+    /// <summary>
+    /// Success is 0 and Failure is 1.
+    /// </summary>
+    public enum EnumFb4HCalculationStatus
+    {
+        Success = 0,
+        Failure = 1
+    }
+}

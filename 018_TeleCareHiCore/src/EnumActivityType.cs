@@ -1,0 +1,16 @@
+namespace TeleCare.Hi.Core
+{
+    /// <summary>
+    /// None and Invalid are kept apart from the three movement kinds and NotMoving, so a missing
+    /// reading and a bad reading stay distinguishable.
+    /// </summary>
+    public enum EnumActivityType
+    {
+        None,
+        NotMoving,
+        Moving,
+        Car,
+        Bike,
+        Invalid
+    }
+}
