@@ -46,7 +46,7 @@ namespace GalneNix
                 // On iOS the Disconnecting state is ignored, so only the later Disconnected state
                 // changes the mode there.
                 case EnumBleConnectionState.Disconnecting:
-                    if (AppData.ApplicationPlatform != EnumPlatform.Ios)
+                    if (AppData.ApplicationPlatform != EnumPlatform.iOS)
                     {
                         HandleConnectionStateChange(false);
                     }

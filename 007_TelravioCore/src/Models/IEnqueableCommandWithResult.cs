@@ -2,6 +2,8 @@ using System.Threading.Tasks;
 
 namespace Telravio.Core.Models
 {
+    public interface IEnqueableCommandWithResult : IEnqueableCommand { }
+
     /// <summary>
     /// Combines the plain command with a typed result body and a completion source.
     /// </summary>

@@ -6,6 +6,12 @@ namespace Telravio.Core.Navigation
     public enum NavigationFeature
     {
         None,
-        Navigator
+        Navigator,
+        All,
+        DeepNavigation,
+        GalneNix,
+        ModalFlow,
+        NoToolbarMenuControl,
+        Toolbar
     }
 }

@@ -7,6 +7,8 @@ namespace Telravio.Core.Navigation
     {
         None,   
         Normal,
-        Modal
+        Modal,
+        ClearStack,
+        InterruptAsModalInNewRoot
     }
 }

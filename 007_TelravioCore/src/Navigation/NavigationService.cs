@@ -412,7 +412,7 @@ namespace Telravio.Core.Navigation
 			{
 				return;
 			}
-			(NavigationStack.First().ViewModel as INavigateable).NavigateFrom();
+			(NavigationStack.First().ViewModel as INavigateable).NavigateFrom(null);
 		}
 
 		private void OnNotifyCurrentViewModelChanged(TViewModel viewModel)

@@ -16,6 +16,11 @@ namespace Telravio.Core.Utils
             return (((MemberExpression) expression.Body).Member).Name;
         }
 
+        public static string PropertyName<T, TProp>(Expression<Func<T, TProp>> expression)
+        {
+            return (((MemberExpression) expression.Body).Member).Name;
+        }
+
         #endregion
     }
 }

@@ -20,5 +20,10 @@ namespace GalneNix.Services
         {
             return new Command(toExecute);
         }
+
+        public ICommand Create<T>(Action<T> toExecute)
+        {
+            return new Command<T>(toExecute);
+        }
     }
 }

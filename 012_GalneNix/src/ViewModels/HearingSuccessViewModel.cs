@@ -540,7 +540,7 @@ namespace GalneNix.ViewModels
 			var bluetoothEnabled = hearingDeviceService.BluetoothEnabled;
 			// On iOS with Bluetooth enabled, the stored motion sensor state follows the current
 			// motion activity authorization.
-			if (platformInfoService.ExecutingPlatform == EnumPlatform.Ios && bluetoothEnabled)
+			if (platformInfoService.ExecutingPlatform == EnumPlatform.iOS && bluetoothEnabled)
 			{
 				var aadManager = container.Resolve<IAadManager>();
 				var configurationRepository = container.Resolve<IConfigurationRepository>();

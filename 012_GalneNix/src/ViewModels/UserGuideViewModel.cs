@@ -465,7 +465,7 @@ namespace GalneNix.ViewModels
 			// The device feature switch needs Android, no acoustic mode, a config file with
 			// NeleAvailable set, and the Bluetooth check. If any of these fails, an invisible
 			// placeholder is assigned.
-			if (_platformInfoService.ExecutingPlatform != EnumPlatform.PLATFORM_ANDROID || _deviceAccess.IsAcousticMode || (object)configFile == null || !configFile.NeleAvailable || !ShowBluetoothDependentUi())
+			if (_platformInfoService.ExecutingPlatform != EnumPlatform.Android || _deviceAccess.IsAcousticMode || (object)configFile == null || !configFile.NeleAvailable || !ShowBluetoothDependentUi())
 			{
 				var infoButtonViewModel = new InfoButtonViewModelBuilder()
 					.WithVisibility(false)

@@ -33,7 +33,7 @@ namespace GalneNix.Views
                     BodyStep3.Text = AppResources.FirmwareUpdatedBodyStep3Android;
                     BodyStep4.Text = AppResources.FirmwareUpdatedBodyStep4Android;
                     break;
-                case EnumPlatform.Ios:
+                case EnumPlatform.iOS:
                     BodyStep1.Text = AppResources.FirmwareUpdatedBodyStep1iOS;
                     BodyStep2.Text = AppResources.FirmwareUpdatedBodyStep2iOS;
                     BodyStep3.Text = AppResources.FirmwareUpdatedBodyStep3iOS;

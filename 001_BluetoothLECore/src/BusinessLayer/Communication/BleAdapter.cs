@@ -145,7 +145,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             {
                 devices = await GetDevicesAndroid(guids);
             }
-            else if (EnumPlatform.IOS == AppData.ApplicationPlatform)
+            else if (EnumPlatform.iOS == AppData.ApplicationPlatform)
             {
                 devices = await GetDevicesIos(guids);
             }

@@ -461,7 +461,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                 this._logger.Log(LogTag, "RfModeConnected - OnHiReConnected");
                 this.NotifyConnectionChangeToUi(EnumBleConnectionState.OnHiReConnected);
                 IList<IDevice> devices = this._bleAdapter.GetConnectedDevices();
-                if (AppData.ApplicationPlatform == EnumPlatform.Ios)
+                if (AppData.ApplicationPlatform == EnumPlatform.iOS)
                 {
                     if (devices != null)
                     {

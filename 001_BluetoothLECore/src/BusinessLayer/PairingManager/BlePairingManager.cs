@@ -335,7 +335,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
 
             EnumBlePairingStatus hiValidationStatus = EnumBlePairingStatus.HiValidationFailed;
             // Platforms other than iOS and Android keep HiValidationFailed and stop here.
-            if (AppData.ApplicationPlatform == EnumPlatform.IOS)
+            if (AppData.ApplicationPlatform == EnumPlatform.iOS)
             {
                 hiValidationStatus = await ValidateConnectedHisIos(_hiList);
             }

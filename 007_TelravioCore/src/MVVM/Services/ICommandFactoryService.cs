@@ -10,5 +10,6 @@ namespace Telravio.Core.MVVM.Services
     {
         ICommand Create(Action toExecute);
         ICommand Create(Action<object> toExecute);
+        ICommand Create<T>(Action<T> toExecute);
     }
 }

@@ -6,7 +6,8 @@ namespace Telravio.Core.Notifications.Enums
     public enum NotificationAppearanceMode
     {
         None,
-        Immediately
+        Immediately,
+        HiActivityIndicator
     }
 
 }

@@ -159,7 +159,7 @@ namespace GalneNix.ViewModels.Debugging
                     BaseViewModel.CreateViewModel<BluetoothInstructionsViewModel>();
                 _navigationService.NavigateModal(settingsViewModel);
             };
-            if (AppData.ApplicationPlatform == EnumPlatform.IOS)
+            if (AppData.ApplicationPlatform == EnumPlatform.iOS)
             {
                 InitPairButton(ppPairBoth);
             }
