@@ -1,6 +1,6 @@
 using Autofac;
 
-namespace Telecare.VideoCall
+namespace Foundation.Core.BusinessLayer.Configuration
 {
     public static class AutofacContainer
     {

@@ -1,0 +1,24 @@
+using Foundation.Core.BusinessLayer.Commands;
+
+namespace Foundation.Core.BusinessLayer.CommandProcessor
+{
+    public enum CommandProcessingStatus
+    {
+        ProcessSucessfull,
+        ProcessingOk,
+        Accepted,
+        AllCommandsProcessed,
+        ArcConnected,
+        MaximumVolumeReached,
+        MinimumVolumeReached,
+        QueueCommandFailed
+    }
+
+    /// <summary>
+    /// Told of each command once the hearing aids have processed it.
+    /// </summary>
+    public interface ICommandProcessorCallback
+    {
+        void CommandProcessed(CommandProcessingStatus status, ICommand command);
+    }
+}

@@ -1,0 +1,120 @@
+namespace Foundation.Core.BusinessLayer.Configuration
+{
+    /// <summary>
+    /// The side of a hearing aid. The parts spell the sides several ways; each spelling is an alias of one value.
+    /// </summary>
+    public enum EnumEarSide
+    {
+        None,
+        Left,
+        Right,
+        Both,
+        Monaural,
+        Invalid,
+        NoSide = None,
+        UNSET = None,
+        LEFT = Left,
+        LeftEar = Left,
+        EarSideLeft = Left,
+        EnumEarSideLeft = Left,
+        RIGHT = Right,
+        RightEar = Right,
+        EarSideRight = Right,
+        EnumEarSideRight = Right,
+        BOTH = Both,
+        BINAURAL = Both,
+        BinauralPairing = Both
+    }
+
+    public enum EnumApplication
+    {
+        GalneNix,
+        Amebis,
+        Siemens
+    }
+
+    public enum EnumBrand
+    {
+        Common,
+        Belverio,
+        MyHearing,
+        BrandNeutral,
+        Brand_A_and_M,
+        Brand_Audionova,
+        Brand_Audioservice,
+        Brand_BasicConnexx,
+        Brand_BasicMiracleEar,
+        Brand_BasicSiemens,
+        Brand_Costco,
+        Brand_Hansaton,
+        Brand_Invalid,
+        Brand_MiracleEar,
+        Brand_RION,
+        Brand_Rexton,
+        Brand_Siemens,
+        Brand_Symphonix,
+        Brand_Test,
+        Brand_Unknown
+    }
+
+    public enum EnumLanguage
+    {
+        English,
+        German,
+        French,
+        Italian,
+        Spanish,
+        Dutch,
+        Danish,
+        Swedish,
+        Norwegian,
+        Poland,
+        Portuguese,
+        Czech,
+        Hungarian,
+        Russian,
+        Turkish,
+        Japanese,
+        Korean,
+        Chinese,
+        Taiwanese
+    }
+
+    public enum EnumAppState
+    {
+        Undefined,
+        InForeground,
+        InBackground,
+        BackGroundState = InBackground
+    }
+
+    /// <summary>
+    /// How the app reaches the hearing aids: acoustically (AcMode), over Bluetooth LE (RfMode), or a step of pairing.
+    /// </summary>
+    public enum EnumAppMode
+    {
+        Default,
+        Idle,
+        Running,
+        AcMode,
+        RfMode,
+        TryMe,
+        FirmwareUpdate,
+        FIRST_FIT_REMIND,
+        Online,
+        Connected,
+        Bluetooth,
+        ARCDevice,
+        CustomerApp,
+        AppModeV2,
+        Service,
+        Max
+    }
+
+    public enum SoundIndicator
+    {
+        Disable,
+        Enable,
+        NO_SOUND = Disable
+    }
+}

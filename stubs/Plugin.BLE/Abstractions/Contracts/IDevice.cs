@@ -1,0 +1,27 @@
+// Stand-in for Plugin.BLE's IDevice: one LE device (here a hearing aid described in the device file).
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Plugin.BLE.Abstractions.Contracts
+{
+    public interface IDevice
+    {
+        Guid Id { get; }
+        string Name { get; }
+        int Rssi { get; }
+        DeviceState State { get; }
+        IList<AdvertisementRecord> AdvertisementRecords { get; }
+
+        /// <summary>The GATT service with this id, or null when the device has none (or is not connected).</summary>
+        Task<IService> GetServiceAsync(Guid id, CancellationToken cancellationToken = default);
+
+        Task<bool> UpdateRssiAsync();
+
+        /// <summary>Returns the MTU agreed with the device.</summary>
+        Task<int> RequestMtuAsync(int requestValue);
+
+        bool UpdateConnectionInterval(ConnectionInterval interval);
+    }
+}
