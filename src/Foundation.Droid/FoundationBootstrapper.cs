@@ -25,6 +25,7 @@ namespace Foundation.Droid.ApplicationLayer.Bootstrapper
             containerBuilder.RegisterType<FileLog>().SingleInstance();
             containerBuilder.RegisterType<Logger>().As<ILogger>().SingleInstance();
             containerBuilder.RegisterType<AppCenterTracker>().As<IAppCenterTracker>().SingleInstance();
+            containerBuilder.RegisterType<InsightsHelper>().SingleInstance();
             containerBuilder.RegisterType<Timer>().As<ITimer>();
         }
 

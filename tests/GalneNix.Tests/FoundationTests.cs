@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Collections.Generic;
+using Acoustic.Core.BusinessLayer.DeviceAccess;
+using Acoustic.Droid.ApplicationLayer.Bootstrapper;
 using Autofac;
+using Foundation.Core.BusinessLayer.CommandProcessor;
 using Foundation.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.DataStructures;
 using Foundation.Core.BusinessLayer.DBManager;
@@ -18,13 +22,24 @@ namespace GalneNix.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "galnenix-tests", Guid.NewGuid().ToString("N"));
 
-        // Starts the foundation layer as AppSetup does: register, build, then initialize.
+        // The phone's speaker, as the platform hands it in: records each tone it is told to play.
+        class Speaker : ARC.Core.IPlayer
+        {
+            public readonly List<byte[]> Tones = new List<byte[]>();
+            public void PlayTone(byte[] tone) { lock (Tones) Tones.Add(tone); }
+        }
+
+        private readonly Speaker _speaker = new Speaker();
+
+        // Starts the foundation and acoustic layers as AppSetup does: register, build, then initialize.
         private IContainer Start()
         {
             Directory.CreateDirectory(_folder);
             var bootstrapper = new FoundationBootstrapper();
             var builder = new ContainerBuilder();
             bootstrapper.RegisterFoundationClasses(builder);
+            new AcousticBootstrapper().RegisterAcousticClasses(builder);
+            builder.RegisterInstance<ARC.Core.IPlayer>(_speaker);
             AutofacContainer.IoCContainer = builder.Build();
             bootstrapper.InitializeFoundationLayer(EnumApplication.GalneNix, EnumBrand.Belverio, false, Path.Combine(_folder, "app.log"));
             bootstrapper.InitializeFoundationDatabase(null, Path.Combine(_folder, "app.db"));
@@ -118,6 +133,25 @@ namespace GalneNix.Tests
             timer.StopTimer();
             Thread.Sleep(150);
             Assert.Equal(1, fired);
+        }
+
+        [Fact]
+        public void AnAcousticCommandPlaysOneToneForEachPairedAddressAndStopsAtTheVolumeLimit()
+        {
+            var container = Start();
+            var configuration = container.Resolve<IFoundationConfigurationManager>();
+            configuration.AcousticAddressLeft = 3;
+            configuration.AcousticAddressRight = 4;
+            var acoustic = container.Resolve<IAcousticDeviceAccess>();
+
+            Assert.Equal(CommandProcessingStatus.ProcessSucessfull, acoustic.SendVolumeCommand(5, EnumEarSide.Both));
+            Assert.Equal(2, _speaker.Tones.Count);
+            Assert.True(_speaker.Tones[0].Length > 0);
+
+            Assert.Equal(CommandProcessingStatus.ProcessSucessfull, acoustic.SendVolumeCommand(5, EnumEarSide.Left));
+            Assert.Equal(3, _speaker.Tones.Count);
+            Assert.Equal(CommandProcessingStatus.MaximumVolumeReached, acoustic.SendVolumeCommand(99, EnumEarSide.Left));
+            Assert.Equal(CommandProcessingStatus.QueueCommandFailed, acoustic.SendClusterCommand(9, EnumEarSide.Left));
         }
 
         [Theory]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Foundation.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.DBManager;
 
 namespace Foundation.Core.BusinessLayer.Logger
 {
@@ -101,6 +102,52 @@ namespace Foundation.Core.BusinessLayer.Logger
         {
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent(exception.GetType().Name,
                 new Dictionary<string, string> { { "Message", exception.Message } });
+        }
+    }
+
+    public enum LogLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+
+    /// <summary>
+    /// Crash reporting of the platform.
+    /// </summary>
+    public interface IInsightsLog
+    {
+        void InitializeInsights(dynamic context);
+        void Log(LogLevel reportSeverity, Exception exception);
+    }
+
+    /// <summary>
+    /// What crash reports are filed under: this installation's id, kept in the foundation store, and the
+    /// reporting service's key, of which this build has none.
+    /// </summary>
+    public class InsightsHelper
+    {
+        private readonly FoundationDataBase _dataBase;
+
+        public InsightsHelper(FoundationDataBase dataBase)
+        {
+            _dataBase = dataBase;
+        }
+
+        public string UserIdentifier()
+        {
+            var id = _dataBase.Get<string>("InstallationId");
+            if (id == null)
+            {
+                id = Guid.NewGuid().ToString();
+                _dataBase.Set("InstallationId", id);
+            }
+            return id;
+        }
+
+        public string GetInsightsApiKey()
+        {
+            return string.Empty;
         }
     }
 }
