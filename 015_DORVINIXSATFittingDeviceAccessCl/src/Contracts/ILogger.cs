@@ -11,6 +11,6 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Contracts
         /// <summary>
         /// If no caller name is passed, the compiler fills it with the calling member's name.
         /// </summary>
-        void LogLocalAndAnalytics(LogMessage message, Dictionary<string, string> properties = null, [CallerMemberName] string caller = "");
+        void LogLocalAndAnalytics(LogMessage message, Dictionary<string, string> properties = null, [CallerMemberName] string methodName = "");
     }
 }

@@ -25,7 +25,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models
         /// </summary>
         public const string ExceptionKey = "Handled Exception type";
 
-        public LogMessage(string message, LogMessageType logLevel)
+        public LogMessage(string message, LogMessageType logLevel = LogMessageType.Information)
         {
             Message = message;
             Loglevel = logLevel;
@@ -49,7 +49,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models
         /// This overload is for timing statistics. It leaves Message and Detail null, so ToString
         /// prints them as empty.
         /// </summary>
-        public LogMessage(TimeSpan duration, MessageCode action, LogMessageType logLevel)
+        public LogMessage(TimeSpan duration, MessageCode action, LogMessageType logLevel = LogMessageType.Statistics)
         {
             TimeStamp = DateTime.UtcNow;
             Duration = duration;

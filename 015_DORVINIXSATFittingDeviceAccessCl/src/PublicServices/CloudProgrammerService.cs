@@ -161,9 +161,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices
         public async Task StopProgrammerServiceAsync()
         {
             await Mvx.Resolve<IHearingAidDataStore>().CleanupAndShutdown();
-            // The cloud cleanup task is started but not awaited, so this method can return before
-            // that cleanup has finished.
-            var _ = Mvx.Resolve<ICloudConnectionService>().Cleanup();
+            Mvx.Resolve<ICloudConnectionService>().Cleanup();
         }
 
         #region iocConfig

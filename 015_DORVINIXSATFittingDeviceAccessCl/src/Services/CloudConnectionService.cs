@@ -114,16 +114,15 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
         {
             try
             {
-                // A new wrapper is built on every connect. The hub id passed to Init is the
-                // Connexx id of the patient side taken from the push content.
-                _hubWrapper = _hubConnectionWrapperFactory.CreateInstance(_pushContent.SignalrEndpoint); //Set url
-                _hubProxy = await _hubWrapper.Init(_pushContent.HeConnexxId); //set hubId
+                // A new wrapper is built on every connect. The state handler and a fresh source
+                // are in place before the hub starts, so neither Connected nor AckRegister is
+                // missed. AckRegister completes the source with true, and it is read below as the
+                // result of this connect.
+                _hubWrapper = _hubConnectionWrapperFactory.CreateHubConnectionWrapper(_pushContent.SignalrEndpoint); //Set url
                 _hubWrapper.SubscribeToStateChanged(OnHubStateChanged);
                 _hubWrapper.SubscribeToError(OnHubError);
-
-                // A fresh source per attempt. AckRegister completes it with true, and it is read
-                // below as the result of this connect.
                 _registeredToHubTsc = new TaskCompletionSource<bool>();
+                await InitHub(_pushContent.SignalrHubName); //set hub
 
                 // The same timeout bounds the wait and the delay's token. Cancelling after WhenAny
                 // stops the pending delay when the ack arrives first.
@@ -147,7 +146,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
             }
             catch (Exception ex)
             {
-                await _logger.LogLocalAndAnalytics(new LogMessage("An error in CloudConnectionService - InitConnection()", LogMessageType.Error), new System.Collections.Generic.Dictionary<string, string> { { "Handled Exception type", ex.GetType().ToString() } }, nameof(InitConnection));
+                _logger.LogLocalAndAnalytics(new LogMessage("An error in CloudConnectionService - InitConnection()", LogMessageType.Error), new System.Collections.Generic.Dictionary<string, string> { { "Handled Exception type", ex.GetType().ToString() } }, nameof(InitConnection));
                 return false;
             }
 

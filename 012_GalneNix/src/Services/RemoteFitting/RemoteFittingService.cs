@@ -166,9 +166,9 @@ namespace GalneNix.Services.RemoteFitting
             var result = 0;
             var minVersion = _configurationService.GetOSVersionForRemoteFitting();
             // Any platform other than iOS is reported as Android.
-            result = Device.OS == TargetPlatform.iOS ? (int)AppOperatingSystem.Ios : (int)AppOperatingSystem.Android;
+            result = Device.OS == TargetPlatform.iOS ? (int)AppOperatingSystem.iOS : (int)AppOperatingSystem.Android;
 
-          return new Tuple<AppOperatingSystem, int>(result == (int)(AppOperatingSystem.Android) ? AppOperatingSystem.Android : AppOperatingSystem.Ios, minVersion);
+          return new Tuple<AppOperatingSystem, int>(result == (int)(AppOperatingSystem.Android) ? AppOperatingSystem.Android : AppOperatingSystem.iOS, minVersion);
         }
 
         private async Task<ConfirmationResult> OnCxxConfirmationRequest(string senderText, int timeOut)
@@ -210,7 +210,7 @@ namespace GalneNix.Services.RemoteFitting
                            _alertMessageService.ShowCustomInfoAlertWithImage(" ", AppResources.videocall_remote_allow_HCP, AppResources.CaptionOk, AppResources.CaptionCancel, isNwpAllowed =>
                            {
                                isConfirmed = isNwpAllowed;
-                               confirmResult = isConfirmed ? ConfirmationResult.Confirm : ConfirmationResult.Cancel;
+                               confirmResult = isConfirmed ? ConfirmationResult.Confirmed : ConfirmationResult.Cancel;
                                // A late answer after a timeout still completes this task, but
                                // nothing reads it any more; the fitting banner follows the answer
                                // either way.
