@@ -846,8 +846,8 @@ namespace VALMEBEX.IceLink.WebSync4
                 // asynchronous success callback.
                 state.UnlinkAllOnLeaveSuccess = args.UnlinkAllOnSuccess;
 
-                // Leave builds the instance channel from ClientId, while join used InstanceId.
-                var userId = client.ClientId.ToString();
+                // Leave builds the instance channel from InstanceId, as join does.
+                var userId = client.InstanceId.ToString();
                 var instanceChannel = GetInstanceChannel(args.ConferenceChannel, userId);
 
                 var leaveArgs = new WebSync.Chat.LeaveArgs(new string[] {

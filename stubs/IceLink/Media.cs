@@ -1,0 +1,140 @@
+// Stand-in for the video SDK's media pipe base and RTCP control frames (VALMEBEX.IceLink MediaPipe,
+// MediaControlFrame, ReportControlFrame, ReportBlock, PliControlFrame). Pipes are chained: a pipe added as the
+// input of another hands it every frame it raises; control frames travel the other way, from a pipe to its
+// inputs.
+using System;
+using System.Collections.Generic;
+
+namespace VALMEBEX.IceLink
+{
+    /// <summary>What the audio and video encoders and decoders share.</summary>
+    public abstract class MediaPipe
+    {
+        private readonly object _DestroyLock = new object();
+        private int _MaxOutputBitrate = -1;
+
+        protected MediaPipe()
+        {
+            Id = Guid.NewGuid().ToString("N");
+        }
+
+        public string Id { get; private set; }
+
+        /// <summary>A human-readable name of the pipe.</summary>
+        public abstract string Label { get; }
+
+        /// <summary>Upper bound of the output bitrate in kbps; zero or negative means no bound (the default, -1).</summary>
+        public virtual int MaxOutputBitrate
+        {
+            get { return _MaxOutputBitrate; }
+            set { _MaxOutputBitrate = value; }
+        }
+
+        public bool IsDestroyed { get; private set; }
+
+        /// <summary>Runs DoDestroy once; false when already destroyed.</summary>
+        public bool Destroy()
+        {
+            lock (_DestroyLock)
+            {
+                if (IsDestroyed)
+                {
+                    return false;
+                }
+                IsDestroyed = true;
+            }
+            DoDestroy();
+            return true;
+        }
+
+        protected virtual void DoDestroy()
+        {
+        }
+
+        /// <summary>Lets the pipe read (remote) or amend (local) its part of a session description.</summary>
+        public Error ProcessSdpMediaDescription(Sdp.MediaDescription mediaDescription, bool isOffer, bool isLocalDescription)
+        {
+            return DoProcessSdpMediaDescription(mediaDescription, isOffer, isLocalDescription);
+        }
+
+        protected virtual Error DoProcessSdpMediaDescription(Sdp.MediaDescription mediaDescription, bool isOffer, bool isLocalDescription)
+        {
+            return null;
+        }
+
+        /// <summary>Hands control frames (e.g. receiver reports from the remote peer) to the pipe.</summary>
+        public void ProcessControlFrames(MediaControlFrame[] controlFrames)
+        {
+            if (IsDestroyed || controlFrames == null)
+            {
+                return;
+            }
+            DoProcessControlFrames(controlFrames);
+        }
+
+        /// <summary>By default passes the control frames on to this pipe's inputs.</summary>
+        protected virtual void DoProcessControlFrames(MediaControlFrame[] controlFrames)
+        {
+            RaiseControlFrames(controlFrames);
+        }
+
+        /// <summary>Raised with control frames this pipe sends towards its inputs.</summary>
+        public event Action1<MediaControlFrame[]> OnRaiseControlFrames;
+
+        protected void RaiseControlFrames(MediaControlFrame[] controlFrames)
+        {
+            var handler = OnRaiseControlFrames;
+            if (handler != null)
+            {
+                handler(controlFrames);
+            }
+        }
+    }
+
+    public abstract class MediaControlFrame
+    {
+    }
+
+    /// <summary>An RTCP receiver report: one block per reported stream.</summary>
+    public class ReportControlFrame : MediaControlFrame
+    {
+        public ReportControlFrame(params ReportBlock[] reportBlocks)
+        {
+            ReportBlocks = reportBlocks ?? new ReportBlock[0];
+        }
+
+        public ReportBlock[] ReportBlocks { get; set; }
+    }
+
+    public class ReportBlock
+    {
+        public ReportBlock()
+        {
+        }
+
+        public ReportBlock(double percentLost)
+        {
+            PercentLost = percentLost;
+        }
+
+        /// <summary>Share of packets lost since the last report, as a fraction from 0.0 to 1.0 (RTCP "fraction lost" / 256); 0.05 is 5 %.</summary>
+        public double PercentLost { get; set; }
+
+        public long SynchronizationSource { get; set; }
+
+        public long CumulativeNumberOfPacketsLost { get; set; }
+
+        public long Jitter { get; set; }
+    }
+
+    /// <summary>A picture loss indication: asks the sender for a keyframe.</summary>
+    public class PliControlFrame : MediaControlFrame
+    {
+        public PliControlFrame(string reason)
+        {
+            Reason = reason;
+        }
+
+        public string Reason { get; private set; }
+    }
+}
