@@ -91,7 +91,7 @@ namespace GalneNix
 			// end of this call.
 			HandleBootstrapApplicationLocator(appSetup);
 
-			Device.BeginInvokeOnMainThread(() =>
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				MainPage =
 					new SplashScreenPage()
@@ -125,7 +125,7 @@ namespace GalneNix
 			// Deep links are marked ready only after the first page has been shown.
 			InitDeeplinkService();
 
-			Device.BeginInvokeOnMainThread(() =>
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				if (AppData.IsAlphaBuild)
 				{
@@ -201,7 +201,7 @@ namespace GalneNix
 
 		static void HandleBootstrapApplicationPlatformSpecific()
 		{
-			switch (Device.OS)
+			switch (Xamarin.Forms.Device.OS)
 			{
 				case TargetPlatform.iOS:
 					AppData.ApplicationPlatform = EnumPlatform.iOS;
@@ -554,7 +554,7 @@ namespace GalneNix
 
 		void NavigationPageChanged(object sender, Page navigationPage)
 		{
-			Device.BeginInvokeOnMainThread(() =>
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				MainPage = navigationPage;
 			});

@@ -8,17 +8,13 @@ using Telravio.Core.Notifications.ViewModels;
 using Telravio.Core.Services;
 using Telravio.Mobile.Audio.Services;
 using Autofac;
-using AutofacSerivceLocator;
 using BluetoothLE.Core.BusinessLayer.Bootstrapper;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using BluetoothLE.Core.BusinessLayer.Configuration;
-using BluetoothLE.Core.BusinessLayer.Configuration.Interfaces;
 using BluetoothLE.Core.BusinessLayer.Fb4H;
 using Foundation.Core.BusinessLayer.Bootstrapper;
 using Foundation.Core.BusinessLayer.CommandProcessor;
 using Foundation.Core.BusinessLayer.Configuration;
-using Foundation.Core.BusinessLayer.Configuration.Interfaces;
-using IceLink.Forms;
 using GalneNix.ApplicationLayer.BluetoothLE;
 using GalneNix.Builder;
 using GalneNix.Factories;
@@ -32,10 +28,7 @@ using GalneNix.Services.Interfaces;
 using GalneNix.Services.RemoteFitting;
 using GalneNix.VideoCall.Services;
 using GalneNix.ViewModels;
-using GalneNix.ViewModels.DemoMode;
 using GalneNix.ViewModels.Debugging;
-using GalneNix.ViewModels.QuizViewModels;
-using MyHearing.Common.BusinessLayer.Bootstrapper;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Options;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices;
 using Telecare.VideoCall.BusinessLayer;
@@ -254,7 +247,7 @@ namespace GalneNix
 
             cb.RegisterType<UserTrackingAndFilteringService>().As<IUserTrackingAndFilteringService>().SingleInstance();
 
-            cb.RegisterType<SpeakerStatusNotifierService>().As<ISpeakerStatusChangedNotifier>();
+            cb.RegisterType<Telravio.Mobile.Audio.Services.SpeakerStatusNotifierService>().As<Telravio.Mobile.Audio.Services.ISpeakerStatusChangedNotifier>();
 
             cb.RegisterType<LogRepository>()
                 .As<ILogRepository>()

@@ -10,7 +10,7 @@ using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models;
 using System;
 using System.Collections.Generic;
 using GalneNix.ApplicationLayer.Utilities;
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using GalneNix.Enums;
 using GalneNix.Models;
 using GalneNix.Repositories;
@@ -23,6 +23,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
+using LogMessage = DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models.LogMessage;
 
 namespace GalneNix
 {
@@ -308,11 +309,11 @@ namespace GalneNix
             {
                 // Normal completion ends the session, and a missing hearing aid only shows a
                 // popup; other codes are only logged.
-                if (logMessage.MessageCode == MessageCode.RemoteProgrammingCompletedNormally)
+                if (logMessage.MessageCode == MessageCode.FittingEnd)
                 {
                     EndNetworkProgram();
                 }
-                else if (logMessage.MessageCode == MessageCode.RemoteProgrammingHiNotFound)
+                else if (logMessage.MessageCode == MessageCode.HiNotFound)
                 {
                     ShowHiNotFoundPopUp();
                 }
@@ -393,7 +394,7 @@ namespace GalneNix
         {
             var alertMessageService = AppContainer.Container.Resolve<IAlertMessageService>();
             // The alert is UI work, so it is marshalled to the main thread.
-            Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 try
                 {

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Core
+namespace BluetoothLE.Core.BusinessLayer.Manager
 {
     /// <summary>
     /// None and Invalid are kept apart from the three movement kinds and NotMoving, so a missing

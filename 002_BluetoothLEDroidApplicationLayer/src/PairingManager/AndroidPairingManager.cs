@@ -323,8 +323,8 @@ namespace BluetoothLE.Droid.ApplicationLayer.PairingManager
                 int earSide = _bleAnswerParser.Parse(HiInformation.EarCharacteristicsUuid, earValue);
                 string hiId = _bleAnswerParser.Parse(HiInformation.HiIdCharacteristicsUuid, hiIdValue);
                 string partnerHiId = _bleAnswerParser.Parse(HiInformation.PartnerHiIdCharacteristicsUuid, partnerHiIdValue);
-                // An ear value of 0 means left, and every other value is taken as right.
-                EnumEarSide hisEarSide = (0 == earSide) ? EnumEarSide.LEFT : EnumEarSide.RIGHT;
+                // The parser gives the side as an EnumEarSide value.
+                EnumEarSide hisEarSide = (EnumEarSide)earSide;
 
                 connectableDeviceList.Add(new ConnectableHi(id, hiId, partnerHiId, hisEarSide,
                                             _currentlyAvailableDeviceList[id].Name,

@@ -77,5 +77,13 @@ namespace Telravio.Core.Builder
             return this;
             
         }
+
+        /// <summary>
+        /// Lets a lambda be passed directly; it is wrapped in a body with result.
+        /// </summary>
+        public EnqueableCommandWithResultBuilder<TReturned> WithBodyWithResult(System.Func<TReturned> methodWithResult)
+        {
+            return WithBodyWithResult(new EnqueableCommandBodyWithResult<TReturned>(methodWithResult));
+        }
     }
 }

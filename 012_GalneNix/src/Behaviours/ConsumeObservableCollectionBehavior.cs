@@ -74,7 +74,7 @@ namespace GalneNix.Behaviours
             // On iOS the selection is pushed back when the picker loses focus, elsewhere on each
             // index change. Unsubscribing first keeps a repeated attach from adding a second
             // handler.
-            if (Device.OS == TargetPlatform.iOS)
+            if (Xamarin.Forms.Device.OS == TargetPlatform.iOS)
             {
                 Picker.Unfocused -= OnUnfocused;
                 Picker.Unfocused += OnUnfocused;
@@ -203,7 +203,7 @@ namespace GalneNix.Behaviours
                 return;
             }
 
-            Device.BeginInvokeOnMainThread(() =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 Picker.Items[indexOfChangedSetting] = changedSetting.NameWithSuffixes;
             });

@@ -1,5 +1,5 @@
 using Autofac;
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using GalneNix.Enums;
 using GalneNix.Models;
 using GalneNix.Services;
@@ -104,7 +104,7 @@ namespace GalneNix.Builder
         /// </summary>
         private Page DefaultNavigationPage()
         {
-            if (Device.OS == TargetPlatform.iOS)
+            if (Xamarin.Forms.Device.OS == TargetPlatform.iOS)
             {
                 return new MainTabbedPage(new MainTabbedPageArgs(_journeyIsDeactivated, _isPrefittingEnabled));
             }

@@ -10,7 +10,6 @@ using Telravio.Core.Notifications;
 using Telravio.Core.Notifications.Enums;
 using Telravio.Core.Notifications.Models;
 using Telravio.Core.Notifications.ViewModels;
-using Telravio.Core.Notifications.ViewModels.Decorator;
 
 using Xamarin.Forms;
 

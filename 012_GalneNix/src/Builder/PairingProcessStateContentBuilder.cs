@@ -9,7 +9,7 @@ namespace GalneNix.Builder
     {
         public PairingProcessStateContent<TSelected> Build()
         {
-            return null;
+            return default(PairingProcessStateContent<TSelected>);
         }
     }
 }

@@ -9,7 +9,6 @@ using GalneNix.Models.Backend;
 using GalneNix.Builder;
 using GalneNix.Services;
 using Foundation.Core.BusinessLayer.DataStructures;
-using Foundation.Core.PCL.AutofacContainer;
 
 namespace GalneNix.Factories
 {
@@ -192,14 +191,14 @@ namespace GalneNix.Factories
             return _localizationService.Text(backendProgram.Name);
 		}
 
-        private string GetProgramNamesForBrivivia(EnumPnlBrivivia programNumber)
+        private string GetProgramNamesForBrivivia(EnumPnlSignia programNumber)
         {
             var programName = DeviceProgram.EmptyName;
             var programUtils = new ProgramUtils();
 
             // An unknown program number makes TryGetValue leave programName at its default, which
             // is then passed to the localizer.
-            programUtils.ConfigureProgramNamesForBrivivia().TryGetValue(programNumber, out programName);
+            programUtils.ConfigureProgramNamesForSignia().TryGetValue(programNumber, out programName);
 
             return _localizationService.Text(programName);
         }
@@ -425,7 +424,7 @@ namespace GalneNix.Factories
 				return new DeviceProgramBuilder().Build();
 			}
 
-            var localizedProgramName = GetProgramNamesForBrivivia((EnumPnlBrivivia) program.ProgramNameLabel);
+            var localizedProgramName = GetProgramNamesForBrivivia((EnumPnlSignia) program.ProgramNameLabel);
             var settingsMaybe = await GetDeviceSettingsFromConfigFile(program);
             // Defaults wrap the same settings object and are always valid, even if the config
             // settings were not.

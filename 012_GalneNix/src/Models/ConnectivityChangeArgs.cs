@@ -3,7 +3,7 @@ using GalneNix.Enums;
 
 namespace GalneNix.Models
 {
-	public class ConnectivityChangeArgs : EventArgs
+	public class ConnectivityChangeArgs : System.EventArgs
 	{
 		/// <summary>
 		/// Carries the connectivity state the app just switched to.

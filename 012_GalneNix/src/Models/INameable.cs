@@ -5,6 +5,11 @@ namespace GalneNix.Models
 	/// </summary>
 	public interface INameable
 	{
-		string Name { get; }
+		string Name { get; set; }
+
+		/// <summary>
+		/// Renaming goes through this method rather than the Name setter alone.
+		/// </summary>
+		void UpdateName(string updatedName);
 	}
 }

@@ -41,17 +41,17 @@ namespace GalneNix.Models
 		{
 			switch (type)
 			{
-				case LogMessageType.Debug:
+				case LogMessageType.Log:
 					return Color.FromHex("3F51B5");
 				case LogMessageType.Error:
 					return Color.FromHex("F44336");
-				case LogMessageType.Fatal:
+				case LogMessageType.CriticalError:
 					return Color.FromHex("FF9800");
-				case LogMessageType.Info:
+				case LogMessageType.Exception:
 					return Color.FromHex("FFEB3B");
 				case LogMessageType.Warning:
 					return Color.FromHex("FF5722");
-			    case LogMessageType.Trace:
+			    case LogMessageType.None:
 			        return Color.Gray;
                 default:
 				return Color.Gray;

@@ -1,6 +1,5 @@
 using System;
 using Telravio.Core.Logging;
-using GalneNix.Logging;
 using Xamarin.Forms;
 
 namespace GalneNix.Services
@@ -45,7 +44,7 @@ namespace GalneNix.Services
 
         public string GetBackendlessAppSecret() {
         // Secret is chosen per platform. Every platform other than iOS gets the Android value.
-        if (Device.OS == TargetPlatform.iOS)
+        if (Xamarin.Forms.Device.OS == TargetPlatform.iOS)
             return "YOUR_BACKENDLESS_IOS_SECRET";
         else
             return "YOUR_BACKENDLESS_ANDROID_SECRET";
@@ -57,7 +56,7 @@ namespace GalneNix.Services
 
         public string GetBackendlessOSIdentifier() {
             // Any non-iOS platform reports "ANDROID".
-            if (Device.OS == TargetPlatform.iOS) 
+            if (Xamarin.Forms.Device.OS == TargetPlatform.iOS) 
                 return "IOS";
             else
                 return "ANDROID";

@@ -6,10 +6,8 @@ using System.Net.Http;
 using GalneNix.Models;
 
 using GalneNix.Exceptions;
-using GalneNix.Logging;
 using Telravio.Core.Patterns;
 using Telravio.Core.Patterns.Builder;
-using Telravio.Core.Patterns.Converter;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

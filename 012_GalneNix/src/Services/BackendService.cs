@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using GalneNix.Builder;
 using GalneNix.Services.Interfaces;
-using GalneNix.Logging;
 using Autofac;
 
 namespace GalneNix.Services

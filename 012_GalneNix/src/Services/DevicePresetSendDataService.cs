@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Acoustic.Core;
-using BluetoothLE.Core.Models.Backend;
 using GalneNix.Models.Backend;
 
 namespace GalneNix.Services

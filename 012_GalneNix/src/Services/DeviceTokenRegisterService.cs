@@ -57,7 +57,7 @@ namespace GalneNix.Services
 
                 string deviceType;
 
-                if (Device.OS == TargetPlatform.iOS) deviceType = "IOS";
+                if (Xamarin.Forms.Device.OS == TargetPlatform.iOS) deviceType = "IOS";
                 else deviceType = "ANDROID";
 
 

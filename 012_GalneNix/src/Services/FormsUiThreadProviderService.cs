@@ -14,7 +14,7 @@ namespace GalneNix.Services
 
         static void RunOnMainThread(Action toExecute)
 		{
-			Device.BeginInvokeOnMainThread(toExecute);
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(toExecute);
         }
 
         /// <summary>

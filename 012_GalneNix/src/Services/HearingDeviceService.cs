@@ -74,11 +74,11 @@ namespace GalneNix.Services
 						deviceBrand = EnumBrand.Brand_Siemens;
 						break;
 					
-					case CompanyCode.REXTON:
+					case CompanyCode.EVVIDOR:
 						deviceBrand = EnumBrand.Brand_Rexton;
 						break;
 
-					case CompanyCode.HANSATON:
+					case CompanyCode.MIDANEX:
 						deviceBrand = EnumBrand.Brand_Hansaton;
 						break;
 
@@ -98,27 +98,27 @@ namespace GalneNix.Services
 						deviceBrand = EnumBrand.Brand_BasicConnexx;
 						break;
 
-					case CompanyCode.SYMPHONIX:
+					case CompanyCode.JALLEDEX:
 						deviceBrand = EnumBrand.Brand_Symphonix;
 						break;
 
-					case CompanyCode.MIRACLE_EAR:
+					case CompanyCode.SYLEVO:
 						deviceBrand = EnumBrand.Brand_MiracleEar;
 						break;
 
-					case CompanyCode.RION:
+					case CompanyCode.DRAMEZA:
 						deviceBrand = EnumBrand.Brand_RION;
 						break;
 
-					case CompanyCode.COSTCO:
+					case CompanyCode.ALREZA:
 						deviceBrand = EnumBrand.Brand_Costco;
 						break;
 
-					case CompanyCode.BASIC_MIRACLE_EAR:
+					case CompanyCode.BASIC_SYLEVO:
 						deviceBrand = EnumBrand.Brand_BasicMiracleEar;
 						break;
 
-					case CompanyCode.AUDIONOVA:
+					case CompanyCode.MELSALIA:
 						deviceBrand = EnumBrand.Brand_Audionova;
 						break;
 

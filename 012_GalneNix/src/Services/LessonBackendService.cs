@@ -35,7 +35,7 @@ namespace GalneNix.Services
             var lessonUri = _backendUrlService.GetLesson(category.ToString(), device.Uri);
 
             EducationLessonsWrapper lessons = await _modelBackendService
-                .GetModelObject<EducationLessonsWrapper>(lessonUri, requiresAuthentication: false);
+                .GetModelObject<EducationLessonsWrapper>(lessonUri, false);
             // A null backend response becomes an empty wrapper, but the overload without a device
             // returns null when no device is found.
             if (lessons == null)

@@ -74,7 +74,7 @@ namespace GalneNix.Services
             // Whether the quiz is finished is decided before CurrentQuestionId moves on, because
             // it depends on the question just answered.
             var isQuizFinished = await IsQuizFinished(lessonQuiz);
-            var finishSectionResult = isQuizFinished ? FinishedQuizSectionStatus.Finished : FinishedQuizSectionStatus.NotYetFinished;
+            var finishSectionResult = isQuizFinished ? FinishedQuizSectionStatus.Finished : FinishedQuizSectionStatus.HasNextSection;
             // This moves CurrentQuestionId to the next question before the section is recorded.
             // The section recorded next is therefore keyed by the new current question, unless no
             // next question was set.

@@ -10,7 +10,6 @@ using GalneNix.Exceptions;
 using GalneNix.Enums;
 using GalneNix.Messages;
 using GalneNix.Resources;
-using GalneNix.Models.Backend.ApiModels;
 using Telravio.Core.Patterns;
 using Xamarin.Forms;
 using Telravio.Core.MVVM;

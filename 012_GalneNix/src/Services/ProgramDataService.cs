@@ -202,7 +202,7 @@ namespace GalneNix.Services
         {
             var programDatas = await GetProgramDataAsync();
             // Returns null when there are no programs or no program has the given link.
-            return programDatas.Programs?.FirstOrDefault(program => Object.Equals(program.Link, programLink));
+            return programDatas.Programs?.FirstOrDefault(program => Object.Equals(program.Link, programLink)) ?? default(DeviceProgram);
         }
 
         private async void StoreDataInCacheAsync(Models.Backend.Programs programsFromBackend)

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Net;
 using Telravio.Core.Patterns;
 using Telravio.Core.Logging;
-using GalneNix.Backend;
 using GalneNix.Exceptions;
 using Telravio.Core.Patterns.Builder;
 

@@ -119,7 +119,7 @@ namespace GalneNix.Services
 				DateTime dateTimeOfToday = DateTime.Today;
 			// Keeps only interactions whose CreateDate falls on the local date of today.
 			var dailySatisfactions = satisfactionInteractions.Where(satisfaction => {
-					return satisfaction.CreateDate.AreEqualInUSCulture(dateTimeOfToday);
+					return DateUtils.AreEqualInUSCulture(satisfaction.CreateDate, dateTimeOfToday);
 				}).ToList();
 
 			// Max throws on an empty sequence, so a day without satisfaction entries raises an

@@ -714,7 +714,7 @@ namespace GalneNix.Services
 
         private void NotifyAboutSettingsChange(bool isUpdate, string settingLink)
         {
-            var type = isUpdate ? SettingChangeType.Update : SettingChangeType.New;
+            var type = isUpdate ? SettingChangeType.Update : SettingChangeType.Add;
             var changedArgs = new SettingChangedArgsBuilder()
                 .WithSettingLink(settingLink)
                 .WithType(type)
@@ -813,7 +813,7 @@ namespace GalneNix.Services
         {
             // A fresh lifetime scope resolves the device access on every send. Disposing the scope
             // disposes the instance only if it is owned by that scope.
-            using (var scope = Configuration.AutofacContainer.IoCContainer.BeginLifetimeScope())
+            using (var scope = Foundation.Core.BusinessLayer.Configuration.AutofacContainer.IoCContainer.BeginLifetimeScope())
             {
                 return scope.Resolve<IDeviceAccess>();
             }

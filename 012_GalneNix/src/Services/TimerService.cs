@@ -10,7 +10,7 @@ namespace GalneNix.Services
         {
             // Device.StartTimer keeps rescheduling while the callback returns true and stops once
             // it returns false.
-            Device.StartTimer(interval, onTimerElapsed);
+            Xamarin.Forms.Device.StartTimer(interval, onTimerElapsed);
         }
     }
 }

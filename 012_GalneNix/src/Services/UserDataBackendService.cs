@@ -3,7 +3,6 @@ using System;
 using GalneNix.Models;
 using System.Net;
 
-using GalneNix.Logging;
 using GalneNix.Exceptions;
 
 namespace GalneNix.Services

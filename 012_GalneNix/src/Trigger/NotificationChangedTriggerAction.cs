@@ -1,5 +1,4 @@
 using Telravio.Core.MVVM;
-using Telravio.Core.MVVM.Presentation.Xamarin.Forms;
 using Telravio.Core.Notifications.ViewModels;
 using GalneNix.Widgets;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using TeleCare.Hi.Ble.Services;
 using ARC.Core;
 
 namespace TeleCare.Hi.Services

@@ -1,11 +1,10 @@
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Core.Models;
-using TeleCare.Hi.Core.Types;
+using BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     /// <summary>
     ///     The interface for ActiveProgramInfo Manager
@@ -16,18 +15,18 @@ namespace TeleCare.Hi.Services
         ///     API to read the Active Program Info.
         /// </summary>
         /// <returns>Fetched Active Program Info Values</returns>
-        Task<Dictionary<EnumSide, ActiveProgramInfo>> ReadActiveProgramInfo();
+        Task<Dictionary<EnumEarSide, ActiveProgramInfo>> ReadActiveProgramInfo();
 
         /// <summary>
         /// API to update active program
         /// </summary>
         void SaveActiveProgramInfo(
-            Dictionary<EnumSide, ActiveProgramInfo> activeProgramInfos);
+            Dictionary<EnumEarSide, ActiveProgramInfo> activeProgramInfos);
 
         /// <summary>
         /// Gets latest active program info
         /// </summary>
-        Dictionary<EnumSide, ActiveProgramInfo> GetLatestActiveProgramInfo();
+        Dictionary<EnumEarSide, ActiveProgramInfo> GetLatestActiveProgramInfo();
 
         /// <summary>
         /// Start active program info timer
@@ -39,11 +38,6 @@ namespace TeleCare.Hi.Services
         /// </summary>
         Task<bool> RegisterActiveProgramInfo(IDevice hi);
 
-        void UnRegisterActiveProgramInfo(IDevice hi);
-
-        /// <summary>
-        /// Raised with the updated active program info.
-        /// </summary>
-        event EventHandler<ActiveProgramInfo> ActiveProgramInfoUpdate;
+        Task UnRegisterActiveProgramInfo(IDevice hi);
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Types;
-
-namespace TeleCare.Hi.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     /// <summary>
     /// Contract over Plugin.BLE for scanning, connecting, GATT access and connection-state
@@ -20,8 +18,9 @@ namespace TeleCare.Hi.Services
         Task<IList<IDevice>> GetDevices(Guid[] guids = null);
 
         IList<IDevice> GetConnectedDevices();
-        Task<bool> Connect(IDevice device);
-        void Disconnect(IDevice device);
+        Task<bool> ConnectWithTimeout(IDevice device, int timeOut, bool isAutoConnectable = false);
+        Task<bool> Connect(IDevice device, bool isAutoConnect = false);
+        Task Disconnect(IDevice device);
         Task<IService> GetService(IDevice connectedDevice, string serviceUuid);
         Task<ICharacteristic> GetCharacteristic(IService service, string characteristicUuid);
         Task<byte[]> Read(ICharacteristic characteristic);

@@ -1,6 +1,4 @@
-using TeleCare.Hi.Types;
-
-namespace TeleCare.Hi.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     public interface IBleConnectionCallback
     {
@@ -8,6 +6,5 @@ namespace TeleCare.Hi.Services
         /// <summary>
         /// Reports the loss of a single instrument, apart from overall state changes.
         /// </summary>
-        void OneHiDisconnected();
     }
 }

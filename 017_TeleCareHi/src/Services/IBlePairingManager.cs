@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Models;
+using BluetoothLE.Core.BusinessLayer.Communication;
 
-namespace TeleCare.Hi.Services
+namespace BluetoothLE.Core.BusinessLayer.PairingManager
 {
     public interface IBlePairingManager
     {
@@ -12,11 +11,6 @@ namespace TeleCare.Hi.Services
         /// A null list leaves the choice of instruments to the implementation.
         /// </summary>
         Task<EnumBlePairingStatus> Pair(IList<IDevice> hiList = null);
-        /// <summary>
-        /// Android variant; the list of instruments is required here.
-        /// </summary>
-        Task<EnumBlePairingStatus> PairAndroid(IList<IDevice> hiList);
-        void Unpair();
-        PairedHis PairedHis { get; }
+        Task Unpair();
     }
 }

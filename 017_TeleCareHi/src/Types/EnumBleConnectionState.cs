@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Types
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
 	public enum EnumBleConnectionState
     {
@@ -13,6 +13,23 @@ namespace TeleCare.Hi.Types
         /// </summary>
         AcousticModeFallback,
         BluetoothTurnedOff,
-        BluetoothTurnedOn
+        BluetoothTurnedOn,
+        LeftHiDisconnected,
+        RightHiDisconnected,
+        Connecting,
+        Timeout,
+        Disconnecting,
+        // The app's own names for the states the stack raises: connected over Bluetooth LE, or back to acoustic.
+        Connected = RfModeConnected,
+        Paired = RfModeConnected,
+        OnHiReConnected = RfModeConnected,
+        Disconnected = RfModeDisconnected,
+        NotConnected = AcousticModeFallback,
+        NotPaired = AcousticModeFallback,
+        Failed = AcousticModeFallback,
+        ConnectionFailed = AcousticModeFallback,
+        OnHiReConnectionFailed = AcousticModeFallback,
+        FirmwareUpdatReconnectionFailed = AcousticModeFallback,
+        BluetoothDisabled = BluetoothTurnedOff
     }
 }

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Core.Models
+namespace BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo
 {
     /// <summary>
     /// Values are fixed explicitly, so existing numbers must not change; new sources belong before
@@ -25,6 +25,13 @@ namespace TeleCare.Hi.Core.Models
 
         Dai = 14,
 
-        Reserved = 15
+        Reserved = 15,
+
+        /// <summary>
+        /// The app's names for "no streamed audio": the aid listens through its own microphones.
+        /// The app reads them only to hide the TV box controls while no TV box is bonded.
+        /// </summary>
+        Mic = None,
+        ASLSineaudio = None
     }
 }

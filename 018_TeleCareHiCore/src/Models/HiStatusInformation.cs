@@ -1,6 +1,7 @@
 using System;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Core.Models
+namespace BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo
 {
     /// <summary>
     /// Snapshot of one hearing aid's status, grouped into sections that each carry their own Clone.
@@ -8,7 +9,7 @@ namespace TeleCare.Hi.Core.Models
     public class ActiveProgramInfo
     {
         public Guid Id { get; set; }
-        public Types.EnumSide Side { get; set; }
+        public EnumEarSide Side { get; set; }
 
         /// <summary>
         /// Each instance gets a fresh Id, so two snapshots of the same side are still told apart.
@@ -26,7 +27,7 @@ namespace TeleCare.Hi.Core.Models
         public ActiveProgramInfo Clone()
         {
             var copy = (ActiveProgramInfo) MemberwiseClone();
-            copy.UserControl = copy.UserControl.Clone();
+            copy.UserControl = copy.UserControl.DeepCopy();
             copy.PowerManagement = copy.PowerManagement.Clone();
             copy.Classifier = copy.Classifier.Clone();
             copy.AudioStreamingSource = copy.AudioStreamingSource.Clone();
@@ -35,6 +36,7 @@ namespace TeleCare.Hi.Core.Models
             copy.AudioLevel = copy.AudioLevel.Clone();
             copy.OperationTime = copy.OperationTime.Clone();
             copy.TeleAudiology = copy.TeleAudiology.Clone();
+            copy.Arc = copy.Arc.Clone();
             return copy;
         }
 
@@ -47,6 +49,7 @@ namespace TeleCare.Hi.Core.Models
         public AudioLevels AudioLevel { get; set; }
         public OperationTime OperationTime { get; set; }
         public TeleAudiology TeleAudiology { get; set; }
+        public Arc Arc { get; set; }
 
         /// <summary>
         /// Reads every section, so it throws if any section is null. The SystemSounds part has no
@@ -96,43 +99,6 @@ namespace TeleCare.Hi.Core.Models
                                    "\n";
             return result + powerManagement + classifier + audioStreamingSource + systemSounds + fineTuning +
                    audioLevels + operationTime + teleAudiology;
-        }
-    }
-
-    /// <summary>
-    /// Clone copies all eleven fields; a new property must be added to Clone as well or copies will
-    /// lose it.
-    /// </summary>
-    public class UserControl
-    {
-        public int CurrentVcPosition { get; set; }
-        public int CurrentProgram { get; set; }
-        public Boolean StandBy { get; set; }
-        public int SoundBalance { get; set; }
-        public Boolean AudioShoeDetected { get; set; }
-        public Boolean TCoilDetected { get; set; }
-        public int MixMode { get; set; }
-        public int TinnitusVc { get; set; }
-        public int IntelliZoom { get; set; }
-        public bool ReceiverMuted { get; set; }
-        public bool MicMuted { get; set; }
-
-        internal UserControl Clone()
-        {
-            return new UserControl
-            {
-                CurrentVcPosition = CurrentVcPosition,
-                CurrentProgram = CurrentProgram,
-                StandBy = StandBy,
-                SoundBalance = SoundBalance,
-                AudioShoeDetected = AudioShoeDetected,
-                TCoilDetected = TCoilDetected,
-                MixMode = MixMode,
-                TinnitusVc = TinnitusVc,
-                IntelliZoom = IntelliZoom,
-                ReceiverMuted = ReceiverMuted,
-                MicMuted = MicMuted
-            };
         }
     }
 
@@ -266,6 +232,22 @@ namespace TeleCare.Hi.Core.Models
                 GainBand2 = GainBand2,
                 GainBand3 = GainBand3,
                 GainBand4 = GainBand4
+            };
+        }
+    }
+
+    /// <summary>
+    /// The acoustic (ARC) pairing address the hearing aid reports; 0 means none is set.
+    /// </summary>
+    public class Arc
+    {
+        public byte ArcAddress { get; set; }
+
+        internal Arc Clone()
+        {
+            return new Arc
+            {
+                ArcAddress = ArcAddress
             };
         }
     }

@@ -1,3 +1,4 @@
+using Foundation.Core.BusinessLayer.Commands;
 using TeleCare.Hi.Core.Types;
 
 namespace TeleCare.Hi.Core.Models

@@ -1,6 +1,6 @@
 using System;
 
-namespace TeleCare.Hi.Core.Services
+namespace BluetoothLE.Core.BusinessLayer.Manager
 {
     /// <summary>
     /// Contract for activity detection; the flags record whether location and motion access were

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Core.Types
+namespace Foundation.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Backed by byte, so every value must stay within 0 to 255.
@@ -44,7 +44,10 @@ namespace TeleCare.Hi.Core.Types
 
         TvBoxStream = 20
     }
+}
 
+namespace TeleCare.Hi.Core.Types
+{
     /// <summary>
     /// Both addresses the two devices together; None means no side has been set.
     /// </summary>

@@ -1,7 +1,6 @@
 using Autofac;
 using BluetoothLE.Core.BusinessLayer.Commands;
 using BluetoothLE.Core.BusinessLayer.Configuration;
-using Foundation.Core.BusinessLayer.BleSupport;
 using Foundation.Core.BusinessLayer.CommandProcessor;
 using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;

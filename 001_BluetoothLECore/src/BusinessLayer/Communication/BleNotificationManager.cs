@@ -216,6 +216,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
           list.Add("C8F73C59-21B2-45B8-87F8-BD49A13EFF49");
           break;
         case Foundation.Core.BusinessLayer.Configuration.EnumApplication.Siemens:
+        case Foundation.Core.BusinessLayer.Configuration.EnumApplication.GalneNix:
           list.Add(TaltalinHiService.ActiveProgramInfo);
           list.Add("00002A19-0000-1000-8000-00805F9B34FB");
           list.Add("34DFC7CB-5252-430B-BA6D-DF2FE87914E7");

@@ -10,6 +10,7 @@ namespace BluetoothLE.Core.BusinessLayer.Configuration
 
         public static string TaltalinHiServiceV5 = "8B821572-0F0C-40BB-B422-3770FA72A864";
         public static string TaltalinHiServiceV6 = "C8F7D5AD-21B2-45B8-87F8-BD49A13EFF49";
+        public const string DeviceInfoService = Services.DeviceInformation, FirmwareCharacteristicsUuid = "00002A26-0000-1000-8000-00805F9B34FB", EarCharacteristicsUuid = TaltalinHiService.Ear, HiIdCharacteristicsUuid = TaltalinHiService.HiId, PartnerHiIdCharacteristicsUuid = TaltalinHiService.PartnerHiId;
     }
 
     ///<summary>
@@ -82,6 +83,9 @@ namespace BluetoothLE.Core.BusinessLayer.Configuration
 
         // Ear
         public const string Ear = "8B8246C8-0F0C-40BB-B422-3770FA72A864";
+
+        // The names the pairing manager reads them by
+        public const string Crc = ConfigurationCheck, WearSide = Ear, UniqueHiId = HiId;
 
         // Hi ID  
         public const string HiId = "8B82F55D-0F0C-40BB-B422-3770FA72A864";

@@ -7,7 +7,7 @@ using Foundation.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.DataStructures;
 using Foundation.Core.BusinessLayer.DBManager;
 using GalneNix.Services;
-using Constants;
+using static GalneNix.Constants;
 
 namespace GalneNix.ApplicationLayer.BluetoothLE
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Foundation.Core.BusinessLayer.Commands;
-using Foundation.Core.BusinessLayer.EnumClass;
 
 
 

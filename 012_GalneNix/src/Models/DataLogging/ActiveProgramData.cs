@@ -1,5 +1,3 @@
-using Telravio.Core.IoC;
-using Telravio.Core.Interfaces;
 using Telravio.Core.Patterns;
 using Telravio.Core.Utils;
 using Autofac;

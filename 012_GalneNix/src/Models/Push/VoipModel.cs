@@ -10,7 +10,7 @@ namespace GalneNix.Models.Push
     /// "callerName" fills FirstName and "lastname" is all lower case, so renaming either key breaks
     /// deserialization.
     /// </summary>
-    public class VoipModel
+    public class VoIP
     {
         [JsonProperty("sessionId")]
         public string SessionId { get; set; }
@@ -38,5 +38,10 @@ namespace GalneNix.Models.Push
 
         [JsonProperty("iceServers")]
         public List<IcelinkTurnServer> IceServers { get; set; }
+
+        [JsonProperty("origin")]
+        public VoipCallOrigin Origin { get; set; }
+
+        public bool IsVideoCall() => CallType == VoipCallType.VIDEO;
     }
 }

@@ -9,7 +9,6 @@ using Foundation.Core.BusinessLayer.CommandProcessor;
 using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.DBManager;
-using Foundation.Core.BusinessLayer.DeviceAccess;
 using Foundation.Core.BusinessLayer.Utilities;
 using GalneNix;
 using GalneNix.ApplicationLayer.Utilities;

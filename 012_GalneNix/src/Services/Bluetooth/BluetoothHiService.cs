@@ -46,8 +46,8 @@ namespace GalneNix.Services.Bluetooth
                 return new GetEarSideResult(false, e.Message, EnumEarSide.None);
             }
 
-            // Only 0 maps to Right; every other value, not just 1, maps to Left.
-            var earSideEnum = earSide == 0 ? EnumEarSide.Right : EnumEarSide.Left;
+            // The parser gives the side as an EnumEarSide value.
+            var earSideEnum = (EnumEarSide)earSide;
             return new GetEarSideResult(true, String.Empty, earSideEnum);
         }
     }

@@ -1,5 +1,4 @@
 using Telravio.Core.Logging;
-using FitAppBase.PCL.ViewModels;
 using GalneNix.Services.Interfaces;
 using Microsoft.AppCenter.Analytics;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models;
@@ -12,6 +11,7 @@ using System.Threading.Tasks;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
 using GalneNix.Resources;
+using LogMessage = DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Models.LogMessage;
 
 namespace GalneNix.Services.RemoteFitting
 {
@@ -47,6 +47,15 @@ namespace GalneNix.Services.RemoteFitting
         public string RelayUrl { get { return "relayUrl"; } }
 
         public string HubName { get { return "hubName"; } }
+
+        /// <summary>
+        /// The video component keeps the state, so calls and pushes see the same value.
+        /// </summary>
+        public bool IsFittingSessionInProcess
+        {
+            get { return _videoRemoteFittingComponent.IsFittingSessionInProcess; }
+            set { _videoRemoteFittingComponent.IsFittingSessionInProcess = value; }
+        }
 
         #endregion
 
@@ -166,7 +175,7 @@ namespace GalneNix.Services.RemoteFitting
             var result = 0;
             var minVersion = _configurationService.GetOSVersionForRemoteFitting();
             // Any platform other than iOS is reported as Android.
-            result = Device.OS == TargetPlatform.iOS ? (int)AppOperatingSystem.iOS : (int)AppOperatingSystem.Android;
+            result = Xamarin.Forms.Device.OS == TargetPlatform.iOS ? (int)AppOperatingSystem.iOS : (int)AppOperatingSystem.Android;
 
           return new Tuple<AppOperatingSystem, int>(result == (int)(AppOperatingSystem.Android) ? AppOperatingSystem.Android : AppOperatingSystem.iOS, minVersion);
         }
@@ -183,7 +192,7 @@ namespace GalneNix.Services.RemoteFitting
             }
             else
             {
-                Device.BeginInvokeOnMainThread(
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(
                   () =>
                   {
                       _alertMessageService.HideCustomInfoAlertWithIamge();
@@ -202,7 +211,7 @@ namespace GalneNix.Services.RemoteFitting
             var tcs = new TaskCompletionSource<ConfirmationResult>();
             // The alert must be shown on the UI thread; the TaskCompletionSource carries the
             // answer back to the caller.
-            Device.BeginInvokeOnMainThread(
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(
                    () =>
                    {
                        try

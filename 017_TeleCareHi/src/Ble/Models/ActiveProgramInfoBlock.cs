@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public class ActiveProgramInfoBlock
     {

@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Splits one setting byte into two 4-bit fields. CrossLevel takes bits 4–7 and

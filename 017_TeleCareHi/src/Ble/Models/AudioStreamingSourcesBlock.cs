@@ -1,7 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Ble.Types;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Holds a single 5-bit field in bits 3–7, so the AudioStreamingSource value fits in 0–31. Bits

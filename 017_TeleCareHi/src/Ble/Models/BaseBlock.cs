@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Describes a window into a device setting byte array. With no arguments it covers one byte

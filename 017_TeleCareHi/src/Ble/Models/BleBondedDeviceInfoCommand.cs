@@ -1,7 +1,6 @@
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Models;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Serialises the bond request and the device handle as two bytes, in that order.
@@ -11,7 +10,7 @@ namespace TeleCare.Hi.Ble.Models
         /// <summary>
         /// The base constructor is the parameterless one, so HiSide is set here and not passed up.
         /// </summary>
-        protected BleBondedDeviceInfoCommand(byte BondRequestValue, byte DeviceTypeValue, EnumSide enumSide)
+        protected BleBondedDeviceInfoCommand(byte BondRequestValue, byte DeviceTypeValue, EnumEarSide enumSide)
         {
             BondRequest = BondRequestValue;
             DeviceHandle = DeviceTypeValue;

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// StartIndex and Length locate a bit range inside the parent block. Length is always 1 in the

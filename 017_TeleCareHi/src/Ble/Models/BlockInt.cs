@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// StartIndex is the first bit and Length the bit count. Value must fit in Length bits, so 4

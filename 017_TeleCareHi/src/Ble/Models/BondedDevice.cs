@@ -1,6 +1,5 @@
-using TeleCare.Hi.Ble.Types;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     /// <summary>
     /// DeviceAddress is a raw byte array and is not copied or validated here.

@@ -1,8 +1,7 @@
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Models;
+using Foundation.Core.BusinessLayer.Commands;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Writes two bytes, bond request then device handle, to the bonding service's access-command
@@ -13,7 +12,7 @@ namespace TeleCare.Hi.Ble.Models
         private readonly byte _bondRequest;
         private readonly byte _deviceHandle;
 
-        public BondedDeviceAccessCommand(byte bondRequest, byte deviceHandle, EnumSide hiSide) : base(hiSide)
+        public BondedDeviceAccessCommand(byte bondRequest, byte deviceHandle, EnumEarSide hiSide) : base(hiSide)
         {
             _bondRequest = bondRequest;
             _deviceHandle = deviceHandle;

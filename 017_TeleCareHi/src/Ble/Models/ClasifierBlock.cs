@@ -1,7 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Ble.Types;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Bit 4 is the Fb4H data flag. Bits 5–7 hold the classifier, which allows values 0–7.

@@ -1,13 +1,13 @@
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Models;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Models;
+using System.Collections.Generic;
+using Foundation.Core.BusinessLayer.Commands;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Each constructor fills only the fields for its command kind, and the other fields stay at
-    /// their defaults. Constructors that take no side leave HiSide as EnumSide.Invalid.
+    /// their defaults. Constructors that take no side set HiSide to EnumEarSide.Both, the side
+    /// BleCommandManager sends to every paired aid.
     /// </summary>
     public class Command : ICommand
     {
@@ -15,86 +15,98 @@ namespace TeleCare.Hi.Ble.Models
         public EnumCommand CommandType;
         public byte DeviceHandle;
         public EnumObleMuteState MuteState;
+        public SoundIndicator SoundIndicator;
+        public IDictionary<EnumFourBandEqualizer, int> FourBandValues;
         public byte Value1;
         public byte Value2;
         public byte VolumeLevel;
 
-        /// <summary>
-        /// This is the only constructor with a default communication mode, which is BluetoothLe.
-        /// </summary>
-        public Command(EnumCommand commandType, byte value, HiCommunicationMode forceCommandMode =  HiCommunicationMode.BluetoothLe)
+        public Command(EnumCommand commandType, byte value)
         {
             CommandType = commandType;
             Value1 = value;
-            HiSide = EnumSide.Invalid;
-            ForceCommandMode = forceCommandMode;
+            HiSide = EnumEarSide.Both;
         }
-        public Command(EnumCommand commandType, byte value1, byte value2, HiCommunicationMode forceCommandMode)
+        public Command(EnumCommand commandType, byte value1, byte value2)
         {
             CommandType = commandType;
             Value1 = value1;
             Value2 = value2;
-            HiSide = EnumSide.Invalid;
-            ForceCommandMode = forceCommandMode;
+            HiSide = EnumEarSide.Both;
         }
 
-        public Command(EnumCommand commandType, byte value, EnumSide hiSide, HiCommunicationMode forceCommandMode)
+        public Command(EnumCommand commandType, byte value, EnumEarSide hiSide)
         {
             CommandType = commandType;
             Value1 = value;
             HiSide = hiSide;
-            ForceCommandMode = forceCommandMode;
         }
 
         /// <summary>
         /// The command id comes before the type in the parameters, which tells this overload apart
         /// from the value-based one.
         /// </summary>
-        public Command(byte cmdId, EnumCommand commandType,  HiCommunicationMode forceCommandMode)
+        public Command(byte cmdId, EnumCommand commandType)
         {
             CommandType = commandType;
             CommandId = cmdId;
-            HiSide = EnumSide.Invalid;
-            ForceCommandMode = forceCommandMode;
+            HiSide = EnumEarSide.Both;
         }
 
-        public Command(byte cmdId, EnumSide hiSide, EnumCommand commandType, HiCommunicationMode forceCommandMode)
+        public Command(byte cmdId, EnumEarSide hiSide, EnumCommand commandType)
         {
             CommandType = commandType;
             CommandId = cmdId;
             HiSide = hiSide;
-            ForceCommandMode = forceCommandMode;
         }
 
         /// <summary>
         /// Used for bonded-device access. Both bond request and device handle are carried.
         /// </summary>
-        public Command(EnumCommand commandType, byte bondRequest, byte deviceHandle, EnumSide hiSide, HiCommunicationMode forceCommandMode)
+        public Command(EnumCommand commandType, byte bondRequest, byte deviceHandle, EnumEarSide hiSide)
         {
             CommandType = commandType;
             BondRequest = bondRequest;
             DeviceHandle = deviceHandle;
             HiSide = hiSide;
-            ForceCommandMode = forceCommandMode;
         }
         /// <summary>
         /// Used for OBLE volume. VolumeLevel and MuteState are set, and Value1 is left at 0.
         /// </summary>
-        public Command(EnumCommand commandType, byte volumeLevel, EnumObleMuteState muteState, HiCommunicationMode forceCommandMode)
+        public Command(EnumCommand commandType, byte volumeLevel, EnumObleMuteState muteState)
         {
             CommandType = commandType;
             VolumeLevel = volumeLevel;
             MuteState = muteState;
-            HiSide = EnumSide.Invalid;
-            ForceCommandMode = forceCommandMode;
+            HiSide = EnumEarSide.Both;
         }
-        public HiCommunicationMode ForceCommandMode { get; set; }
+
+        /// <summary>
+        /// Used for the program change, which carries the sound indicator played on the switch.
+        /// </summary>
+        public Command(EnumCommand commandType, byte value, SoundIndicator soundIndicator)
+        {
+            CommandType = commandType;
+            Value1 = value;
+            SoundIndicator = soundIndicator;
+            HiSide = EnumEarSide.Both;
+        }
+
+        /// <summary>
+        /// Used for the 4-band equalizer: the gain of each band in dB.
+        /// </summary>
+        public Command(EnumCommand commandType, IDictionary<EnumFourBandEqualizer, int> fourBandValues, EnumEarSide hiSide)
+        {
+            CommandType = commandType;
+            FourBandValues = fourBandValues;
+            HiSide = hiSide;
+        }
         public byte CommandId { get; set; }
         public EnumCommandClassifier Classifier { get; set; }
 
         /// <summary>
         /// Side of HI
         /// </summary>
-        public EnumSide HiSide { get; set; }
+        public EnumEarSide HiSide { get; set; }
     }
 }

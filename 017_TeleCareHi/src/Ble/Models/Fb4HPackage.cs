@@ -1,13 +1,13 @@
-using TeleCare.Hi.Core.Types;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.DataStructures
 {
     /// <summary>
     /// Holds one Fb4H statistics record for one side. ToString lists every field except Side.
     /// </summary>
     public class Fb4HPackage
     {
-        public EnumSide Side { get; set; }
+        public EnumEarSide Side { get; set; }
 
         public int OperationTimeCounter { get; set; }
 

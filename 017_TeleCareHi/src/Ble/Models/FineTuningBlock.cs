@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Gain takes bits 4–7 and SoundBalance takes bits 0–3 of one byte, so each ranges over 0–15.

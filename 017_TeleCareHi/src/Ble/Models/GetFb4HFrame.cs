@@ -1,8 +1,7 @@
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Models;
+using BluetoothLE.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.Commands;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Writes command id 0x09 to the advanced control command characteristic on the Hi service.
@@ -13,11 +12,11 @@ namespace TeleCare.Hi.Ble.Models
             : base(value)
         {
             CommandId = 0x09;
-            Classifier = EnumCommandClassifier.Fb4H;
-            ServiceUuid = "8B821572-0F0C-40BB-B422-3770FA72A864";
+            Classifier = EnumCommandClassifier.RequestUct;
+            ServiceUuid = Services.TaltalinHi;
             // Matches TaltalinHiService.AdvancedControlCommand. The reply comes back by
             // indication.
-            CharacteristicUuid = "C8F76C2C-21B2-45B8-87F8-BD49A13EFF49";
+            CharacteristicUuid = TaltalinHiService.AdvancedControlCommand;
             Operation = EnumBleOperation.Write;
         }
     }

@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// A single 24-bit counter starting at bit 0, so it spans three bytes with a maximum of

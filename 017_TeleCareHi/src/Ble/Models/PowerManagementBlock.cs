@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Types;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// LowBatteryInterval takes bits 0–1, allowing 0–3. BatteryStatus takes bits 2–7, allowing

@@ -1,14 +1,14 @@
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Types;
+using Foundation.Core.BusinessLayer.Commands;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Repeats the base assignments and then sets the same target as BondedDeviceAccessCommand.
     /// </summary>
     public class RfCmdBondedDeviceAccess : BleBondedDeviceInfoCommand
     {
-        public RfCmdBondedDeviceAccess(byte bondRequest, byte deviceHandle,EnumSide enumSide) : base(bondRequest, deviceHandle, enumSide)
+        public RfCmdBondedDeviceAccess(byte bondRequest, byte deviceHandle,EnumEarSide enumSide) : base(bondRequest, deviceHandle, enumSide)
         {
             HiSide = enumSide;
             BondRequest = bondRequest;

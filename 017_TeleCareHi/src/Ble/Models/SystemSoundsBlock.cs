@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Each system sound has one enable bit, from bit 7 for HpChange down to bit 1 for LowBattery.

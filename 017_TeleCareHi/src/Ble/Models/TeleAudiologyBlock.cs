@@ -1,6 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Four 4-bit gains start 5 bits apart, so one bit lies unused between each pair. Band 4 is at

@@ -1,7 +1,4 @@
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Ble.Types;
-
-namespace TeleCare.Hi.Ble.Models
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Maps a 32-bit status word. Fields are at bit 0 StandBy, 1–3 program, 4–7 volume, 8–9 mix,

@@ -1,16 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telravio.Core.Logging;
-using Telravio.Core.MVVM;
+using Autofac;
+using BluetoothLE.Core.BusinessLayer.AnswerParser;
+using BluetoothLE.Core.BusinessLayer.Configuration;
+using BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo;
+using BluetoothLE.Core.BusinessLayer.Fb4H;
+using Foundation.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.DBManager;
+using Foundation.Core.BusinessLayer.Logger;
+using Foundation.Core.BusinessLayer.Utilities;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Core.Models;
-using TeleCare.Hi.Core.Services;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Models;
-using TeleCare.Hi.Services;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     /// <summary>
     /// Tracks the active-program state of the left and right hearing aids, from direct reads and
@@ -29,117 +31,121 @@ namespace TeleCare.Hi.Ble.Services
         private const int ActiveProgramInfoTimer = 2 * 1000;
 
         /// <summary>
-        /// The service and characteristic identifiers differ only in their second group. Both are
-        /// passed to the parser and to NotifyUi, so they must match what those expect.
+        /// The Hi service and the active program info characteristic of the connected firmware (V5
+        /// or V6). The characteristic is passed to the parser and to NotifyUi, so it must match what
+        /// those expect.
         /// </summary>
-        private const string CcsServiceUuid = "8B821572-0F0C-40BB-B422-3770FA72A864";
-        private const string ActiveProgFileInfoUuid = "8B8225E0-0F0C-40BB-B422-3770FA72A864";
+        private static string CcsServiceUuid { get { return Services.TaltalinHi; } }
+        private static string ActiveProgFileInfoUuid { get { return TaltalinHiService.ActiveProgramInfo; } }
 
-        private readonly Dictionary<EnumSide, ActiveProgramInfo> _activeProgramInfoDictionary;
+        private readonly Dictionary<EnumEarSide, ActiveProgramInfo> _activeProgramInfoDictionary;
         private readonly IBleAdapter _bleAdapter;
         private readonly IBleAnswerParser _bleAnswerParser;
         private readonly IBleNotificationManager _bleNotificationManager;
-        private readonly IFb4HManager _fb4HManager;
+        /// <summary>
+        /// Resolved from the container on first use, like the other managers that BleNotificationManager
+        /// resolves, since the Fb4H manager reaches back into this stack.
+        /// </summary>
+        private IFb4HManager _fb4HManager;
         /// <summary>
         /// Each of these per-side dictionaries holds one key for its own ear. Only that entry is
         /// rewritten before the dictionary is handed to NotifyUi.
         /// </summary>
-        private readonly Dictionary<EnumSide, ActiveProgramInfo> _leftActiveProgramInfoDictionary;
-        private readonly Dictionary<EnumSide, ActiveProgramInfo> _rightActiveProgramInfoDictionary;
-        private ITimer _timer;
-        private EnumSide _earSide;
+        private readonly Dictionary<EnumEarSide, ActiveProgramInfo> _leftActiveProgramInfoDictionary;
+        private readonly Dictionary<EnumEarSide, ActiveProgramInfo> _rightActiveProgramInfoDictionary;
+        private readonly ITimer _timer;
+        private EnumEarSide _earSide;
         private bool _isNotificationReceived;
 
         private bool _isWaitingForLeftNotification;
         private bool _isWaitingForRightNotification;
         private ActiveProgramInfo _leftActiveProgramInfo;
-        private EnumSide _receivedSide;
+        private EnumEarSide _receivedSide;
         private ActiveProgramInfo _rightActiveProgramInfo;
         private PairedHis _pairedHis;
-        private readonly IHiConfigurationInfoService _hiConfigurationInfoService;
-        private readonly ILocator _locator;
+        private readonly IFoundationConfigurationManager _configurationManager;
+        private readonly ILogger _logger;
 
         /// <summary>
         /// The info fields are still null here, so every dictionary entry starts as null until a
         /// read, a save or a notification fills it.
         /// </summary>
-        public ActiveProgramInfoManager(PairedHis pairedHis, IBleAdapter bleAdapter, IBleAnswerParser bleAnswerParser, IBleNotificationManager bleNotificationManager, IHiConfigurationInfoService hiConfigurationInfoService, ILocator locator)
+        public ActiveProgramInfoManager(PairedHis pairedHis, IBleAdapter bleAdapter, IBleAnswerParser bleAnswerParser, IBleNotificationManager bleNotificationManager, IFoundationConfigurationManager configurationManager, ITimer timer, ILogger logger)
         {
-            _locator = locator;
-            _hiConfigurationInfoService = hiConfigurationInfoService;
+            _configurationManager = configurationManager;
+            _timer = timer;
+            _logger = logger;
             _pairedHis = pairedHis;
             _bleAdapter = bleAdapter;
             _bleAnswerParser = bleAnswerParser;
-            _fb4HManager = _locator.Resolve<IFb4HManager>();
             _bleNotificationManager = bleNotificationManager;
-            _leftActiveProgramInfoDictionary = new Dictionary<EnumSide, ActiveProgramInfo>();
-            _rightActiveProgramInfoDictionary = new Dictionary<EnumSide, ActiveProgramInfo>();
-            _activeProgramInfoDictionary = new Dictionary<EnumSide, ActiveProgramInfo>();
-            _leftActiveProgramInfoDictionary.Add(EnumSide.Left, _leftActiveProgramInfo);
-            _rightActiveProgramInfoDictionary.Add(EnumSide.Right, _rightActiveProgramInfo);
-            _activeProgramInfoDictionary.Add(EnumSide.Left, _leftActiveProgramInfo);
-            _activeProgramInfoDictionary.Add(EnumSide.Right, _rightActiveProgramInfo);
+            _leftActiveProgramInfoDictionary = new Dictionary<EnumEarSide, ActiveProgramInfo>();
+            _rightActiveProgramInfoDictionary = new Dictionary<EnumEarSide, ActiveProgramInfo>();
+            _activeProgramInfoDictionary = new Dictionary<EnumEarSide, ActiveProgramInfo>();
+            _leftActiveProgramInfoDictionary.Add(EnumEarSide.Left, _leftActiveProgramInfo);
+            _rightActiveProgramInfoDictionary.Add(EnumEarSide.Right, _rightActiveProgramInfo);
+            _activeProgramInfoDictionary.Add(EnumEarSide.Left, _leftActiveProgramInfo);
+            _activeProgramInfoDictionary.Add(EnumEarSide.Right, _rightActiveProgramInfo);
         }
 
         /// <summary>
         /// Always returns the same dictionary instance, refreshed from the fields. Callers that
         /// keep a reference will see later changes.
         /// </summary>
-        public Dictionary<EnumSide, ActiveProgramInfo> GetLatestActiveProgramInfo()
+        public Dictionary<EnumEarSide, ActiveProgramInfo> GetLatestActiveProgramInfo()
         {
-            _activeProgramInfoDictionary[EnumSide.Left] = _leftActiveProgramInfo;
-            _activeProgramInfoDictionary[EnumSide.Right] = _rightActiveProgramInfo;
+            _activeProgramInfoDictionary[EnumEarSide.Left] = _leftActiveProgramInfo;
+            _activeProgramInfoDictionary[EnumEarSide.Right] = _rightActiveProgramInfo;
             return _activeProgramInfoDictionary;
         }
 
         /// <summary>
         /// Reads the left ear and then the right, one after the other. A missing device leaves that
         /// side's previous value in place. Read failures are logged and give null. Only argument
-        /// exceptions are rethrown, wrapped.
+        /// exceptions are rethrown, wrapped in a BluetoothLeException.
         /// </summary>
-        public async Task<Dictionary<EnumSide, ActiveProgramInfo>> ReadActiveProgramInfo()
+        public async Task<Dictionary<EnumEarSide, ActiveProgramInfo>> ReadActiveProgramInfo()
         {
             try
             {
                 if (_pairedHis.LeftHi != null)
                 {
                     _leftActiveProgramInfo = await ReadActiveProgramInfo(_pairedHis.LeftHi);
-                    _leftActiveProgramInfo.Side = EnumSide.Left;
+                    if (_leftActiveProgramInfo != null)
+                    {
+                        _leftActiveProgramInfo.Side = EnumEarSide.Left;
+                    }
                 }
                 if (_pairedHis.RightHi != null)
                 {
                     _rightActiveProgramInfo = await ReadActiveProgramInfo(_pairedHis.RightHi);
                     if (_rightActiveProgramInfo != null)
                     {
-                        _rightActiveProgramInfo.Side = EnumSide.Right;
+                        _rightActiveProgramInfo.Side = EnumEarSide.Right;
                     }
                 }
             }
             catch (ArgumentNullException e)
             {
-                Log.Message("ArgumentNullException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
-                Log.Exception(e);
-                throw new Exception("ArgumentNullException occured in ReadActiveProgramInfo", e);
+                _logger.Log(LogTag, "ArgumentNullException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
+                _logger.File(LogTag, "ArgumentNullException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
+                throw new BluetoothLeException("ArgumentNullException occured in ReadActiveProgramInfo", e);
             }
             catch (ArgumentException e)
             {
-                Log.Message("ArgumentException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
-                Log.Exception(e);
-                throw new Exception("ArgumentException occured in ReadActiveProgramInfo", e);
+                _logger.Log(LogTag, "ArgumentException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
+                _logger.File(LogTag, "ArgumentException occured in ReadActiveProgramInfo()\n" + e.Message + "\n" + e.StackTrace);
+                throw new BluetoothLeException("ArgumentException occured in ReadActiveProgramInfo", e);
             }
             return GetLatestActiveProgramInfo();
         }
 
         /// <summary>
-        /// Creates the timer lazily on first use. A second call while it runs restarts the full
-        /// 2000 ms window instead of adding another callback.
+        /// A second call while the timer runs restarts the full 2000 ms window instead of adding
+        /// another callback.
         /// </summary>
         public void StartActiveProgramInfoTimer()
         {
-            if (_timer == null)
-            {
-                _timer = _locator.CreateInstance<ITimer>();
-            }
             if (_timer.IsTimerRunning())
             {
                 _timer.RestartTimer(ActiveProgramInfoTimer);
@@ -167,16 +173,16 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception e)
             {
-                Log.Exception(e);
+                _logger.File(LogTag, e.Message + e.StackTrace);
                 return false;
             }
         }
 
         /// <summary>
-        /// This is async void, so callers cannot await it or see errors. Failures are only logged.
-        /// StopNotify is not awaited.
+        /// Failures are only logged, so the returned task always completes. StopNotify is not
+        /// awaited.
         /// </summary>
-        public async void UnRegisterActiveProgramInfo(IDevice hi)
+        public async Task UnRegisterActiveProgramInfo(IDevice hi)
         {
             try
             {
@@ -190,37 +196,25 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception e)
             {
-                Log.Exception(e);
+                _logger.File(LogTag, e.Message + e.StackTrace);
             }
         }
 
         /// <summary>
-        /// A missing key leaves that side null. The change event is raised for the left info only,
-        /// even when only the right side changed.
+        /// A missing key leaves that side null.
         /// </summary>
-        public void SaveActiveProgramInfo(Dictionary<EnumSide, ActiveProgramInfo> activeProgramInfos)
+        public void SaveActiveProgramInfo(Dictionary<EnumEarSide, ActiveProgramInfo> activeProgramInfos)
         {
             if (activeProgramInfos != null)
             {
                 ActiveProgramInfo leftActiveProgramInfo;
-                activeProgramInfos.TryGetValue(EnumSide.Left, out leftActiveProgramInfo);
+                activeProgramInfos.TryGetValue(EnumEarSide.Left, out leftActiveProgramInfo);
                 ActiveProgramInfo rightActiveProgramInfo;
-                activeProgramInfos.TryGetValue(EnumSide.Right, out rightActiveProgramInfo);
+                activeProgramInfos.TryGetValue(EnumEarSide.Right, out rightActiveProgramInfo);
                 _leftActiveProgramInfo = leftActiveProgramInfo;
                 _rightActiveProgramInfo = rightActiveProgramInfo;
-                OnActiveProgramInfoChanged(_leftActiveProgramInfo);
             }
         }
-
-        private void OnActiveProgramInfoChanged(ActiveProgramInfo activeProgramInfo)
-        {
-            if (ActiveProgramInfoUpdate != null)
-            {
-                ActiveProgramInfoUpdate(this, activeProgramInfo);
-            }
-        }
-
-        public event EventHandler<ActiveProgramInfo> ActiveProgramInfoUpdate;
 
         /// <summary>
         /// Returns null for a null device or any failure, after logging it.
@@ -241,7 +235,7 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception e)
             {
-                Log.Exception(e);
+                _logger.File(LogTag, e.Message + e.StackTrace);
                 return null;
             }
         }
@@ -287,12 +281,12 @@ namespace TeleCare.Hi.Ble.Services
             }
             else
             {
-                if (EnumSide.Left == _earSide)
+                if (EnumEarSide.Left == _earSide)
                 {
                     _bleNotificationManager.NotifyUi(ActiveProgFileInfoUuid, _leftActiveProgramInfoDictionary);
                     return;
                 }
-                if (EnumSide.Right == _earSide)
+                if (EnumEarSide.Right == _earSide)
                 {
                     _bleNotificationManager.NotifyUi(ActiveProgFileInfoUuid, _rightActiveProgramInfoDictionary);
                 }
@@ -301,8 +295,8 @@ namespace TeleCare.Hi.Ble.Services
 
         private bool GetIsBinaural()
         {
-            // HiSide is compared with Equals, so the value is boxed. The result is the same as ==.
-            return Equals(_hiConfigurationInfoService.HiSide, EnumSide.Binaural);
+            // PairedHiSide is compared with Equals, so the value is boxed. The result is the same as ==.
+            return Equals(_configurationManager.PairedHiSide, EnumEarSide.Both);
         }
 
         /// <summary>
@@ -313,12 +307,12 @@ namespace TeleCare.Hi.Ble.Services
         {
             try
             {
-                // An unknown address gives NotAssigned. The parsed data then goes into neither
-                // side and no change event is raised.
+                // An unknown address gives None. The parsed data then goes into neither side and
+                // the UI is not notified.
                 _earSide = GetEarSide(hiId);
                 ActiveProgramInfo activeProgramInfo = _bleAnswerParser.Parse(characteristicUuid, data);
                 activeProgramInfo.Side = _earSide;
-                Log.Message("ActiveProgramInfo Data (Hex) : " + BitConverter.ToString(data));
+                _logger.Log(LogTag, "ActiveProgramInfo Data (Hex) : " + BitConverter.ToString(data));
                 InitiateFb4HOperations(_earSide, activeProgramInfo);
                 if (GetIsBinaural())
                 {
@@ -330,13 +324,13 @@ namespace TeleCare.Hi.Ble.Services
                     }
                     // This is a first arrival, or a repeat from the same ear. Merging and
                     // notifying happen only when no window is open.
-                    if (_receivedSide == EnumSide.NotAssigned || _receivedSide == _earSide)
+                    if (_receivedSide == EnumEarSide.None || _receivedSide == _earSide)
                     {
-                        if (EnumSide.Left == _earSide)
+                        if (EnumEarSide.Left == _earSide)
                         {
                             _leftActiveProgramInfo = activeProgramInfo;
                             _leftActiveProgramInfoDictionary[_earSide] = _leftActiveProgramInfo;
-                            activeProgramInfo.Side = EnumSide.Left;
+                            activeProgramInfo.Side = EnumEarSide.Left;
                             if (!_timer.IsTimerRunning())
                             {
                                 // Needs both sides' info to be non-null. If either side has not
@@ -347,11 +341,11 @@ namespace TeleCare.Hi.Ble.Services
                             }
                             _isWaitingForRightNotification = true;
                         }
-                        else if (EnumSide.Right == _earSide)
+                        else if (EnumEarSide.Right == _earSide)
                         {
                             _rightActiveProgramInfo = activeProgramInfo;
                             _rightActiveProgramInfoDictionary[_earSide] = _rightActiveProgramInfo;
-                            activeProgramInfo.Side = EnumSide.Right;
+                            activeProgramInfo.Side = EnumEarSide.Right;
                             if (!_timer.IsTimerRunning())
                             {
                                 MergeActiveInfo();
@@ -364,32 +358,32 @@ namespace TeleCare.Hi.Ble.Services
                     }
                     else if (_receivedSide != _earSide)
                     {
-                        if (EnumSide.Left == _earSide)
+                        if (EnumEarSide.Left == _earSide)
                         {
                             _leftActiveProgramInfo = activeProgramInfo;
                             _leftActiveProgramInfoDictionary[_earSide] = _leftActiveProgramInfo;
                             _bleNotificationManager.NotifyUi(characteristicUuid, _leftActiveProgramInfoDictionary);
                         }
-                        else if (EnumSide.Right == _earSide)
+                        else if (EnumEarSide.Right == _earSide)
                         {
                             _rightActiveProgramInfo = activeProgramInfo;
                             _rightActiveProgramInfoDictionary[_earSide] = _rightActiveProgramInfo;
                             _bleNotificationManager.NotifyUi(characteristicUuid, _rightActiveProgramInfoDictionary);
                         }
                         _isNotificationReceived = true;
-                        _receivedSide = EnumSide.NotAssigned;
+                        _receivedSide = EnumEarSide.None;
                         StopActiveProgramInfoTimer();
                     }
                 }
                 else
                 {
-                    if (EnumSide.Left == _earSide)
+                    if (EnumEarSide.Left == _earSide)
                     {
                         _leftActiveProgramInfoDictionary[_earSide] = activeProgramInfo;
                         _leftActiveProgramInfo = activeProgramInfo;
                         _bleNotificationManager.NotifyUi(characteristicUuid, _leftActiveProgramInfoDictionary);
                     }
-                    else if (EnumSide.Right == _earSide)
+                    else if (EnumEarSide.Right == _earSide)
                     {
                         _rightActiveProgramInfoDictionary[_earSide] = activeProgramInfo;
                         _rightActiveProgramInfo = activeProgramInfo;
@@ -400,19 +394,8 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception e)
             {
-                Log.Message("AnswerParserException occured in ActiveProgramInfoNotificationReceived()\n" + e.Message + "\n" + e.StackTrace);
-                Log.Exception(e);
-            }
-            // This runs even if parsing threw, so listeners may get the side's previous info, or
-            // null.
-            if (EnumSide.Left == _earSide)
-            {
-                OnActiveProgramInfoChanged(_leftActiveProgramInfo);
-                return;
-            }
-            if (EnumSide.Right == _earSide)
-            {
-                OnActiveProgramInfoChanged(_rightActiveProgramInfo);
+                _logger.Log(LogTag, "AnswerParserException occured in ActiveProgramInfoNotificationReceived()\n" + e.Message + "\n" + e.StackTrace);
+                _logger.File(LogTag, "AnswerParserException occured in ActiveProgramInfoNotificationReceived()\n" + e.Message + "\n" + e.StackTrace);
             }
         }
 
@@ -420,21 +403,34 @@ namespace TeleCare.Hi.Ble.Services
         /// In binaural mode only the right ear's flag starts the operations, so one update does not
         /// start them twice. The left ear's flag is ignored.
         /// </summary>
-        private void InitiateFb4HOperations(EnumSide earSide, ActiveProgramInfo activeProgramInfo)
+        private void InitiateFb4HOperations(EnumEarSide earSide, ActiveProgramInfo activeProgramInfo)
         {
             if (GetIsBinaural())
             {
-                if (earSide == EnumSide.Right && activeProgramInfo.Classifier.Fb4HNewData)
+                if (earSide == EnumEarSide.Right && activeProgramInfo.Classifier.Fb4HNewData)
                 {
-                    Log.Message("Fb4HNewData is true from right HI");
+                    _logger.Log(LogTag, "Fb4HNewData is true from right HI");
+                    ResolveContainerObjects();
                     _fb4HManager.StartFb4HOperations();
                     return;
                 }
             }
             else if (activeProgramInfo.Classifier.Fb4HNewData)
             {
-                Log.Message("Fb4HNewData is true from connected HI");
+                _logger.Log(LogTag, "Fb4HNewData is true from connected HI");
+                ResolveContainerObjects();
                 _fb4HManager.StartFb4HOperations();
+            }
+        }
+
+        private void ResolveContainerObjects()
+        {
+            if (_fb4HManager == null)
+            {
+                using (var scope = AutofacContainer.IoCContainer.BeginLifetimeScope())
+                {
+                    _fb4HManager = scope.Resolve<IFb4HManager>();
+                }
             }
         }
 
@@ -442,17 +438,17 @@ namespace TeleCare.Hi.Ble.Services
         /// A null address throws here. The notification handler's catch turns that into a logged
         /// error.
         /// </summary>
-        private EnumSide GetEarSide(string hiId)
+        private EnumEarSide GetEarSide(string hiId)
         {
-            if (hiId.Equals(_hiConfigurationInfoService.LeftHiBleAddress))
+            if (hiId.Equals(_configurationManager.RfAddressLeft))
             {
-                return EnumSide.Left;
+                return EnumEarSide.Left;
             }
-            if (hiId.Equals(_hiConfigurationInfoService.RightHiBleAddress))
+            if (hiId.Equals(_configurationManager.RfAddressRight))
             {
-                return EnumSide.Right;
+                return EnumEarSide.Right;
             }
-            return EnumSide.NotAssigned;
+            return EnumEarSide.None;
         }
 
         /// <summary>

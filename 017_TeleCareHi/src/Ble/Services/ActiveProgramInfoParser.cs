@@ -1,30 +1,43 @@
 using System;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Core.Models;
-using UserControl = TeleCare.Hi.Core.Models.UserControl;
+using BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
-    /// Turns one active-program status answer into a Core.Models.ActiveProgramInfo in three passes:
+    /// Turns one active-program status answer into a DataStructures.ActiveProgramInfo in three passes:
     /// slice the byte blocks, decode the bit fields inside each block, then copy the decoded values
     /// into the model.
     /// </summary>
     public class ActiveProgramInfoParser
     {
         private const string LogTag = "ActiveProgramInfoParser";
-        private readonly AnswerParserUtils _answerParserUtils;
 
-        public ActiveProgramInfoParser(AnswerParserUtils answerParserUtils)
+        /// <summary>
+        /// Layout of the V6 characteristic (firmware 6.x and 7.x): bytes 0 to 16 are the V5 block
+        /// (ActiveProgramInfoBlock), then byte 17 is the ARC (acoustic pairing) address, byte 18 the
+        /// SLNF state (EnumSpatialConfigStatus: 0 inactive, 1 front, 2 back, 3 left, 4 right) and
+        /// byte 19 bit 0 the Nele state. A shorter answer of at least 17 bytes leaves the missing
+        /// ones at ARC 0, SLNF -1 (not reported) and Nele off, as V5 does.
+        /// </summary>
+        private const int ArcAddressIndex = 17;
+        private const int SlnfIndex = 18;
+        private const int NeleIndex = 19;
+        private const int SlnfNotReported = -1;
+        private readonly AnswerParserUtils _answerParserUtils;
+        private readonly ILogger _logger;
+
+        public ActiveProgramInfoParser(AnswerParserUtils answerParserUtils, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
+            _logger = logger;
         }
 
         /// <summary>
-        /// Returns the result as object, so callers must cast it to Core.Models.ActiveProgramInfo.
-        /// Any failure in the three passes is rethrown as a plain Exception that keeps the cause as
-        /// InnerException.
+        /// Returns the result as object, so callers must cast it to DataStructures.ActiveProgramInfo.
+        /// Any failure in the three passes is rethrown as an AnswerParserException that keeps the
+        /// cause's message.
         /// </summary>
         public object ParseActiveProgramInfo(byte[] answerData)
         {
@@ -44,13 +57,38 @@ namespace TeleCare.Hi.Ble.Services
                 // The tinnitus volume is inverted in the same way. Apply it once only: a second
                 // pass would restore the raw value.
                 actPrgInfo.UserControl.TinnitusVc = 15 - actPrgInfo.UserControl.TinnitusVc;
-                Log.Message(actPrgInfo.ToString());
+                // V5 reports neither SLNF, Nele nor the ARC address.
+                actPrgInfo.UserControl.Slnf = SlnfNotReported;
+                actPrgInfo.Arc = new Arc();
+                _logger.Log(LogTag, actPrgInfo.ToString());
                 return actPrgInfo;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseActiveProgramInfo() throwed an AnswerParserException", ex);
+                throw new AnswerParserException("ParseActiveProgramInfo() throwed an AnswerParserException: " + ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Parses the V5 block at the start of the answer, then the V6 bytes after it (see ArcAddressIndex).
+        /// </summary>
+        public object ParseActiveProgramInfoV6(byte[] answerData)
+        {
+            var actPrgInfo = (DataStructures.ActiveProgramInfo.ActiveProgramInfo)ParseActiveProgramInfo(answerData);
+            if (answerData.Length > ArcAddressIndex)
+            {
+                actPrgInfo.Arc.ArcAddress = answerData[ArcAddressIndex];
+            }
+            if (answerData.Length > SlnfIndex)
+            {
+                actPrgInfo.UserControl.Slnf = answerData[SlnfIndex];
+            }
+            if (answerData.Length > NeleIndex)
+            {
+                actPrgInfo.UserControl.Nele = 0 != (answerData[NeleIndex] & 0x01);
+            }
+            _logger.Log(LogTag, "ArcAddress = " + actPrgInfo.Arc.ArcAddress + ", Slnf = " + actPrgInfo.UserControl.Slnf + ", Nele = " + actPrgInfo.UserControl.Nele);
+            return actPrgInfo;
         }
 
         /// <summary>
@@ -95,9 +133,9 @@ namespace TeleCare.Hi.Ble.Services
         /// Copies decoded Values only. Any field that was never parsed keeps the default set by its
         /// block type.
         /// </summary>
-        protected Core.Models.ActiveProgramInfo GetActiveProgramInfo(ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.ActiveProgramInfo GetActiveProgramInfo(ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.ActiveProgramInfo
+            return new DataStructures.ActiveProgramInfo.ActiveProgramInfo
             {
                 UserControl = GetUserControl(ref actPrgInfBlk),
                 PowerManagement = GetPowerManagement(ref actPrgInfBlk),
@@ -111,9 +149,9 @@ namespace TeleCare.Hi.Ble.Services
             };
         }
 
-        protected Core.Models.UserControl GetUserControl(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.UserControl GetUserControl(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.UserControl
+            return new DataStructures.ActiveProgramInfo.UserControl
             {
                 CurrentVcPosition = actPrgInfBlk.UserControl.CurrentVcPosition.Value,
                 CurrentProgram = actPrgInfBlk.UserControl.CurrentProgram.Value,
@@ -129,18 +167,18 @@ namespace TeleCare.Hi.Ble.Services
             };
         }
 
-        protected Core.Models.PowerManagement GetPowerManagement(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.PowerManagement GetPowerManagement(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.PowerManagement
+            return new DataStructures.ActiveProgramInfo.PowerManagement
                 {
                     BatteryStatus = actPrgInfBlk.PowerManagement.BatteryStatus.Value,
                     LowBatteryInterval = actPrgInfBlk.PowerManagement.LowBatteryInterval.Value
                 };
         }
 
-        protected Core.Models.Classifier GetClassifier(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.Classifier GetClassifier(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.Classifier
+            return new DataStructures.ActiveProgramInfo.Classifier
             {
                 ClassifierValue = actPrgInfBlk.Classifier.Classifier.Value,
                 Fb4HNewData = actPrgInfBlk.Classifier.Fb4HData.Value
@@ -151,17 +189,17 @@ namespace TeleCare.Hi.Ble.Services
         /// The decoded integer is cast directly to the enum. Values with no defined member still
         /// pass and stay as bare numbers.
         /// </summary>
-        protected Core.Models.AudioStreamingSource GetAudioStreamingSource(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.AudioStreamingSource GetAudioStreamingSource(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.AudioStreamingSource
+            return new DataStructures.ActiveProgramInfo.AudioStreamingSource
             {
                 AudioStreamingSourceValue = (EnumAudioStreamingSource)actPrgInfBlk.AudioStreamingSources.AudioStreamingSource.Value
             };
         }
 
-        protected Core.Models.SystemSounds GetSystemSounds(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.SystemSounds GetSystemSounds(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.SystemSounds
+            return new DataStructures.ActiveProgramInfo.SystemSounds
             {
                 HpChange = actPrgInfBlk.SystemSounds.HpChange.Value,
                 PowerOnOff = actPrgInfBlk.SystemSounds.PowerOnOff.Value,
@@ -173,35 +211,35 @@ namespace TeleCare.Hi.Ble.Services
             };
         }
 
-        protected Core.Models.FineTuning GetFineTuning(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.FineTuning GetFineTuning(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.FineTuning
+            return new DataStructures.ActiveProgramInfo.FineTuning
             {
                 Gain = actPrgInfBlk.Finetuning.Gain.Value,
                 SoundBalance = actPrgInfBlk.Finetuning.SoundBalance.Value
             };
         }
 
-        protected Core.Models.AudioLevels GetAudioLevel(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.AudioLevels GetAudioLevel(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.AudioLevels
+            return new DataStructures.ActiveProgramInfo.AudioLevels
             {
                 CrossLevel = actPrgInfBlk.AudioLevel.CrossLevel.Value,
                 MicrophoneAttenuation = actPrgInfBlk.AudioLevel.MicrophoneAttenuation.Value
             };
         }
 
-        protected Core.Models.OperationTime GetOperationTime(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.OperationTime GetOperationTime(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.OperationTime()
+            return new DataStructures.ActiveProgramInfo.OperationTime()
             {
                 OperationTimeValue = actPrgInfBlk.OperationTime.OperationTime.Value
             };
         }
 
-        protected Core.Models.TeleAudiology GetTeleAudiology(ref ActiveProgramInfoBlock actPrgInfBlk)
+        protected DataStructures.ActiveProgramInfo.TeleAudiology GetTeleAudiology(ref ActiveProgramInfoBlock actPrgInfBlk)
         {
-            return new Core.Models.TeleAudiology
+            return new DataStructures.ActiveProgramInfo.TeleAudiology
             {
                 GainBand1 = actPrgInfBlk.TeleAudiology.GainBand1.Value,
                 GainBand2 = actPrgInfBlk.TeleAudiology.GainBand2.Value,

@@ -1,17 +1,19 @@
 using System;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Core.Models;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public class BatteryServiceParser
     {
         private const string LogTag = "BatteryServiceParser";
         private readonly AnswerParserUtils _answerParserUtils;
+        private readonly ILogger _logger;
 
-        public BatteryServiceParser(AnswerParserUtils answerParserUtils)
+        public BatteryServiceParser(AnswerParserUtils answerParserUtils, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
+            _logger = logger;
         }
 
         public object ParseBatteryLevel(byte[] answerData)
@@ -26,12 +28,12 @@ namespace TeleCare.Hi.Ble.Services
                 {
                     buffer = ((buffer / 10) + 1) * 10;
                 }
-                Log.Message("BatteryLevel " + buffer);
+                _logger.Log(LogTag, "BatteryLevel " + buffer);
                 return buffer;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseDeviceName() throwed an AnswerParserException", ex);
+                throw new AnswerParserException("ParseBatteryLevel() throwed an AnswerParserException: " + ex.Message);
             }
         }
     }

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Ble.Interfaces;
+using BluetoothLE.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
   /// <summary>
   /// Maps a characteristic UUID to the parser for its raw bytes, so callers get typed values
@@ -19,6 +20,8 @@ namespace TeleCare.Hi.Ble.Services
     private readonly TaltalinBondingServiceParser _taltalinBondingServiceParser;
     private readonly TaltalinHiServiceParser _taltalinHiServiceParser;
     private readonly TerminalIoServiceParser _terminalIoServiceParser;
+    private readonly ConfigFileParser _configFileParser;
+    private readonly ILogger _logger;
 
     /// <summary>
     /// Keys are upper-case UUID strings, except one non-UUID key; Parse upper-cases the lookup, so
@@ -32,7 +35,9 @@ namespace TeleCare.Hi.Ble.Services
       TerminalIoServiceParser terminalIoServiceParser,
       BatteryServiceParser batteryServiceParser,
       Fb4HParser fb4HParser,
-      TaltalinBondingServiceParser taltalinBondingServiceParser)
+      TaltalinBondingServiceParser taltalinBondingServiceParser,
+      ConfigFileParser configFileParser,
+      ILogger logger)
     {
       _deviceInfoServiceParser = devInfoServiceParser;
       _taltalinHiServiceParser = taltalinHiServiceParser;
@@ -41,6 +46,8 @@ namespace TeleCare.Hi.Ble.Services
       _fb4HParser = fb4HParser;
 
       _taltalinBondingServiceParser = taltalinBondingServiceParser;
+      _configFileParser = configFileParser;
+      _logger = logger;
 
       // The table holds delegates bound to the injected parsers, so it must be built after all the
       // parser fields are assigned.
@@ -49,12 +56,14 @@ namespace TeleCare.Hi.Ble.Services
 
     /// <summary>
     /// Returns null when the UUID has no entry or answerData is null; exceptions thrown by a parser
-    /// are logged and rethrown.
+    /// are logged and rethrown. The result is dynamic, so callers assign it straight to the type
+    /// the characteristic carries (int, string, ActiveProgramInfo, List of Fb4HPackage, BondedDevice,
+    /// ConfigFile).
     /// </summary>
-    public object Parse(string uuid, byte[] answerData)
+    public dynamic Parse(string uuid, byte[] answerData)
     {
 
-      Log.Message("Parse method called with UUID : " + uuid);
+      _logger.Log(LogTag, "Parse method called with UUID : " + uuid);
       object parsedData = null;
 
       try
@@ -71,12 +80,12 @@ namespace TeleCare.Hi.Ble.Services
       }
       catch (ArgumentNullException ex)
       {
-        Log.Message("Parser method not found for UUID = " + uuid);
-        throw new Exception("Parser method not found for UUID = " + uuid, ex);
+        _logger.Log(LogTag, "Parser method not found for UUID = " + uuid);
+        throw new AnswerParserException("Parser method not found for UUID = " + uuid + ": " + ex.Message);
       }
       catch (Exception e)
       {
-        Log.Message("AnswerParserException occured in Parse()\n" +    e.Message + "\n" + e.StackTrace);
+        _logger.Log(LogTag, "AnswerParserException occured in Parse()\n" +    e.Message + "\n" + e.StackTrace);
         throw;
       }
 
@@ -103,6 +112,13 @@ namespace TeleCare.Hi.Ble.Services
         {
           "8B8225E0-0F0C-40BB-B422-3770FA72A864",
           _taltalinHiServiceParser.ParseActiveProgramInfo
+        },
+        {
+          TaltalinHiService.ActiveProgramInfoV6,
+          _taltalinHiServiceParser.ParseActiveProgramInfoV6
+        },
+        {
+          TaltalinHiService.ConfigurationFile, _configFileParser.ParseConfigFile
         },
         {
           "C8F76C2C-21B2-45B8-87F8-BD49A13EFF49",
@@ -134,13 +150,13 @@ namespace TeleCare.Hi.Ble.Services
           "00002A25-0000-1000-8000-00805F9B34FB", _deviceInfoServiceParser.ParseSerialNumber
         },
         {
-          "FIT-BIT-FOR-HEARING", _fb4HParser.ParseFb4H
+          DataFetchingService.Consts.DataFetchingService.FitBit4Hearing, _fb4HParser.ParseFb4H
         },
         {
           "00002A19-0000-1000-8000-00805F9B34FB", _batteryServiceParser.ParseBatteryLevel
         },
         {
-          "62DCC92F-59C2-4228-9A11-C85F18773530",
+          "34DFC7CB-5252-430B-BA6D-DF2FE87914E7",
           _taltalinBondingServiceParser.ParseBondedDevice
         }
       };

@@ -1,8 +1,6 @@
-using TeleCare.Hi.Ble.Models;
 using System.Collections.Generic;
-using Telravio.Core.Logging;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     public class BondedDeviceProcessor : IBondedDeviceProcessor
     {

@@ -1,19 +1,19 @@
 using System;
 using System.Threading.Tasks;
-using Telravio.Core.Logging;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Ble.Models;
 using System.Collections.Generic;
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Models;
-using TeleCare.Hi.Core.Services;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Services;
-namespace TeleCare.Hi.Ble.Services
+using BluetoothLE.Core.BusinessLayer.AnswerParser;
+using BluetoothLE.Core.BusinessLayer.Commands;
+using BluetoothLE.Core.BusinessLayer.Communication;
+using Foundation.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.DBManager;
+using Foundation.Core.BusinessLayer.Logger;
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     /// <summary>
     /// Keeps one list of devices reported by the left aid, one by the right aid, and a merged list
-    /// without duplicate addresses; all three are static, so every instance shares them.
+    /// without duplicate addresses; all three are static, so every instance shares them. Bonded
+    /// device access commands (1 access, 2 clear) go through IBleCommandManager.
     /// </summary>
     public class BondingService : IBondingService
     {
@@ -27,15 +27,17 @@ namespace TeleCare.Hi.Ble.Services
         private readonly IBleAnswerParser _bleAnswerParser;
         private readonly IBleNotificationManager _bleNotificationManager;
         private readonly IBondedDeviceProcessor _bondedDeviceProcessor;
-        private readonly ICommandProcessor _commandProcessor;
-        private readonly IHiConfigurationInfoService _hiConfigurationInfoService;
+        private readonly IBleCommandManager _bleCommandManager;
+        private readonly IFoundationConfigurationManager _configurationManager;
+        private readonly ILogger _logger;
 
-        public BondingService(ICommandProcessor commandProcessor, IBleAdapter bleAdapter,
+        public BondingService(IBleCommandManager bleCommandManager, IBleAdapter bleAdapter,
             IBleNotificationManager bleNotificationManager, IBondedDeviceProcessor bondedDeviceProcessor,
-            IBleAnswerParser bleAnswerParser, IHiConfigurationInfoService hiConfigurationInfoService)
+            IBleAnswerParser bleAnswerParser, IFoundationConfigurationManager configurationManager, ILogger logger)
         {
-            _hiConfigurationInfoService = hiConfigurationInfoService;
-            _commandProcessor = commandProcessor;
+            _configurationManager = configurationManager;
+            _logger = logger;
+            _bleCommandManager = bleCommandManager;
             _bleAdapter = bleAdapter;
             _bleNotificationManager = bleNotificationManager;
             _bondedDeviceProcessor = bondedDeviceProcessor;
@@ -55,15 +57,15 @@ namespace TeleCare.Hi.Ble.Services
 
         public void ClearAllBondedDevice()
         {
-            // Handle 0x00 together with EnumSide.Both addresses every pairing on both aids at
+            // Handle 0x00 together with EnumEarSide.Both addresses every pairing on both aids at
             // once.
             var bondedDeviceAccessCommand = new BondedDeviceAccessCommand(
                 0x02,
                 0x00,
-                EnumSide.Both
+                EnumEarSide.Both
             );
 
-            _commandProcessor.Process(bondedDeviceAccessCommand);
+            _bleCommandManager.ExecuteCommand(bondedDeviceAccessCommand);
 
             // The list is refreshed on a background continuation two seconds later, so the call
             // returns before the refresh runs.
@@ -75,11 +77,11 @@ namespace TeleCare.Hi.Ble.Services
 
         public void ClearBondedDevice(BondedDevice device)
         {
-            var side = _hiConfigurationInfoService.HiSide;
+            var side = _configurationManager.PairedHiSide;
 
             // With two aids the same device has a separate handle on each side, so each handle is
             // looked up by address in that side's list.
-            if (side.Equals(EnumSide.Both))
+            if (side.Equals(EnumEarSide.Both))
             {
                  byte deviceHandleRight = GetDeviceHandle(_bondedDeviceListRight, device);
                  byte deviceHandleLeft = GetDeviceHandle(_bondedDeviceListLeft, device);
@@ -91,11 +93,11 @@ namespace TeleCare.Hi.Ble.Services
                     var bondedDeviceAccessCommandRight = new BondedDeviceAccessCommand(
                         0x02,
                         deviceHandleRight,
-                        EnumSide.Right
+                        EnumEarSide.Right
                     );
                     
-                     _commandProcessor.Process(bondedDeviceAccessCommandRight);
-                    Log.Message("Sent Clear command for right: " + deviceHandleRight);
+                     _bleCommandManager.ExecuteCommand(bondedDeviceAccessCommandRight);
+                    _logger.Log(LogTag, "Sent Clear command for right: " + deviceHandleRight);
                 }
                 
                 if (deviceHandleLeft != 0x00)
@@ -103,13 +105,13 @@ namespace TeleCare.Hi.Ble.Services
                     var bondedDeviceAccessCommandLeft = new BondedDeviceAccessCommand(
                         0x02,
                         deviceHandleLeft,
-                        EnumSide.Left
+                        EnumEarSide.Left
                     );
 
                     // The left command is sent 500 ms after the right one, on a continuation, so
                     // the log line below can appear before it is actually sent.
-                    Task.Delay(500).ContinueWith(arg => { _commandProcessor.Process(bondedDeviceAccessCommandLeft); });
-                    Log.Message("Sent Clear command for left: " + deviceHandleLeft);
+                    Task.Delay(500).ContinueWith(arg => { _bleCommandManager.ExecuteCommand(bondedDeviceAccessCommandLeft); });
+                    _logger.Log(LogTag, "Sent Clear command for left: " + deviceHandleLeft);
                 }
                 
             }
@@ -122,7 +124,7 @@ namespace TeleCare.Hi.Ble.Services
                     side
                 );
 
-                _commandProcessor.Process(bondedDeviceAccessCommand);
+                _bleCommandManager.ExecuteCommand(bondedDeviceAccessCommand);
             }
 
             // Removal relies on reference equality with an item of the merged list; a device built
@@ -153,10 +155,9 @@ namespace TeleCare.Hi.Ble.Services
         }
 
         /// <summary>
-        /// Being async void, exceptions from the service or characteristic lookup are not returned
-        /// to the caller.
+        /// Exceptions from the service or characteristic lookup reach the caller through the task.
         /// </summary>
-        public async void UnregisterBondedDeviceInfo(IDevice hi)
+        public async Task UnregisterBondedDeviceInfo(IDevice hi)
         {
             if (hi != null)
             {
@@ -176,13 +177,15 @@ namespace TeleCare.Hi.Ble.Services
             _bondedDeviceListLeft = new List<BondedDevice>();
             _bondedDeviceListRight = new List<BondedDevice>();
 
+            // One second later both aids are asked for their bonded devices; each answers with one
+            // BondedDeviceInfo notification per device.
             Task.Delay(1000).ContinueWith(t =>
             {
-                new BondedDeviceAccessCommand(
+                _bleCommandManager.ExecuteCommand(new BondedDeviceAccessCommand(
                     0x01,
                     0x00,
-                    EnumSide.Both
-                );
+                    EnumEarSide.Both
+                ));
             });
         }
 
@@ -199,12 +202,12 @@ namespace TeleCare.Hi.Ble.Services
 
             if (data != null && data.Length == 8) //only valid for 8 byte answers
             {
-                BondedDevice bondedDevice = _bleAnswerParser.Parse(hiId, data);
+                BondedDevice bondedDevice = _bleAnswerParser.Parse(characteristic, data);
 
                 // each deviceType is returnend twice. Once as the right, once as the left device. This check only applies for TV device var
                 if (bondedDevice.DeviceType == EnumBondedDeviceType.TVBox)
                 {
-                    Log.Message(
+                    _logger.Log(LogTag,
                         "Device Type: " + bondedDevice.DeviceType + " :: " + "DeviceHandle: " +
                         bondedDevice.DeviceHandle);
 
@@ -212,14 +215,14 @@ namespace TeleCare.Hi.Ble.Services
                     // into the combined list.
                     switch (side)
                     {
-                        case EnumSide.Left:
+                        case EnumEarSide.Left:
                             _bondedDeviceListLeft.Add(bondedDevice);
                             break;
-                        case EnumSide.Right:
+                        case EnumEarSide.Right:
                             _bondedDeviceListRight.Add(bondedDevice);
                             break;
                         default:
-                            Log.Message("Deafult case executed in switch : EnumSide.None or EnumSide.Both");
+                            _logger.Log(LogTag, "Deafult case executed in switch : EnumEarSide.None or EnumEarSide.Both");
                             break;
                     }
                     // Merging by address lets the same TV box reported by both aids appear only
@@ -246,17 +249,17 @@ namespace TeleCare.Hi.Ble.Services
             return 0x00;
         }
 
-        private EnumSide GetEarSide(string hiId)
+        private EnumEarSide GetEarSide(string hiId)
         {
-            if (hiId.Equals(_hiConfigurationInfoService.LeftHiBleAddress))
+            if (hiId.Equals(_configurationManager.RfAddressLeft))
             {
-                return EnumSide.Left;
+                return EnumEarSide.Left;
             }
-            if (hiId.Equals(_hiConfigurationInfoService.RightHiBleAddress))
+            if (hiId.Equals(_configurationManager.RfAddressRight))
             {
-                return EnumSide.Right;
+                return EnumEarSide.Right;
             }
-            return EnumSide.None;
+            return EnumEarSide.None;
         }
 
         /// <summary>

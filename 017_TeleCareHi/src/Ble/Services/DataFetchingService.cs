@@ -4,24 +4,35 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Telravio.Core.Logging;
-using Telravio.Core.MVVM;
-using Telravio.Core.Patterns;
-using Telravio.Core.Patterns.Builder;
+using Autofac;
+using BluetoothLE.Core.BusinessLayer.AnswerParser;
+using BluetoothLE.Core.BusinessLayer.Commands;
+using BluetoothLE.Core.BusinessLayer.Communication;
+using BluetoothLE.Core.BusinessLayer.Configuration;
+using BluetoothLE.Core.BusinessLayer.DataStructures;
+using Foundation.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.DataStructures;
+using Foundation.Core.BusinessLayer.Logger;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Ble.Types;
-using TeleCare.Hi.Core.Models;
-using TeleCare.Hi.Core.Services;
-using TeleCare.Hi.Core.Types;
-using TeleCare.Hi.Services;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.DataFetchingService
 {
+    /// <summary>
+    /// Fetches the Fb4H data and the configuration file of one hearing aid frame by frame. Each frame
+    /// is requested with a command on the advanced control command characteristic (GetFb4HFrame,
+    /// GetConfigFileFrame) sent through IBleCommandManager to that aid's side; the aid answers each
+    /// request with one notification (frame number, then payload) on TaltalinHiService.Fb4HData or
+    /// TaltalinHiService.ConfigurationFile. The joined payload is cut to the file's length and parsed
+    /// by IBleAnswerParser.
+    /// </summary>
     public class DataFetchingService : IDataFetchingService
     {
         private const string LogTag = "DataFetchingService";
         private const int TimeOut = 120;
+        /// <summary>
+        /// Seconds to wait for the whole configuration file; pairing itself gives up after 45.
+        /// </summary>
+        private const int ConfigFileTimeOut = 20;
         /// <summary>
         /// Byte and frame counts belong together: the joined frames are cut to this many bytes once
         /// the last frame arrives.
@@ -32,16 +43,18 @@ namespace TeleCare.Hi.Ble.Services
         private const int NumberOfConfigFileFrames = 4;
         private readonly IBleAdapter _bleAdapter;
         private readonly IBleAnswerParser _bleAnswerParser;
+        private readonly ILogger _logger;
+        private readonly PairedHis _pairedHis;
 
-        // retrieved via DI
-        private readonly ICommandProcessor _commandProcessor;
+        // resolved from the container on first use: the command manager depends on this service
+        // through the notification manager.
+        private IBleCommandManager _bleCommandManager;
         private readonly Dictionary<string, CancellationTokenSource> _cancellationTokenForHi = new Dictionary<string, CancellationTokenSource>();
         private readonly Dictionary<string, List<byte>> _dataInputBufferForHi = new Dictionary<string, List<byte>>();
         private readonly Dictionary<string, int> _frameToBeConnectedForHi = new Dictionary<string, int>();
         private readonly Dictionary<string, TaskCompletionSource<byte[]>> _taskCompletionSourceForHi = new Dictionary<string, TaskCompletionSource<byte[]>>();
         private readonly Dictionary<string, bool> _alreadyFetchingForHi = new Dictionary<string, bool>();
         private readonly Dictionary<string, IDevice> _deviceIdForDevice = new Dictionary<string, IDevice>();
-        private readonly ILocator _locator;
 
         private ICharacteristic _configFileChar;
         private EnumFileType _currentFileType;
@@ -52,16 +65,19 @@ namespace TeleCare.Hi.Ble.Services
         private int _numberOfFrames;
         private int _numberOfValidBytes;
 
-        public DataFetchingService(IBleAdapter bleAdapter, IBleAnswerParser bleAnswerParser, ILocator locator)
+        public DataFetchingService(IBleAdapter bleAdapter, IBleAnswerParser bleAnswerParser, PairedHis pairedHis, ILogger logger)
         {
-            _locator = locator;
             _bleAdapter = bleAdapter;
             _bleAnswerParser = bleAnswerParser;
-
-            _commandProcessor = _locator.Resolve<ICommandProcessor>();
+            _pairedHis = pairedHis;
+            _logger = logger;
         }
 
-        public async Task<Maybe<List<Fb4HPackage>>> ReadFb4HData(IDevice hiDevice)
+        /// <summary>
+        /// Returns null when the device is null, a read for it is already running, or the read fails
+        /// or times out.
+        /// </summary>
+        public async Task<List<Fb4HPackage>> ReadFb4HData(IDevice hiDevice)
         {
             /* 1) Send command via adapter asking for the data (fb4h/config-file) via selecting it as subscription mode
              * 2) Wait until response is received (hexadecimal bytes) represented as file contents in the app
@@ -69,18 +85,18 @@ namespace TeleCare.Hi.Ble.Services
              */
             if (hiDevice == null)
             {
-                Log.Error("Device is null in ReadFb4HData");
-                return new MaybeBuilder<List<Fb4HPackage>>().Build();
+                _logger.Log(LogTag, "Device is null in ReadFb4HData");
+                return null;
             }
 
-            Log.Message("ReadFb4HData invoked");
+            _logger.Log(LogTag, "ReadFb4HData invoked");
             var hiDeviceId = hiDevice.Id.ToString();
 
-            // controls that there is a second invocation of this method for the same hi (while a fetching process is in progress, return an empty Maybe if so)
+            // controls that there is a second invocation of this method for the same hi (while a fetching process is in progress, return null if so)
             // necessary for navigating back/forth during the same process. should not in principle happen, but who knows
             if (_alreadyFetchingForHi.ContainsKey(hiDeviceId) && _alreadyFetchingForHi[hiDeviceId])
             {
-                return new MaybeBuilder<List<Fb4HPackage>>().Build();
+                return null;
             }
 
             _alreadyFetchingForHi[hiDeviceId] = true;
@@ -92,7 +108,7 @@ namespace TeleCare.Hi.Ble.Services
                 CancellationToken ct = _cancellationTokenForHi[hiDeviceId].Token;
 
                 // When the two-minute timeout elapses, the pending read fails with an exception,
-                // which the catch in this method turns into an empty Maybe.
+                // which the catch in this method turns into null.
                 ct.Register(() =>
                 {
                     if (!_taskCompletionSourceForHi[hiDeviceId].Task.IsCompleted)
@@ -107,24 +123,28 @@ namespace TeleCare.Hi.Ble.Services
                 _deviceIdForDevice[hiDeviceId] = hiDevice;
                 byte[] data = await ReadDataFromHi(hiDevice);
 
-                Log.Message("FB4H Data (Hex) : " + BitConverter.ToString(data));
+                _logger.Log(LogTag, "FB4H Data (Hex) : " + BitConverter.ToString(data));
 
-                List<Fb4HPackage> parsedFb4HData = _bleAnswerParser.Parse("FIT-BIT-FOR-HEARING", data);
+                List<Fb4HPackage> parsedFb4HData = _bleAnswerParser.Parse(Consts.DataFetchingService.FitBit4Hearing, data);
+                EnumEarSide side = GetSideForHiDevice(hiDevice);
+                foreach (var package in parsedFb4HData)
+                {
+                    package.Side = side;
+                }
 
-                return
-                    new MaybeBuilder<List<Fb4HPackage>>().WithIsValid(true).WithWrappedObject(parsedFb4HData).Build();
+                return parsedFb4HData;
             }
             catch (Exception exception)
             {
-                Log.Exception(exception);
+                _logger.File(LogTag, exception.Message + exception.StackTrace);
                 // Dispose cancels the token sources of every hearing aid, so a failure here also
                 // ends reads in progress on other devices.
                 Dispose();
-                return new MaybeBuilder<List<Fb4HPackage>>().Build();
+                return null;
             }
             finally
             {
-                Log.Message("Dispose cancellation token after successful/failed Fitbit data read from HI");
+                _logger.Log(LogTag, "Dispose cancellation token after successful/failed Fitbit data read from HI");
                 try
                 {
                     // Reset here rather than in the catch so the busy flag is cleared after
@@ -136,8 +156,86 @@ namespace TeleCare.Hi.Ble.Services
                 }
                 catch (Exception exception)
                 {
-                    Log.Exception(exception);
+                    _logger.File(LogTag, exception.Message + exception.StackTrace);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Reads the configuration file of one aid (layout: ConfigFileParser). Unlike ReadFb4HData it
+        /// throws when the read fails or times out; BlePairingManager.GetConfigFiles leaves that side
+        /// out then. The characteristic is subscribed only for this read.
+        /// </summary>
+        public async Task<ConfigFile> ReadConfigFile(IDevice hiDevice)
+        {
+            if (hiDevice == null)
+            {
+                throw new ArgumentNullException(nameof(hiDevice));
+            }
+
+            _logger.Log(LogTag, "ReadConfigFile invoked");
+            var hiDeviceId = hiDevice.Id.ToString();
+
+            if (_alreadyFetchingForHi.ContainsKey(hiDeviceId) && _alreadyFetchingForHi[hiDeviceId])
+            {
+                throw new InvalidOperationException("A read is already going on for HI " + hiDeviceId);
+            }
+
+            _alreadyFetchingForHi[hiDeviceId] = true;
+
+            try
+            {
+                _cancellationTokenForHi[hiDeviceId] = new CancellationTokenSource(new TimeSpan(0, 0, ConfigFileTimeOut));
+                CancellationToken ct = _cancellationTokenForHi[hiDeviceId].Token;
+
+                // As in ReadFb4HData, the timeout fails the pending read.
+                ct.Register(() =>
+                {
+                    if (!_taskCompletionSourceForHi[hiDeviceId].Task.IsCompleted)
+                    {
+                        _taskCompletionSourceForHi[hiDeviceId].TrySetException(new TimeoutException("Read config file runs into timeout"));
+                    }
+                });
+
+                IService service = await _bleAdapter.GetService(hiDevice, Services.TaltalinHi);
+                _configFileChar = await _bleAdapter.GetCharacteristic(service, TaltalinHiService.ConfigurationFile);
+                if (_configFileChar == null)
+                {
+                    throw new InvalidOperationException("Configuration file characteristic not found in HI " + hiDeviceId);
+                }
+                await _bleAdapter.StartNotify(_configFileChar, DataReceived);
+
+                _numberOfFrames = NumberOfConfigFileFrames;
+                _numberOfValidBytes = NumberOfConfigFileBytes;
+                _currentFileType = EnumFileType.ConfigFile;
+                _deviceIdForDevice[hiDeviceId] = hiDevice;
+                byte[] data = await ReadDataFromHi(hiDevice);
+
+                _logger.Log(LogTag, "Config File Data (Hex) : " + BitConverter.ToString(data));
+
+                ConfigFile configFile = _bleAnswerParser.Parse(TaltalinHiService.ConfigurationFile, data);
+                return configFile;
+            }
+            finally
+            {
+                try
+                {
+                    if (_configFileChar != null)
+                    {
+                        _bleAdapter.StopNotify(_configFileChar);
+                        _configFileChar = null;
+                    }
+                    if (_dataInputBufferForHi.ContainsKey(hiDeviceId))
+                    {
+                        _dataInputBufferForHi[hiDeviceId].Clear();
+                    }
+                    _cancellationTokenForHi[hiDeviceId].Dispose();
+                }
+                catch (Exception exception)
+                {
+                    _logger.File(LogTag, exception.Message + exception.StackTrace);
+                }
+                _alreadyFetchingForHi[hiDeviceId] = false;
             }
         }
 
@@ -147,11 +245,11 @@ namespace TeleCare.Hi.Ble.Services
             {
                 if (hiDevice != null)
                 {
-                    IService service = await _bleAdapter.GetService(hiDevice, "8B821572-0F0C-40BB-B422-3770FA72A864");
+                    IService service = await _bleAdapter.GetService(hiDevice, Services.TaltalinHi);
                     ICharacteristic characteristic =
                         await _bleAdapter.GetCharacteristic(
-                            service, "C8F73C59-21B2-45B8-87F8-BD49A13EFF49");
-                    Log.Message("Register for notification of fb4h char  :" + characteristic.Id + " in HI : " +
+                            service, TaltalinHiService.Fb4HData);
+                    _logger.Log(LogTag, "Register for notification of fb4h char  :" + characteristic.Id + " in HI : " +
                                 hiDevice.Id);
                     // DataReceived is the handler for all frames; without this registration no
                     // frame arrives and ReadFb4HData only ends by timeout.
@@ -159,11 +257,11 @@ namespace TeleCare.Hi.Ble.Services
                         DataReceived);
                     if (registerInvocation)
                     {
-                        Log.Message("Fb4h notification registration is successfull");
+                        _logger.Log(LogTag, "Fb4h notification registration is successfull");
                     }
                     else
                     {
-                        Log.Message("Fb4h notification registration FAILED");
+                        _logger.Log(LogTag, "Fb4h notification registration FAILED");
                     }
                     return registerInvocation;
                 }
@@ -181,11 +279,11 @@ namespace TeleCare.Hi.Ble.Services
             {
                 if (hiDevice != null)
                 {
-                    IService service = await _bleAdapter.GetService(hiDevice, "8B821572-0F0C-40BB-B422-3770FA72A864");
+                    IService service = await _bleAdapter.GetService(hiDevice, Services.TaltalinHi);
                     ICharacteristic characteristic =
                         await _bleAdapter.GetCharacteristic(
-                            service, "C8F73C59-21B2-45B8-87F8-BD49A13EFF49");
-                    Log.Message("Unsubscribe FB4H notification in HI : " + hiDevice.Id);
+                            service, TaltalinHiService.Fb4HData);
+                    _logger.Log(LogTag, "Unsubscribe FB4H notification in HI : " + hiDevice.Id);
                     // StopNotify is not awaited, so this method can return before unsubscribing
                     // has finished.
                     _bleAdapter.StopNotify(characteristic);
@@ -193,14 +291,14 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception exception)
             {
-                Log.Exception(exception);
+                _logger.File(LogTag, exception.Message + exception.StackTrace);
             }
         }
 
         // read data from hi and formats it into list of byte arrays for either fb4h or config data
         private async Task<byte[]> ReadDataFromHi(IDevice hiDevice = null)
         {
-            Log.Message("ReadDataFromHi invoked");
+            _logger.Log(LogTag, "ReadDataFromHi invoked");
             // The device must not be null despite the default value, because its Id is used as the
             // key.
             _taskCompletionSourceForHi[hiDevice.Id.ToString()] = new TaskCompletionSource<byte[]>();
@@ -215,22 +313,22 @@ namespace TeleCare.Hi.Ble.Services
 
         private void GetFrame(EnumFileType protocol, int frame, IDevice hiDevice = null)
         {
-            Log.Message("GetFrame : Requested Frame number : " + frame);
+            _logger.Log(LogTag, "GetFrame : Requested Frame number : " + frame);
+            ResolveContainerObjects();
 
             switch (protocol)
             {
                 case EnumFileType.ConfigFile:
                     // The frame index is sent as a single byte, so frame numbers above 255 would
-                    // wrap.
-                    _commandProcessor.Process(new Command(EnumCommand.ConfigFile, (byte) frame, HiCommunicationMode.Ble));
+                    // wrap. Only the aid being read is asked.
+                    _bleCommandManager.ExecuteCommand(new Command(EnumCommand.ConfigFile, (byte) frame, GetSideForHiDevice(hiDevice)));
                     break;
                 case EnumFileType.Fb4H:
-                    var pairedHis = _locator.Resolve<IBlePairingManager>().PairedHis;
-                    var command = new Command(EnumCommand.Fb4H, (byte) frame, HiCommunicationMode.Ble)
+                    var command = new Command(EnumCommand.Fb4H, (byte) frame)
                     {
-                        HiSide = pairedHis.GetSideForHiDevice(hiDevice)
+                        HiSide = GetSideForHiDevice(hiDevice)
                     };
-                    _commandProcessor.Process(command);
+                    _bleCommandManager.ExecuteCommand(command);
 
                     break;
                 default:
@@ -248,15 +346,15 @@ namespace TeleCare.Hi.Ble.Services
                     return;
                 }
 
-                Log.Message("DataReceived from HI : " + hiId + " from characteristic : " + uuid);
-                Log.Message("ReceivedFrame : Received number of bytes : " + data.Length);
+                _logger.Log(LogTag, "DataReceived from HI : " + hiId + " from characteristic : " + uuid);
+                _logger.Log(LogTag, "ReceivedFrame : Received number of bytes : " + data.Length);
                 var bytesAsStringBuilder = new StringBuilder();
                 bytesAsStringBuilder.Append("\n\nHex fromat:\n\n");
                 foreach (var b in data)
                 {
                     bytesAsStringBuilder.AppendFormat("{0:x2} ", b);
                 }
-                Log.Message("ReceivedFrame : bytes : " + bytesAsStringBuilder);
+                _logger.Log(LogTag, "ReceivedFrame : bytes : " + bytesAsStringBuilder);
 
                 // The first byte of every notification is the frame index; the rest is payload. An
                 // empty notification throws here and faults the pending read through the catch
@@ -264,7 +362,7 @@ namespace TeleCare.Hi.Ble.Services
                 byte framenumber = data[0];
                 var filteredData = data.Skip(1).ToArray(); // split packet into opcode and coredata
 
-                Log.Message("ReceivedFrame : Received Frame number : " + framenumber);
+                _logger.Log(LogTag, "ReceivedFrame : Received Frame number : " + framenumber);
 
                 // Frames that arrive out of order or repeat are dropped silently; the next frame
                 // is only requested after the expected one arrives, so a lost frame stalls the
@@ -282,6 +380,7 @@ namespace TeleCare.Hi.Ble.Services
                         if (_configFileChar != null)
                         {
                             _bleAdapter.StopNotify(_configFileChar);
+                            _configFileChar = null;
                         }
 
                         // Only the first _numberOfValidBytes bytes are kept; any padding in the
@@ -329,8 +428,39 @@ namespace TeleCare.Hi.Ble.Services
             }
             catch (Exception exception)
             {
-                Log.Exception(exception);
+                _logger.File(LogTag, exception.Message + exception.StackTrace);
             }
+        }
+
+        /// <summary>
+        /// Resolved once; see the field.
+        /// </summary>
+        private void ResolveContainerObjects()
+        {
+            if (_bleCommandManager == null)
+            {
+                using (var scope = AutofacContainer.IoCContainer.BeginLifetimeScope())
+                {
+                    _bleCommandManager = scope.Resolve<IBleCommandManager>();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The side the device is paired on; None for a device that is neither the left nor the
+        /// right paired aid.
+        /// </summary>
+        private EnumEarSide GetSideForHiDevice(IDevice hiDevice)
+        {
+            if (_pairedHis.LeftHi != null && hiDevice != null && _pairedHis.LeftHi.Id == hiDevice.Id)
+            {
+                return EnumEarSide.Left;
+            }
+            if (_pairedHis.RightHi != null && hiDevice != null && _pairedHis.RightHi.Id == hiDevice.Id)
+            {
+                return EnumEarSide.Right;
+            }
+            return EnumEarSide.None;
         }
     }
 }

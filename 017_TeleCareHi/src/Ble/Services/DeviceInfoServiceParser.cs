@@ -1,7 +1,8 @@
 using System;
-using Telravio.Core.Logging;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Turns Device Information answers from the hearing aid into text. Each parser converts the
@@ -12,9 +13,11 @@ namespace TeleCare.Hi.Ble.Services
         private const string LogTag = "DeviceInfoServiceParser";
 
         private readonly AnswerParserUtils _answerParserUtils;
-        public DeviceInfoServiceParser(AnswerParserUtils answerParserUtils)
+        private readonly ILogger _logger;
+        public DeviceInfoServiceParser(AnswerParserUtils answerParserUtils, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
+            _logger = logger;
         }
 
         /// <summary>
@@ -30,12 +33,12 @@ namespace TeleCare.Hi.Ble.Services
 
                 // The label and value are joined with no separator, so the log shows them run
                 // together.
-                Log.Message("deviceName" + deviceName);
+                _logger.Log(LogTag, "deviceName" + deviceName);
                 return deviceName;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseDeviceName() throwed an Exception", ex);
+                throw new AnswerParserException("ParseDeviceName() throwed an Exception: " + ex.Message);
             }
 
         }
@@ -51,12 +54,12 @@ namespace TeleCare.Hi.Ble.Services
                
                 var manufacturerName = _answerParserUtils.ByteArrayToString(answerData);
 
-                Log.Message("manufacturerName"+manufacturerName);
+                _logger.Log(LogTag, "manufacturerName"+manufacturerName);
                 return manufacturerName;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseManufacturerName() throwed an Exception", ex);
+                throw new AnswerParserException("ParseManufacturerName() throwed an Exception: " + ex.Message);
             }
         }
 
@@ -68,12 +71,12 @@ namespace TeleCare.Hi.Ble.Services
              
                 var modelName = _answerParserUtils.ByteArrayToString(answerData);
 
-                Log.Message("modelName" + modelName);
+                _logger.Log(LogTag, "modelName" + modelName);
                 return modelName;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseModelName() throwed an Exception", ex);
+                throw new AnswerParserException("ParseModelName() throwed an Exception: " + ex.Message);
             }
         }
 
@@ -87,12 +90,12 @@ namespace TeleCare.Hi.Ble.Services
             {
                 var hardwareRevision = _answerParserUtils.ByteArrayToString(answerData);
 
-                Log.Message("hardwareRevision" + hardwareRevision);
+                _logger.Log(LogTag, "hardwareRevision" + hardwareRevision);
                 return hardwareRevision;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseHardwareRevision() throwed an Exception", ex);
+                throw new AnswerParserException("ParseHardwareRevision() throwed an Exception: " + ex.Message);
             }
         }
         public object ParseFirmwareRevision(byte[] answerData)
@@ -101,12 +104,12 @@ namespace TeleCare.Hi.Ble.Services
             {
                 var firmwareRevision = _answerParserUtils.ByteArrayToString(answerData);
 
-                Log.Message("firmwareRevision" + firmwareRevision);
+                _logger.Log(LogTag, "firmwareRevision" + firmwareRevision);
                 return firmwareRevision;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseFirmwareRevision() throwed an Exception", ex);
+                throw new AnswerParserException("ParseFirmwareRevision() throwed an Exception: " + ex.Message);
             }
         }
         public object ParseSoftwareRevision(byte[] answerData)
@@ -117,12 +120,12 @@ namespace TeleCare.Hi.Ble.Services
 
                 // The software revision and serial number log labels end with a space, unlike the
                 // other labels.
-                Log.Message("softwareRevision " + softwareRevision);
+                _logger.Log(LogTag, "softwareRevision " + softwareRevision);
                 return softwareRevision;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseSoftwareRevision() throwed an Exception", ex);
+                throw new AnswerParserException("ParseSoftwareRevision() throwed an Exception: " + ex.Message);
             }
         }
         /// <summary>
@@ -136,12 +139,12 @@ namespace TeleCare.Hi.Ble.Services
               
                 var serialNumber = _answerParserUtils.ByteArrayToString(answerData);
 
-                Log.Message("serialNumber " + serialNumber);
+                _logger.Log(LogTag, "serialNumber " + serialNumber);
                 return serialNumber;
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseSerialNumber() throwed an Exception", ex);
+                throw new AnswerParserException("ParseSerialNumber() throwed an Exception: " + ex.Message);
             }
         }
     }

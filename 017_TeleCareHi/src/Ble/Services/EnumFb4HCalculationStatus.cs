@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Fb4H
 {
     /// <summary>
     /// Success is 0 and Failure is 1.

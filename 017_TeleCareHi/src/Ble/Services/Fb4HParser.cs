@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Ble.Models;
+using BluetoothLE.Core.BusinessLayer.DataStructures;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     /// <summary>
     /// Splits one 93-byte daily usage answer into fifteen 6-byte packages. The last package also
@@ -16,10 +17,12 @@ namespace TeleCare.Hi.Ble.Services
         private const string LogTag = "Fb4HParser";
 
         private readonly AnswerParserUtils _answerParserUtils;
+        private readonly ILogger _logger;
 
-        public Fb4HParser(AnswerParserUtils answerParserUtils)
+        public Fb4HParser(AnswerParserUtils answerParserUtils, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
+            _logger = logger;
         }
 
 
@@ -34,8 +37,9 @@ namespace TeleCare.Hi.Ble.Services
                     IList<byte> tmpFB4HArray = answerData.ToList();
                     // The whole answer is reversed first, so package 0 comes from the last six
                     // bytes received and the counter from the first three. Every offset below
-                    // refers to this reversed order.
-                    tmpFB4HArray.Reverse();
+                    // refers to this reversed order. On an IList the call binds to LINQ's Reverse,
+                    // which returns the reversed sequence instead of reversing in place.
+                    tmpFB4HArray = tmpFB4HArray.Reverse().ToList();
                     var allPackagesList = new List<Fb4HPackage>();
 
                     /* The first 90 bytes from the tmpFB4HArray are the packages. 
@@ -64,21 +68,20 @@ namespace TeleCare.Hi.Ble.Services
                     // Only the last package gets the counter. The other fourteen keep their
                     // default value.
                     allPackagesList.Last().OperationTimeCounter = _answerParserUtils.ByteArrayToInt(backconvertedOperationTimeArray);
-                    Log.Message(" Operation Timer : "+allPackagesList.Last().OperationTimeCounter);
+                    _logger.Log(LogTag, " Operation Timer : "+allPackagesList.Last().OperationTimeCounter);
                
-                   // The counter's hex form and value are logged through the exception log without
-                   // throwing.
-                   Log.Exception(new Exception(_answerParserUtils.ByteArrayToHexString(backconvertedOperationTimeArray)+" = "+allPackagesList.Last().OperationTimeCounter));
+                   // The counter's hex form and value are also written to the log file.
+                   _logger.File(LogTag, _answerParserUtils.ByteArrayToHexString(backconvertedOperationTimeArray)+" = "+allPackagesList.Last().OperationTimeCounter);
 
                     return allPackagesList;
 
 
                 }
-                throw new Exception("ParseFb4H() throwed an AnswerParserException - FitBit Data is invalid");
+                throw new AnswerParserException("ParseFb4H() throwed an AnswerParserException - FitBit Data is invalid");
             }
             catch (Exception ex)
             {
-                throw new Exception("ParseFb4H() throwed an AnswerParserException", ex);
+                throw new AnswerParserException("ParseFb4H() throwed an AnswerParserException: " + ex.Message);
             }
         }
 

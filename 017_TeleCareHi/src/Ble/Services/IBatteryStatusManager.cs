@@ -1,20 +1,24 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Core.Types;
+using Foundation.Core.BusinessLayer.Configuration;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     /// <summary>
     /// The results are keyed by side, and each value is an integer battery level.
     /// </summary>
     public interface IBatteryStatusManager
     {
+        int InvalidBatteryLevel { get; }
+
+        int LowBatteryThreshold { get; }
+
         /// <summary>
         /// Reads the Battery status from Left and Right Hi.
         /// </summary>
-        /// <returns>Battery status of left and right hi <see cref="EnumSide"/></returns>
-        Task<Dictionary<EnumSide, int>> ReadBatteryStatus();
+        /// <returns>Battery status of left and right hi <see cref="EnumEarSide"/></returns>
+        Task<Dictionary<EnumEarSide, int>> ReadBatteryStatus();
 
         /// <summary>
         /// Registers to the notification of Battery service.
@@ -24,6 +28,8 @@ namespace TeleCare.Hi.Ble.Services
         /// <summary>
         /// Unregister from the notification of Battery service.
         /// </summary>
-        void UnRegisterBatteryStatus(IDevice hi);
+        Task UnRegisterBatteryStatus(IDevice hi);
+
+        Dictionary<EnumEarSide, int> GetLatestBatteryStatus();
     }
 }

@@ -1,13 +1,10 @@
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Core.Types;
-
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public interface IBleAnswerParser
     {
         /// <summary>
         /// Chooses how to decode the data by characteristic UUID, and returns an untyped object.
         /// </summary>
-        object Parse(string uuid,byte[] answerData);
+        dynamic Parse(string uuid,byte[] answerData);
     }
 }

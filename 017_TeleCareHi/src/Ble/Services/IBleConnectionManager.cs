@@ -1,17 +1,12 @@
-using System;
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Types;
+using System.Collections.Generic;
+using Plugin.BLE.Abstractions.Contracts;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     public interface IBleConnectionManager
     {
-        void RegisterConnectionChanges();
+        void RegisterConnectionChanges(IList<IDevice> connectedHis = null, bool isRegistrationRequired = false);
         void UnRegisterConnectionChanges();
         void ReconnectHis();
-        /// <summary>
-        /// Raised for each side separately, carrying that side's state.
-        /// </summary>
-        event EventHandler<BleConnectionStateChangedArg> BleConnectionStateChanged;
     }
 }

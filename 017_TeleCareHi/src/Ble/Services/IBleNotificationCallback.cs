@@ -1,10 +1,10 @@
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     public interface IBleNotificationCallback
     {
         /// <summary>
         /// Receives data that has already been decoded, keyed by the characteristic UUID.
         /// </summary>
-        void NotificationReceived(string uuid, object data);
+        void NotificationReceived(string uuid, dynamic data);
     }
 }

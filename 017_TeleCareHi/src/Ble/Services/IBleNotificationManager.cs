@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     public interface IBleNotificationManager
     {
@@ -9,7 +9,7 @@ namespace TeleCare.Hi.Ble.Services
         /// Passing no UUID list leaves the choice of characteristics to the implementation.
         /// </summary>
         Task<bool> RegisterNotifications(IList<string> notificationUuids = null);
-        bool UnRegisterNotifications(IList<string> notificationUuids = null);
-        void NotifyUi(string characteristicUuid, object data);
+        Task<bool> UnRegisterNotifications(IList<string> notificationUuids = null);
+        void NotifyUi(string characteristicUuid, dynamic data);
     }
 }

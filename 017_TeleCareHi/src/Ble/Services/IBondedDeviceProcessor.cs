@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using TeleCare.Hi.Ble.Models;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     public interface IBondedDeviceProcessor
     {

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Ble.Models;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     public interface IBondingService
     {
@@ -15,6 +14,6 @@ namespace TeleCare.Hi.Ble.Services
         /// Register and unregister are done per hearing-instrument device.
         /// </summary>
         Task<bool> RegisterBondedDeviceInfo(IDevice hi);
-        void UnregisterBondedDeviceInfo(IDevice hi);
+        Task UnregisterBondedDeviceInfo(IDevice hi);
     }
 }

@@ -1,18 +1,16 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telravio.Core.Patterns;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Ble.Models;
+using BluetoothLE.Core.BusinessLayer.DataStructures;
+using Foundation.Core.BusinessLayer.DataStructures;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.DataFetchingService
 {
     public interface IDataFetchingService
     {
-        /// <summary>
-        /// The result is wrapped in Maybe so that a read with no data can be told apart from an
-        /// empty list.
-        /// </summary>
-        Task< Maybe<List<Fb4HPackage>>> ReadFb4HData(IDevice hiDevice);
+        Task<ConfigFile> ReadConfigFile(IDevice hiDevice);
+
+        Task<List<Fb4HPackage>> ReadFb4HData(IDevice hiDevice);
 
         Task<bool> RegisterFb4HNotification(IDevice hiDevice);
 

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.DBManager
 {
     public interface IDeviceInformationManager
     {
@@ -7,7 +7,8 @@ namespace TeleCare.Hi.Ble.Services
         /// </summary>
         string DeviceName { get; set; }
         string ManufacturerName { get; set; }
-        string ModelNumber { get; set; }
+        string ModelNumberLeft { get; set; }
+        string ModelNumberRight { get; set; }
         string HardwareRevision { get; set; }
         string FirmwareRevision { get; set; }
         string SoftwareRevision { get; set; }

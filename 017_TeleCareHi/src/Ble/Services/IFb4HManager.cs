@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Fb4H
 {
     public interface IFb4HManager
     {

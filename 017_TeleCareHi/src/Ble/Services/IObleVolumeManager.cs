@@ -1,19 +1,23 @@
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
-using TeleCare.Hi.Core.Types;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     public interface IObleVolumeManager
     {
+        int ObleStepCount { get; }
+
         /// <summary>
-        /// Returns raw volume bytes per side without decoding them.
+        /// Returns the volume as a slider value.
         /// </summary>
-        Task<Dictionary<EnumSide, byte[]>> ReadObleVolume();
+        Task<int> ReadObleVolume();
+
+        int GetLatestObleVolume();
 
         Task<bool> RegisterObleVolume(IDevice hi);
 
-        void UnRegisterObleVolume(IDevice hi);
+        Task UnRegisterObleVolume(IDevice hi);
+
+        void SendObleVolumeCommand(int sliderValue);
     }
 }

@@ -1,8 +1,7 @@
 using System;
-using TeleCare.Hi.Ble.Models;
-using TeleCare.Hi.Ble.Types;
+using BluetoothLE.Core.BusinessLayer.BondedDevices;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public class TaltalinBondingServiceParser
     {

@@ -1,18 +1,22 @@
 using System;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Ble.Models;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public class TaltalinHiServiceParser
     {
+        private const string LogTag = "TaltalinHiServiceParser";
         private readonly ActiveProgramInfoParser _activeProgramInfoParser;
         private readonly AnswerParserUtils _answerParserUtils;
+        private readonly ILogger _logger;
 
-        public TaltalinHiServiceParser(AnswerParserUtils answerParserUtils, ActiveProgramInfoParser activeProgramInfoParser)
+        public TaltalinHiServiceParser(AnswerParserUtils answerParserUtils, ActiveProgramInfoParser activeProgramInfoParser, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
             _activeProgramInfoParser = activeProgramInfoParser;
+            _logger = logger;
         }
 
         /// <summary>
@@ -25,20 +29,34 @@ namespace TeleCare.Hi.Ble.Services
         }
 
         /// <summary>
-        /// Each Parse method wraps any conversion failure in a general Exception that names the
-        /// method and keeps the original as the inner exception.
+        /// The V6 characteristic carries the V5 block and, after it, the ARC address, SLNF and Nele.
+        /// </summary>
+        public Object ParseActiveProgramInfoV6(byte[] answerData)
+        {
+            return _activeProgramInfoParser.ParseActiveProgramInfoV6(answerData);
+        }
+
+        /// <summary>
+        /// Each Parse method wraps any conversion failure in an AnswerParserException that names the
+        /// method and carries the original message.
+        /// The aid sends 0 for left and 1 for right; the result is the EnumEarSide number (Left or
+        /// Right as an int), which the pairing managers cast to EnumEarSide. Any other value throws.
         /// </summary>
         public Object ParseEar(byte[] answerData)
         {
             try
             {
                 int ear = _answerParserUtils.ByteArrayToInt(answerData);
-                Log.Message("ParseEar = " + ear);
-                return ear;
+                _logger.Log(LogTag, "ParseEar = " + ear);
+                if (0 != ear && 1 != ear)
+                {
+                    throw new ArgumentOutOfRangeException("answerData", ear, "ear must be 0 (left) or 1 (right)");
+                }
+                return (int)(0 == ear ? EnumEarSide.Left : EnumEarSide.Right);
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseEar() throwed an Exception", exception);
+                throw new AnswerParserException("ParseEar() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -49,12 +67,12 @@ namespace TeleCare.Hi.Ble.Services
                 // The device id and the partner id are decoded the same way; only the log text
                 // differs.
                 string hiId = _answerParserUtils.ByteArrayToString(answerData);
-                Log.Message("ParseHiId = " + hiId);
+                _logger.Log(LogTag, "ParseHiId = " + hiId);
                 return hiId;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseHiId() throwed an Exception", exception);
+                throw new AnswerParserException("ParseHiId() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -63,12 +81,12 @@ namespace TeleCare.Hi.Ble.Services
             try
             {
                 string hiId = _answerParserUtils.ByteArrayToString(answerData);
-                Log.Message("ParsePartnerHiId = " + hiId);
+                _logger.Log(LogTag, "ParsePartnerHiId = " + hiId);
                 return hiId;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParsePartnerHiId() throwed an Exception", exception);
+                throw new AnswerParserException("ParsePartnerHiId() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -77,12 +95,12 @@ namespace TeleCare.Hi.Ble.Services
             try
             {
                 int crc = _answerParserUtils.ByteArrayToInt(answerData);
-                Log.Message("ParseCrc = " + crc);
+                _logger.Log(LogTag, "ParseCrc = " + crc);
                 return crc;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseCrc() throwed an Exception", exception);
+                throw new AnswerParserException("ParseCrc() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -95,12 +113,12 @@ namespace TeleCare.Hi.Ble.Services
             try
             {
                 var obleVolume = _answerParserUtils.ByteArrayToBool(answerData);
-                Log.Message("ParseObleVolume = " + obleVolume.ToString());
+                _logger.Log(LogTag, "ParseObleVolume = " + obleVolume.ToString());
                 return obleVolume;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseObleVolume() throwed an Exception", exception);
+                throw new AnswerParserException("ParseObleVolume() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -112,12 +130,12 @@ namespace TeleCare.Hi.Ble.Services
             try
             {
                 var obleVolume = _answerParserUtils.ByteArrayToBool(answerData);
-                Log.Message("ParseAdvanceControlCommand = " + obleVolume.ToString());
+                _logger.Log(LogTag, "ParseAdvanceControlCommand = " + obleVolume.ToString());
                 return obleVolume;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseAdvanceControlCommand() throwed an Exception", exception);
+                throw new AnswerParserException("ParseAdvanceControlCommand() throwed an Exception: " + exception.Message);
             }
         }
     }

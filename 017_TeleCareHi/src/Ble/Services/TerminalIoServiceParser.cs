@@ -1,19 +1,23 @@
 using System;
-using Telravio.Core.Logging;
-using TeleCare.Hi.Ble.Models;
+using System.Collections.Generic;
+using BluetoothLE.Core.BusinessLayer.DataStructures;
+using Foundation.Core.BusinessLayer.AnswerParser;
+using Foundation.Core.BusinessLayer.Logger;
 
-namespace TeleCare.Hi.Ble.Services
+namespace BluetoothLE.Core.BusinessLayer.AnswerParser
 {
     public class TerminalIoServiceParser
     {
         private const string LogTag = "TerminalIoServiceParser";
         private readonly AnswerParserUtils _answerParserUtils;
         private readonly Fb4HParser _fb4HParser;
+        private readonly ILogger _logger;
 
-        public TerminalIoServiceParser(AnswerParserUtils answerParserUtils, Fb4HParser fb4HParser)
+        public TerminalIoServiceParser(AnswerParserUtils answerParserUtils, Fb4HParser fb4HParser, ILogger logger)
         {
             _answerParserUtils = answerParserUtils;
             _fb4HParser = fb4HParser;
+            _logger = logger;
         }
 
         /// <summary>
@@ -25,12 +29,12 @@ namespace TeleCare.Hi.Ble.Services
             try
             {
                 int protocolChoice = _answerParserUtils.ByteArrayToInt(answerData);
-                Log.Message("ParseProtocolChoice = " + protocolChoice);
+                _logger.Log(LogTag, "ParseProtocolChoice = " + protocolChoice);
                 return protocolChoice;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseProtocolChoice() throwed an Exception", exception);
+                throw new AnswerParserException("ParseProtocolChoice() throwed an Exception: " + exception.Message);
             }
         }
 
@@ -42,12 +46,12 @@ namespace TeleCare.Hi.Ble.Services
         {
             try
             {
-                Fb4HPackage fb4HPackage = _fb4HParser.ParseFb4H(answerData);
-                return fb4HPackage;
+                List<Fb4HPackage> fb4HPackages = (List<Fb4HPackage>)_fb4HParser.ParseFb4H(answerData);
+                return fb4HPackages;
             }
             catch (Exception exception)
             {
-                throw new Exception("ParseFb4H() throwed an Exception", exception);
+                throw new AnswerParserException("ParseFb4H() throwed an Exception: " + exception.Message);
             }
         }
     }

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace Foundation.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Ack is 0x20, which is a single bit flag.

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace Foundation.Core.BusinessLayer.Commands
 {
     public enum EnumBleOperation
     {

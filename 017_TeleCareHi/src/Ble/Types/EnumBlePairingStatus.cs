@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace BluetoothLE.Core.BusinessLayer.Communication
 {
     /// <summary>
     /// The order of members fixes their integer values starting at 0, so inserting a member shifts
@@ -45,6 +45,21 @@ namespace TeleCare.Hi.Ble.Types
         PairingCancelled,
         PairingFailed,
         PairingSuccess,
-        PairingAlreadyGoingOn
+        PairingAlreadyGoingOn,
+        FirmwareValidationFailed,
+        FirmwareValidationSuccess,
+        BONDING_FAILED,
+        NO_DEVICES_SCANNED,
+        PARTNER_DEVICE_NOT_PELAIRED,
+        // The app's own names for the outcomes the pairing manager returns.
+        BLEStatus_Successful = PairingSuccess,
+        Succeeded = PairingSuccess,
+        Paired = PairingSuccess,
+        PairedToAnyDevice = PairingSuccess,
+        ValidationOfFirmwareVersionFailed = FirmwareValidationFailed,
+        FirmwareUpdated = FirmwareValidationFailed,
+        NoSuccessBecauseNoDeviceFound = HiDiscoveyFailed,
+        PoweredOffHi = HiConnectFailed,
+        PairingInProgress = PairingAlreadyGoingOn
     }
 }

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     /// <summary>
     /// Access is 1 and Clear is 2, used as the bond request byte.

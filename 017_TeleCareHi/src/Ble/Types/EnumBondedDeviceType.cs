@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace BluetoothLE.Core.BusinessLayer.BondedDevices
 {
     /// <summary>
     /// Backed by a byte so it fits the one-byte type field. None is 0 and codes run from 1 to 6.

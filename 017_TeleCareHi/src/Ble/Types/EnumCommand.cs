@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace BluetoothLE.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Predefined commands
@@ -96,6 +96,26 @@ namespace TeleCare.Hi.Ble.Types
         /// </summary>
         BondedDeviceAccess,
         TvBoxStream,
-        TvBoxVolume
+        TvBoxVolume,
+
+        /// <summary>
+        /// Streaming (OBLE) volume with its mute state.
+        /// </summary>
+        ObleVolume,
+
+        /// <summary>
+        /// Gains of the four equalizer bands.
+        /// </summary>
+        FourBandEqualizer,
+
+        /// <summary>
+        /// Switches Nele on (1) or off (0).
+        /// </summary>
+        Nele,
+
+        /// <summary>
+        /// Keeps the aids' radio on for a session; the value is the session time-out code.
+        /// </summary>
+        RfKeepAlive
     }
 }

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace BluetoothLE.Core.BusinessLayer.DataFetchingService
 {
     /// <summary>
     /// Selects which file to fetch.

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace Foundation.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// An enumerable type that states if the Hearing Instruments should be in Mute or Unmute state.
@@ -12,7 +12,12 @@ namespace TeleCare.Hi.Ble.Types
         /// <summary>
         /// To be send to HI to enable all audio outputs of the HI.
         /// </summary>
-        UnMute
+        UnMute,
+        /// <summary>
+        /// The volume changes without touching the mute state.
+        /// </summary>
+        MuteOff,
+        Unmute = UnMute
     }
 
 }

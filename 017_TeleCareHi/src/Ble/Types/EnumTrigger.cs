@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Types
+namespace Foundation.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// The left side sets bit 7 (0x80) and the right side bit 6 (0x40). Both is their OR, 0xC0.
@@ -8,6 +8,7 @@ namespace TeleCare.Hi.Ble.Types
         Both = 0xC0,
         LeftHI = 0x80,
         RightHI = 0x40,
-        None = 0x00
+        None = 0x00,
+        NoTrigger = None
     }
 }

@@ -12,35 +12,6 @@ namespace Foundation.Core.BusinessLayer.Commands
         EnumEarSide HiSide { get; set; }
     }
 
-    /// <summary>
-    /// The first byte of a command frame; the same values as TeleCare.Hi.Core.Types.EnumCommandClassifier.
-    /// </summary>
-    public enum EnumCommandClassifier : byte
-    {
-        VolumeControl = 1,
-        SoundBalance = 2,
-        ProgramChange = 3,
-        TinitusMasker = 4,
-        IntelliZoom = 5,
-        Slnf = 7,
-        RecMute = 11,
-        MicMute = 11,
-        StandBy = 12,
-        TvBoxStream = 20,
-        Aad = 25,
-        Arc = 28,
-        SystemSounds = 29,
-        LowBatteryInterval = 32,
-        RfOpMode = 39,
-        RequestSys = 243,
-        AnswerSys = 244,
-        RequestStatus = 249,
-        AnswerStatus = 250,
-        RequestCfg = 251,
-        AnswerCfg = 252,
-        RequestUct = 253,
-        AnswerUct = 254
-    }
 
     public enum EnumFourBandEqualizer
     {
@@ -58,37 +29,9 @@ namespace Foundation.Core.BusinessLayer.Commands
         EqualizerBand4 = Band4
     }
 
-    public enum EnumObleMuteState
-    {
-        Unmute,
-        Mute,
-        MuteOff
-    }
 
-    /// <summary>
-    /// Trigger bits of a command frame's second byte (they share it with the command id).
-    /// </summary>
-    public enum EnumTrigger
-    {
-        NoTrigger = 0,
-        None = NoTrigger
-    }
 
-    /// <summary>
-    /// Acknowledge bits of a command frame's second byte.
-    /// </summary>
-    public enum EnumAck
-    {
-        NoAck = 0
-    }
 
-    public enum EnumBleOperation
-    {
-        Read,
-        Write,
-        Notify,
-        Indicate
-    }
 
     /// <summary>
     /// Speech-in-loud-noise focus directions.

@@ -1,4 +1,4 @@
-namespace TeleCare.Hi.Ble.Services.Consts
+namespace BluetoothLE.Core.BusinessLayer.DataFetchingService.Consts
 {
     /// <summary>
     /// Repeats the file names in ConfigFile and FitBit4Hearing. A change here must also be made in

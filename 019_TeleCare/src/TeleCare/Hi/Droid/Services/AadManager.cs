@@ -1,6 +1,5 @@
 using System;
-using TeleCare.Hi.Core.Services;
-using TeleCare.Hi.Core;
+using BluetoothLE.Core.BusinessLayer.Manager;
 
 
 namespace TeleCare.Hi.Droid.Services
