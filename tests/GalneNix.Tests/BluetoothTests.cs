@@ -115,7 +115,7 @@ namespace GalneNix.Tests
         }
 
         [Fact]
-        public async Task AnActiveProgramInfoNotificationWithNewFitBitDataFetchesTheDaysPackages()
+        public async Task AnActiveProgramInfoNotificationWithNewFitBitDataFetchesAndSummarisesTheDay()
         {
             await _container.Resolve<IBlePairingManager>().Pair(_aids);
             var right = Aid(EnumEarSide.Right);
@@ -135,6 +135,10 @@ namespace GalneNix.Tests
             Assert.Equal(15, _app.Packages.Count);
             Assert.All(_app.Packages, p => Assert.Equal(EnumEarSide.Right, p.Side));
             Assert.Equal(3600, _app.Packages.Last().OperationTimeCounter);
+            await Until(() => _container.Resolve<IFb4HDataManager>().GetAllFb4HSummary().Count > 0);
+            var today = _container.Resolve<IFb4HDataManager>().GetAllFb4HSummary().Last();
+            Assert.Equal(60, today.AveragedB);
+            Assert.Equal(75, today.MaximumdB);
         }
 
         [Fact]
