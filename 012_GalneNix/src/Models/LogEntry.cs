@@ -35,7 +35,7 @@ namespace GalneNix.Models
         }
 
         /// <summary>
-        /// Each log level gets its own text colour; Trace and unknown types fall back to gray.
+        /// Each log level gets its own text colour; None and unknown types fall back to gray.
         /// </summary>
         static Color ColorFromType(LogMessageType type)
 		{
