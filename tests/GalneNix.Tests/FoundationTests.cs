@@ -6,6 +6,7 @@ using Acoustic.Core.BusinessLayer.DeviceAccess;
 using Acoustic.Droid.ApplicationLayer.Bootstrapper;
 using Autofac;
 using Foundation.Core.BusinessLayer.CommandProcessor;
+using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.DataStructures;
 using Foundation.Core.BusinessLayer.DBManager;

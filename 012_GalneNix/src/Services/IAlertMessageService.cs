@@ -23,7 +23,7 @@ namespace GalneNix.Services
         /// </summary>
         void ShowActionAlert(List<string> actions, Action<int> callback);
 
-        void ShowCustomInfoAlertWithImage(string title, string infoText, string positiveButtonText, string negativeButtonText, Action<bool> confirmationCallback, string image);
+        void ShowCustomInfoAlertWithImage(string title, string infoText, string positiveButtonText, string negativeButtonText = null, Action<bool> confirmationCallback = null, string image = null);
 
         void HideCustomInfoAlertWithIamge();
     }

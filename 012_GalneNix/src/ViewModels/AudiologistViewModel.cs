@@ -14,7 +14,6 @@ using GalneNix.Messages;
 using GalneNix.Models;
 using GalneNix.Enums;
 using System.Globalization;
-using Telravio.Mobile.Interfaces;
 using Telravio.Core.Patterns;
 using GalneNix.Builder;
 using GalneNix.Exceptions;
@@ -145,7 +144,7 @@ namespace GalneNix.ViewModels
 
             // The refresh is marshalled to the main thread because NavigateFrom calls this from a
             // background task.
-            Device.BeginInvokeOnMainThread(async () =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
                 await UpdateHcpUiFromJourneyData();
             });
@@ -280,21 +279,21 @@ namespace GalneNix.ViewModels
             TrackNavigation();
 
             string placeCopy = place;
-            switch (Device.OS)
+            switch (Xamarin.Forms.Device.OS)
             {
                 case TargetPlatform.iOS:
                     // Each platform gets its own map URI scheme. Other platforms fall through, so
                     // nothing opens, although navigation was already tracked.
-                    Device.OpenUri(new Uri(String.Format("http://maps.apple.com/?q={0}", WebUtility.UrlEncode(placeCopy))));
+                    Xamarin.Forms.Device.OpenUri(new Uri(String.Format("http://maps.apple.com/?q={0}", WebUtility.UrlEncode(placeCopy))));
                     break;
                 case TargetPlatform.Android:
-                    Device.OpenUri(new Uri(String.Format("geo:0,0?q={0}", WebUtility.UrlEncode(placeCopy))));
+                    Xamarin.Forms.Device.OpenUri(new Uri(String.Format("geo:0,0?q={0}", WebUtility.UrlEncode(placeCopy))));
                     break;
                 case TargetPlatform.WinPhone:
                 case TargetPlatform.Windows:
                     // Windows escapes with Uri.EscapeDataString, which encodes a space as %20,
                     // whereas WebUtility.UrlEncode above gives "+".
-                    Device.OpenUri(new Uri(String.Format("bingmaps:?where={0}", Uri.EscapeDataString(placeCopy))));
+                    Xamarin.Forms.Device.OpenUri(new Uri(String.Format("bingmaps:?where={0}", Uri.EscapeDataString(placeCopy))));
                     break;
             }
         }

@@ -180,7 +180,7 @@ namespace GalneNix.ViewModels
             MessagingCenter.Subscribe<IInAppNotificationService, InAppNotificationMessage>(this, InAppNotificationKey,
                 (sender, notificationMessage) =>
                 {
-                    Device.BeginInvokeOnMainThread(() =>
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                     {
                         HandleNotificationContent(notificationMessage?.Args);
                     });

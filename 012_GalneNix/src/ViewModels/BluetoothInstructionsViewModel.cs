@@ -6,13 +6,7 @@ using Telravio.Core.Navigation;
 using Telravio.Core.Builder;
 using GalneNix.Resources;
 using Xamarin.Forms;
-using Telravio.Core.MVVM.Bindings;
-using Telravio.Core.MVVM.Converters;
-using GalneNix.UserControls;
-using GalneNix.BindingConverters;
 using Foundation.Core.BusinessLayer.Configuration;
-using GalneNix.Controllers;
-using Telravio.Core.MVVM.Helpers;
 using Autofac;
 
 namespace GalneNix.ViewModels

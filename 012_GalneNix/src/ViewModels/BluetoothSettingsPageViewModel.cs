@@ -5,7 +5,6 @@ using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;
-using Telravio.Platform.Diagnostics.Services;
 using Telravio.Platform.Services;
 using Autofac;
 using BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo;
@@ -18,8 +17,6 @@ using Foundation.Core.BusinessLayer.Utilities;
 using GalneNix.ApplicationLayer.BluetoothLE;
 using GalneNix.Builder;
 using GalneNix.Enums;
-using GalneNix.Models.Domain.Extensions;
-using GalneNix.Models.PairingState;
 using GalneNix.Models.UserTacking;
 using GalneNix.Resources;
 using GalneNix.Services;
@@ -176,7 +173,7 @@ namespace GalneNix.ViewModels
 		{
 			var title = AppResources.TvBoxPageTitle;
 			var command = _commandFactory.Create(NavigateToTvBox);
-			var isTvBoxAvailable = !_deviceAccess.IsAcousticMode && _tvBoxManager.IsTvBoxAvailable() && TargetPlatform.iOS == Device.OS;
+			var isTvBoxAvailable = !_deviceAccess.IsAcousticMode && _tvBoxManager.IsTvBoxAvailable() && TargetPlatform.iOS == Xamarin.Forms.Device.OS;
 			var bluetoothEnabled = !_deviceAccess.IsAcousticMode;
 			var showNeedTransmitterAlert = _commandFactory.Create(DisabledButtonAction);
 
@@ -250,7 +247,7 @@ namespace GalneNix.ViewModels
 			var aadManager = AppContainer.Container.Resolve<IAadManager>();
 			const TargetPlatform ios = TargetPlatform.iOS;
 			
-			if (ios == Device.OS && aadManager != null)
+			if (ios == Xamarin.Forms.Device.OS && aadManager != null)
 			{
 				MotionSensorInfoButtonViewModel.IsSwitchOn = aadManager.IsMotionActivityAuthorized;
 			}
@@ -269,7 +266,7 @@ namespace GalneNix.ViewModels
 				var aadManager = AppContainer.Container.Resolve<IAadManager>();
 
 				const TargetPlatform ios = TargetPlatform.iOS;
-				if (ios == Device.OS && aadManager != null && !aadManager.IsMotionActivityAuthorized)
+				if (ios == Xamarin.Forms.Device.OS && aadManager != null && !aadManager.IsMotionActivityAuthorized)
 				{
 					_alertMessageService.ShowInfoAlert(AppResources.MotionSensorPermissionTitle,
 						AppResources.MotionSensorPermissionInfoText);

@@ -178,7 +178,7 @@ namespace GalneNix.ViewModels
 			_stopWatch = Stopwatch.StartNew();
 			
 			var cts = _timerCancelation;
-			Device.StartTimer(TimeSpan.FromSeconds(Constants.VideoCallAcceptanceTimeOutDuration), () =>
+			Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(Constants.VideoCallAcceptanceTimeOutDuration), () =>
 			{
 				if (cts.IsCancellationRequested)
 				{
@@ -254,7 +254,7 @@ namespace GalneNix.ViewModels
 				Close();
 				TrackCallAcceptedRejected(true);
 				_navigationService.BackModal();
-				var vm = IceLinkVideoCallViewModel.CreateViewModel<IceLinkVideoCallViewModel>();
+				var vm = BaseViewModel.CreateViewModel<IceLinkVideoCallViewModel>();
 				_navigationService.Navigate(vm);
 			};
 

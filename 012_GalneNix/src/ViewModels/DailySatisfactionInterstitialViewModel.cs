@@ -287,7 +287,7 @@ namespace GalneNix.ViewModels
 
 				var questionNavigationArgs = new QuestionNavigationArgsBuilder ()
 					.QuestionType (QuestionType.DailySatisfaction)
-					.OptionsSelected (null)
+					.OptionsSelected (default(QuestionOptions))
 					.Build ();
 
                 _satisfactionDataService.RateDailySatisfaction(questionNavigationArgs);

@@ -342,9 +342,9 @@ namespace GalneNix.ViewModels
             {
                 this.ResolveContainerObjects();
                 this._connectionCallback.ConnectionChanged(EnumBleConnectionState.Connected);
-                // Success only replaces the Paring state, so a state the process screen has
+                // Success only replaces the OnGoing state, so a state the process screen has
                 // already moved away from is not overwritten.
-                if (this._blePairingProcessViewModel != null && this._blePairingProcessViewModel.CurrentPairingProcessState == BLEPairingProcessState.Paring)
+                if (this._blePairingProcessViewModel != null && this._blePairingProcessViewModel.CurrentPairingProcessState == BLEPairingProcessState.OnGoing)
                 {
                     this._blePairingProcessViewModel.CurrentPairingProcessState = BLEPairingProcessState.Succeeded;
                 }

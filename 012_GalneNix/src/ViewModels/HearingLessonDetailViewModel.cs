@@ -11,7 +11,6 @@ using GalneNix.Services;
 using System.Threading.Tasks;
 using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
-using Telravio.Core.MVVM.Services.Factories;
 using Telravio.Core.Navigation;
 using Telravio.Core.Patterns;
 using GalneNix.Models.UserTacking;
@@ -427,7 +426,7 @@ namespace GalneNix.ViewModels
             if (!SatisfactionRating.IsQuizProvokedForRating(choiceId))
             {
                 await SubmitAssignmentResult(choiceId, Assignment.Uri);
-                NavigateBackAfterTrackingLog(null);
+                NavigateBackAfterTrackingLog(default(QuestionFinishedResult));
                 return;
             }
             

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Autofac;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using GalneNix.Common;
 using GalneNix.Enums;
 
 using Xamarin.Forms;

@@ -137,7 +137,7 @@ namespace GalneNix.ViewModels
 
             // QuizType.None means there is no prefitting quiz to show, so the whole quiz section
             // is hidden and no quiz is started.
-            if (prefittingLessonQuiz.QuizType == QuizType.None)
+            if (prefittingLessonQuiz.QuizType == LessonQuizType.None)
             {
                 quizSectionBuilder.WithVisibility(false);
                 return;

@@ -1,7 +1,6 @@
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
-using Foundation.Core.BusinessLayer.DBHandler.Dao;
 using Foundation.Core.BusinessLayer.DBManager;
 using GalneNix.ApplicationLayer.BluetoothLE;
 using System;
@@ -22,7 +21,6 @@ using Acoustic.Core.BusinessLayer.DeviceAccess;
 using GalneNix.Builder;
 using System.Threading.Tasks;
 using GalneNix.Models.UserTacking;
-using GalneNix.Models.PairingAction;
 
 namespace GalneNix.ViewModels
 {

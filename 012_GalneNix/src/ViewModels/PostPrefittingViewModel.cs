@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;
 using GalneNix.Builder;

@@ -5,11 +5,8 @@ using GalneNix.Resources;
 using GalneNix.Services;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
-using Telravio.Core.MVVM.Commands;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;
-using Telravio.Core.Navigation.BackNavigation;
-using Telravio.Core.Settings;
 
 namespace GalneNix.ViewModels
 {

@@ -1,6 +1,5 @@
 using GalneNix.Builder;
 using GalneNix.Resources;
-using Telravio.Core.Enum;
 using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using GalneNix.Builder;
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using GalneNix.Services;
 using GalneNix.Models.UserTacking;
 using Telravio.Core.Builder;

@@ -1,4 +1,4 @@
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using GalneNix.Models;
 using Telravio.Core.MVVM;
 

@@ -8,6 +8,7 @@ using GalneNix.Enums;
 using GalneNix.Models;
 using GalneNix.Models.Navigation;
 using GalneNix.Services;
+using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;
 using Telravio.Core.Patterns;

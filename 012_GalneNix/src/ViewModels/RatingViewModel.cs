@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using GalneNix.Extensions;
 using GalneNix.Models;
 using Telravio.Core.MVVM;

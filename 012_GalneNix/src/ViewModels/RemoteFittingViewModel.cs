@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Foundation.Core.BusinessLayer.Logger;
 using GalneNix.Builder;
-using GalneNix.Helpers;
-using GalneNix.Platform;
 using GalneNix.Resources;
 using GalneNix.Services;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
 using Telravio.Core.Navigation;
-using Telravio.Core.Navigation.Services;
-using Telravio.Core.Settings;
 using GalneNix.Enums;
-using GalneNix.Constants;
+using static GalneNix.Constants;
 using Xamarin.Forms;
 
 namespace GalneNix.ViewModels

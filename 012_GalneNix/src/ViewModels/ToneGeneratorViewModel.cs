@@ -3,6 +3,7 @@ using GalneNix.ViewModels;
 using GalneNix.Services;
 using Telravio.Core;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Telravio.Core.Navigation;
 using MyHearing.Core;
 using Foundation.Core.BusinessLayer.Commands;

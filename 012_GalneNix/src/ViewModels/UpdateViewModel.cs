@@ -33,7 +33,7 @@ namespace GalneNix.ViewModels
 						// platform handler.
 						UpdateCommand = new Command((_) => 
 								{
-										Device.OpenUri(storeUri);
+										Xamarin.Forms.Device.OpenUri(storeUri);
 								});
 				}
 		}

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GalneNix.ViewModels.Base;
 
 namespace GalneNix.Views
 {

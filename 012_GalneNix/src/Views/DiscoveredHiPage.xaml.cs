@@ -1,18 +1,7 @@
-using Foundation.Core.Managers.Notification;
-using Foundation.Core.Resources;
-using GalneNix.BusinessLayer.Bluetooth;
-using GalneNix.BusinessLayer.Managers;
 using GalneNix.Models;
 using GalneNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GalneNix.BusinessLayer.Controler;
-using Foundation.Core.Logging;
-using ORGANIC;
-using ORGANIC.Events;
-using GalneNix.BusinessLayer.HearingTests.Events;
-using GalneNix.BusinessLayer.Bluetooth.AcousticPairing.TalkEvents;
-using GalneNix.BusinessLayer.Bluetooth.AcousticPairing;
 using Autofac;
 
 namespace GalneNix.Views

@@ -1,5 +1,4 @@
 using Foundation.Core.BusinessLayer.Configuration;
-using GalneNix.BusinessLayer.AppStart;
 using GalneNix.Resources;
 using GalneNix.ViewModels;
 using Xamarin.Forms;

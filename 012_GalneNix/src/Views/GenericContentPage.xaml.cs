@@ -1,8 +1,6 @@
 using System;
 using Autofac;
-using GalneNix.Domain.Repositories;
 using GalneNix.Services;
-using GalneNix.Handles;
 using GalneNix.Messages;
 using GalneNix.Models;
 using GalneNix.ViewModels;
@@ -66,22 +64,22 @@ namespace GalneNix.Views {
                 case LessonCategory.WEEK_1:
                     break;
                 case LessonCategory.MAINTENANCE:
-                    Title = Resources.AppResources.CaptionCareAndMaintenance;
+                    Title = GalneNix.Resources.AppResources.CaptionCareAndMaintenance;
                     break;
                 case LessonCategory.USAGE:
-                    Title = Resources.AppResources.CaptionUsageAndHandling;
+                    Title = GalneNix.Resources.AppResources.CaptionUsageAndHandling;
                     break;
                 case LessonCategory.FAQ_BATTERY:
-                    Title = Resources.AppResources.CaptionBatteriesNotLastLong;
+                    Title = GalneNix.Resources.AppResources.CaptionBatteriesNotLastLong;
                     break;
                 case LessonCategory.FAQ_BROKEN:
-                    Title = Resources.AppResources.CaptionHearingAidNotWorking;
+                    Title = GalneNix.Resources.AppResources.CaptionHearingAidNotWorking;
                     break;
                 case LessonCategory.FAQ_WHISTLING:
-                    Title = Resources.AppResources.CaptionSoundIsWhistling;
+                    Title = GalneNix.Resources.AppResources.CaptionSoundIsWhistling;
                     break;
                 case LessonCategory.FAQ_TOO_QUIET:
-                    Title = Resources.AppResources.CaptionHearingAidTooQuiet;
+                    Title = GalneNix.Resources.AppResources.CaptionHearingAidTooQuiet;
                     break;
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using GalneNix.Common;
 using GalneNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -12,7 +12,7 @@ namespace GalneNix.Views
             InitializeComponent();
 
             ApperanceHandle.SetAppearing(this, true);
-            Title = Resources.AppResources.CaptionUserGuide;
+            Title = GalneNix.Resources.AppResources.CaptionUserGuide;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace GalneNix.Widgets
 		/// <summary>
 		/// Left Arrow Command Property
 		/// </summary>
-		public static readonly BindableProperty LeftArrowCommadProperty =
+		public static readonly BindableProperty LeftArrowCommandProperty =
 			BindableProperty.Create("LeftArrowCommand", typeof(ICommand), typeof(CustomPageNavigator),
 									default(ICommand), BindingMode.OneWay);
 
@@ -48,7 +48,7 @@ namespace GalneNix.Widgets
 		/// <summary>
 		/// Right Arrow Comman Property
 		/// </summary>
-		public static readonly BindableProperty RightArrowCommadProperty =
+		public static readonly BindableProperty RightArrowCommandProperty =
 			BindableProperty.Create("RightArrowCommand", typeof(ICommand), typeof(CustomPageNavigator),
 									default(ICommand), BindingMode.OneWay);
 
@@ -85,8 +85,8 @@ namespace GalneNix.Widgets
 		/// <value>The left arrow command.</value>
 		public ICommand LeftArrowCommand
 		{
-			get { return (ICommand)GetValue(LeftArrowCommadProperty); }
-			set { SetValue(LeftArrowCommadProperty, value); }
+			get { return (ICommand)GetValue(LeftArrowCommandProperty); }
+			set { SetValue(LeftArrowCommandProperty, value); }
 		}
 
 
@@ -116,8 +116,8 @@ namespace GalneNix.Widgets
 		/// <value>The right arrow command.</value>
 		public ICommand RightArrowCommand
 		{
-			get { return (ICommand)GetValue(RightArrowCommadProperty); }
-			set { SetValue(RightArrowCommadProperty, value); }
+			get { return (ICommand)GetValue(RightArrowCommandProperty); }
+			set { SetValue(RightArrowCommandProperty, value); }
 		}
 
 		/// <summary>

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using GalneNix.ViewModels;
 using GalneNix.Enums;
 using Telravio.Core.Utils;
 using Telravio.Core.Logging;

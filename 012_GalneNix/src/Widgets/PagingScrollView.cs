@@ -77,7 +77,7 @@ namespace GalneNix.Widgets
             {
                 // The new value applies later on the main thread, so reading SelectedIndex right
                 // after setting it still returns the old value.
-                Device.BeginInvokeOnMainThread(() => SetValue(PagingScrollView.SelectedIndexProperty, value));
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => SetValue(PagingScrollView.SelectedIndexProperty, value));
             }
         }
 

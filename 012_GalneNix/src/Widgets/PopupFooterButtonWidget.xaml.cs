@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace GalneNix.Widgets
 {
-    public class PopupFooterButtonWidget : ContentView
+    public partial class PopupFooterButtonWidget : ContentView
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create("TextProperty", typeof(string), typeof(PopupFooterButtonWidget));
 
@@ -41,11 +41,6 @@ namespace GalneNix.Widgets
         public PopupFooterButtonWidget()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupFooterButtonWidget));
         }
     }
 }

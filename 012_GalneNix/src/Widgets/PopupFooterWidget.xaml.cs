@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace GalneNix.Widgets
 {
-    public class PopupFooterWidget : ContentView
+    public partial class PopupFooterWidget : ContentView
     {
         public static readonly BindableProperty PopupFooterButtonViewModel1Property = BindableProperty.Create("PopupFooterButtonViewModel1Property", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
 
@@ -25,11 +25,6 @@ namespace GalneNix.Widgets
         public PopupFooterWidget()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupFooterWidget));
         }
     }
 }

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace GalneNix.Widgets
 {
-    public class PopupHeaderWidget : ContentView
+    public partial class PopupHeaderWidget : ContentView
     {
         public string HeaderImageSource
         {
@@ -24,11 +24,6 @@ namespace GalneNix.Widgets
         public PopupHeaderWidget()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (PopupHeaderWidget));
         }
     }
 }

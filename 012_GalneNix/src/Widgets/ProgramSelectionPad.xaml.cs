@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace GalneNix.Widgets
 {
-    public class ProgramSelectionPad : ContentView
+    public partial class ProgramSelectionPad : ContentView
     {
 
         public static readonly BindableProperty FirstProgramTextProperty = BindableProperty.Create(nameof(FirstProgramText), typeof(string), typeof(ProgramSelectionPad));
@@ -106,11 +106,6 @@ namespace GalneNix.Widgets
         public ProgramSelectionPad()
         {
             InitializeComponent();
-        }
-
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
-        private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (ProgramSelectionPad));
         }
     }
 }

@@ -168,7 +168,7 @@ namespace GalneNix.ViewModels.Debugging
         /// </summary>
         private void InitAndroidDependencies()
         {
-            if (Device.OS != TargetPlatform.Android)
+            if (Xamarin.Forms.Device.OS != TargetPlatform.Android)
             {
                 return;
             }
@@ -404,7 +404,7 @@ namespace GalneNix.ViewModels.Debugging
 
         private void OnSwitchBluetoothOnOff()
         {
-            if (Device.OS != TargetPlatform.Android)
+            if (Xamarin.Forms.Device.OS != TargetPlatform.Android)
             {
                 StatusMessage = "Bluetooth on/off only on Android";
                 return;

@@ -7,7 +7,6 @@ using GalneNix.Builder;
 using GalneNix.Models;
 using GalneNix.Models.Push;
 using GalneNix.Services;
-using DORVINIX.SAT.Fitting.Da.CloudProMobile.Contracts;
 
 namespace GalneNix.ViewModels.Debugging
 {

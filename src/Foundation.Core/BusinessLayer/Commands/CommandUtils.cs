@@ -1,7 +1,7 @@
 using System;
 using Foundation.Core.BusinessLayer.DataStructures;
 
-namespace Foundation.Core.BusinessLayer.Utilities
+namespace Foundation.Core.BusinessLayer.Commands
 {
     /// <summary>
     /// Converts the sound balance slider (0..15, 8 for no tilt, as SoundBalanceUtils has it) to the hearing aid's sound control value, a 4-bit two's
