@@ -27,6 +27,7 @@ using GalneNix.VideoCall.Services;
 using GalneNix.ViewModels;
 using Telecare.VideoCall;
 using Uri = Android.Net.Uri;
+using IPlatformRingtoneService = Telravio.Mobile.Audio.Services.IPlatformRingtoneService;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
 
@@ -37,7 +38,7 @@ namespace GalneNix.Droid
     /// declines, or the timeout closes it.
     /// </summary>
     [Activity(Theme = "@android:style/Theme.Holo.NoActionBar.Fullscreen", Label = "IncomingCallActivity")]
-    public class IncomingCallActivity : Activity
+    public class IncomingCallActivity : Android.App.Activity
     {
         private IPlatformRingtoneService _ringtoneService;
         private IPlatformVibrationService _vibrationService;

@@ -21,7 +21,7 @@ using GalneNix.Messages;
 using Xamarin.Forms;
 
 using Autofac;
-using AppContainer = GalneNix.Packages.AppContainer;
+using AppContainer = GalneNix.AppContainer;
 using GalneNix.Droid.Widgets;
 
 using Android.OS;
@@ -43,7 +43,6 @@ using Android.Preferences;
 using Android.Support.V7.App;
 using Android.Support.V4.App;
 using Foundation.Core.BusinessLayer.Configuration;
-using GalneNix.Queries;
 using GalneNix.Resources;
 using Org.Json;
 using GalneNix.Enums;
@@ -103,7 +102,7 @@ namespace GalneNix.Droid
 
         private static void RegisterPlatformDependencies(ContainerBuilder containerBuilder)
         {
-            Bootstrapper.Init(containerBuilder);
+            Bootstrapper.Bootstrapper.Init(containerBuilder);
         }
 
         private void HandleReceivedVoipCallIntent()
@@ -135,7 +134,7 @@ namespace GalneNix.Droid
 
         private void CoreInitialized()
         {
-            GalneNix.Packages.AppContainer.Container.Resolve<IAdjustService>().Init();
+            GalneNix.AppContainer.Container.Resolve<IAdjustService>().Init();
             SetActivityStatusSharedPreference(true);
 
             TurnOnBlutooth();
@@ -171,6 +170,11 @@ namespace GalneNix.Droid
             if (requestCode == 3)
             {
                 PairingProcessPageRenderer.OnPermissionResultStatic(requestCode, permissions, grantResults);
+            }
+
+            if (requestCode == 100)
+            {
+                TeleCare.Hi.Droid.Services.SharedPairingChannel.OnPermissionResultStatic(requestCode, permissions, grantResults);
             }
         }
 
@@ -236,7 +240,7 @@ namespace GalneNix.Droid
             // Only the first AfterInitialization after a VoIP intent counts; the action check
             // stops a later lifecycle event from replaying a call whose intent was already handled
             // or cleared.
-            if (lifeCycleEvent != Enums.LifeCycleEvent.AfterInitialization || !Intent.Action.Equals(VOIP_PAYLOAD_CONSUMED))
+            if (lifeCycleEvent != Enums.LifeCycleEvent.Initialized || !Intent.Action.Equals(VOIP_PAYLOAD_CONSUMED))
             {
                 return;
             }
@@ -357,12 +361,12 @@ namespace GalneNix.Droid
             // Maps each push type to its handler; OnMessageReceived indexes this directly.
             _actionForPushMessage = new Dictionary<PushNotificationType, Action<Bundle>>
             {
-                {PushNotificationType.Program, OnReceivedProgramPush},
-                {PushNotificationType.Preset, OnReceivedPresetPush},
+                {PushNotificationType.ActivateProgram, OnReceivedProgramPush},
+                {PushNotificationType.ActivateSetting, OnReceivedPresetPush},
                 {PushNotificationType.Chat, OnReceivedChatPush},
-                {PushNotificationType.FineTuning, OnReceivedNetworkProgramPush},
-                {PushNotificationType.VOIP, OnReceivedVOIPPush },
-                {PushNotificationType.JourneyStart, OnReceivedJourneyStartPush }
+                {PushNotificationType.CxxRemoteFitting, OnReceivedNetworkProgramPush},
+                {PushNotificationType.VoIP, OnReceivedVOIPPush },
+                {PushNotificationType.JourneyStarted, OnReceivedJourneyStartPush }
             };
         }
 
@@ -414,7 +418,7 @@ namespace GalneNix.Droid
 
                 if (GalneNixApp.IsInForeground)
                 {
-                    HandlePush(PushNotificationType.VOIP, payload);
+                    HandlePush(PushNotificationType.VoIP, payload);
                 }
                 else
                 {
@@ -432,7 +436,7 @@ namespace GalneNix.Droid
 
             if (GalneNixApp.IsInForeground)
             {
-                HandlePush(PushNotificationType.JourneyStart, msg);
+                HandlePush(PushNotificationType.JourneyStarted, msg);
             }
             else
             {
@@ -490,9 +494,9 @@ namespace GalneNix.Droid
                 return;
             }
 
-            HandlePush(PushNotificationType.Preset, (string)pushedDictionary.GetString(Constants.SettingKeyInNotification));
+            HandlePush(PushNotificationType.ActivateSetting, (string)pushedDictionary.GetString(Constants.SettingKeyInNotification));
             var pushMessage = pushedDictionary.GetString(Constants.MessageKeyInNotification);
-            OnReceivedFittingPush((string)pushedDictionary.GetString(Constants.SettingKeyInNotification), PushNotificationType.Preset, pushMessage);
+            OnReceivedFittingPush((string)pushedDictionary.GetString(Constants.SettingKeyInNotification), PushNotificationType.ActivateSetting, pushMessage);
         }
 
         private void OnReceivedProgramPush(Bundle pushedDictionary)
@@ -501,10 +505,10 @@ namespace GalneNix.Droid
             {
                 return;
             }
-            HandlePush(PushNotificationType.Program, pushedDictionary.GetString(Constants.ProgramKeyInNotification));
+            HandlePush(PushNotificationType.ActivateProgram, pushedDictionary.GetString(Constants.ProgramKeyInNotification));
             // Program pushes always show the fixed program-reset text rather than any message in
             // the bundle.
-            OnReceivedFittingPush((string)pushedDictionary.GetString(Constants.ProgramKeyInNotification), PushNotificationType.Program, AppResources.TextNotificationProgramReset);
+            OnReceivedFittingPush((string)pushedDictionary.GetString(Constants.ProgramKeyInNotification), PushNotificationType.ActivateProgram, AppResources.TextNotificationProgramReset);
         }
 
         // Copies every bundle entry into JSON; entries JSONObject rejects are skipped silently.
@@ -523,11 +527,11 @@ namespace GalneNix.Droid
 
             if(GalneNixApp.IsInForeground)
             {
-                HandlePush(PushNotificationType.FineTuning, jsonObject);
+                HandlePush(PushNotificationType.CxxRemoteFitting, jsonObject);
             }
             else
             {
-                HandlePush(PushNotificationType.FineTuning, jsonObject);
+                HandlePush(PushNotificationType.CxxRemoteFitting, jsonObject);
             }
         }
 

@@ -28,8 +28,8 @@ namespace GalneNix.Droid
         {
             _actionForPushMessage = new Dictionary<PushNotificationType, Action<Bundle>>
             {
-                { PushNotificationType.Program, OnReceivedProgramPush },
-                { PushNotificationType.Preset, OnReceivedPresetPush },
+                { PushNotificationType.ActivateProgram, OnReceivedProgramPush },
+                { PushNotificationType.ActivateSetting, OnReceivedPresetPush },
                 { PushNotificationType.Chat, OnReceivedChatPush },
                 { PushNotificationType.VoIP, OnReceivedVOIPPush }
             };
@@ -108,10 +108,10 @@ namespace GalneNix.Droid
             }
             // The setting is processed in every case; the notification below is added only in the
             // background.
-            HandlePush(PushNotificationType.Preset, paramUri);
+            HandlePush(PushNotificationType.ActivateSetting, paramUri);
 
             var messageResourceText = pushedDictionary.GetString(Constants.MessageKeyInNotification);
-            OnReceivedFittingPush(paramUri, PushNotificationType.Preset, messageResourceText);
+            OnReceivedFittingPush(paramUri, PushNotificationType.ActivateSetting, messageResourceText);
         }
 
         private void OnReceivedProgramPush(Bundle pushedDictionary)
@@ -121,10 +121,10 @@ namespace GalneNix.Droid
             {
                 return;
             }
-            HandlePush(PushNotificationType.Program, paramUri);
+            HandlePush(PushNotificationType.ActivateProgram, paramUri);
 
             var messageResourceText = pushedDictionary.GetString(Constants.MessageKeyInNotification);
-            OnReceivedFittingPush(paramUri, PushNotificationType.Program, messageResourceText);
+            OnReceivedFittingPush(paramUri, PushNotificationType.ActivateProgram, messageResourceText);
         }
 
         private void OnReceivedFittingPush(string paramUri, PushNotificationType type, string messageResourceText)

@@ -33,6 +33,8 @@ using Xamarin.Forms;
 using Connection = VALMEBEX.IceLink.Connection;
 using VideoStream = VALMEBEX.IceLink.VideoStream;
 using Log = VALMEBEX.IceLink.Log;
+using IHiCommunicationNotifier = GalneNix.Services.IHiCommunicationNotifier;
+using HiCommunicationStatus = TeleCare.Models.HiCommunicationStatus;
 
 // Since our VideoView will display the ContainerView, we nede access to the activity to obtain the layout.
 // The app class itself is not accessible, so we need to hook up into the OnCreate.
@@ -100,7 +102,7 @@ namespace Telecare.VideoCall
             // While hearing-instrument communication is active, audio is muted both ways. Any
             // other status unmutes both and overrides the user's own mute. The event is ignored
             // until both media objects exist.
-            if (object.Equals(type, TeleCare.Hi.Types.HiCommunicationType.Active))
+            if (object.Equals(type, GalneNix.Enums.HiCommunicationType.Sending))
             {
                 _localMedia.AudioMuted = true;
                 _remoteMedia.AudioMuted = true;
@@ -175,11 +177,11 @@ namespace Telecare.VideoCall
             }
         }
 
-        public static void OnPermissionResultStatic(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        public static bool OnPermissionResultStatic(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             // Forwards to the most recently constructed instance, because the constructor
             // overwrites _instance each time.
-            _instance.OnPermissionResult(requestCode, permissions, grantResults);
+            return _instance.OnPermissionResult(requestCode, permissions, grantResults);
         }
 
         /// <summary>
@@ -188,7 +190,7 @@ namespace Telecare.VideoCall
         /// <param name="requestCode"></param>
         /// <param name="permissions"></param>
         /// <param name="grantResults"></param>
-        public void OnPermissionResult(int requestCode, string[] permissions,
+        public bool OnPermissionResult(int requestCode, string[] permissions,
             [GeneratedEnum] Permission[] grantResults)
         {
             var havePermissionToSomeRecordAudio = false;
@@ -239,8 +241,10 @@ namespace Telecare.VideoCall
                     //kills our bidirectional connectivity 
                     //so in this case we'll return negative
                     EndCall(false);
+                    return false;
                 }
             }
+            return true;
         }
 
         public bool EndCall(bool fromRemote)
@@ -465,7 +469,7 @@ namespace Telecare.VideoCall
             var audioStream = CreateAudioStream();
             var videoStream = CreateVideoStream();
 
-            _connectionToPeer = new Connection(new VALMEBEX.IceLink.Stream[] {audioStream, videoStream})
+            _connectionToPeer = new Connection(IsOnlyAudioStreamInAudioCall && !_joinConferenceArgs.IsVideoCall ? new VALMEBEX.IceLink.Stream[] {audioStream} : new VALMEBEX.IceLink.Stream[] {audioStream, videoStream})
             {
                 LocalDtlsCertificate = _dtlsCertificate
             };
@@ -874,6 +878,7 @@ namespace Telecare.VideoCall
         }
 
         public bool IsVideoCall { get; private set; }
+        public bool IsOnlyAudioStreamInAudioCall { get; set; }
         public object BackgroundCallActivityContext { get; set; }
     }
 }

@@ -7,6 +7,9 @@ namespace BluetoothLE.Droid.ApplicationLayer.Uitilities
         /// </summary>
         Unknown,
         On,
-        Off
+        Off,
+        LocationSettingsStatusSuccess,
+        LocationSettingsStatusResolutionRequired,
+        LocationSettingsStatusInadequate
     }
 }

@@ -58,7 +58,15 @@ namespace GalneNix.Droid.Bootstrapper
         {
             // Base registrations come first so the platform types below are registered after them.
             base.RegisterAppClasses(containerBuilder);
+            Init(containerBuilder);
+        }
 
+        /// <summary>
+        /// The platform registrations, on the builder given: MainActivity runs it on the AppSetup's builder before the
+        /// container is built. It registers neither the app's shared classes nor builds.
+        /// </summary>
+        public static void Init(ContainerBuilder containerBuilder)
+        {
             // The SingleInstance services keep one shared instance for the whole app. The others
             // get a new instance for each resolve.
             containerBuilder.RegisterType<AdjustService>().As<IAdjustService>().SingleInstance();
@@ -87,15 +95,29 @@ namespace GalneNix.Droid.Bootstrapper
             containerBuilder.Register<Plugin.BLE.Abstractions.Contracts.IBluetoothLE>(c => Plugin.BLE.CrossBluetoothLE.Current).As<Plugin.BLE.Abstractions.Contracts.IBluetoothLE>().SingleInstance();
             containerBuilder.RegisterType<OSSettingsService>().As<IOSSettingsService>().SingleInstance();
 
-            // Registers on AutofacContainer.ContainerBuilder rather than the builder passed in, so
-            // those two must refer to the same builder, or the culture service is lost.
-            SetupCultureService();
+            SetupCultureService(containerBuilder);
 
+            // The platform classes the app's services and screens resolve.
+            containerBuilder.RegisterType<DroidRingtoneService>().As<Telravio.Mobile.Audio.Services.IPlatformRingtoneService>();
+            containerBuilder.RegisterType<DroidVibrationService>().As<IPlatformVibrationService>();
+            containerBuilder.RegisterType<DroidAlertService>().As<IAlertService>();
+            containerBuilder.RegisterType<AndroidLocalNotificationService>().As<ILocalNotificationService>();
+            containerBuilder.RegisterType<BackgroundExecutionService>().As<IBackgroundExecutionService>().SingleInstance();
+            containerBuilder.RegisterType<Telecare.VideoCall.IcelinkVideoComponent>().As<Telecare.VideoCall.IVideoCallComponent>().SingleInstance();
+            containerBuilder.RegisterType<BluetoothLE.Droid.DataLayer.AndroidBleAdapter>().As<BluetoothLE.Core.BusinessLayer.Communication.IAndroidBleAdapter>().SingleInstance();
+            containerBuilder.RegisterType<BluetoothLE.Droid.ApplicationLayer.PairingManager.AndroidPairingManager>().As<BluetoothLE.Core.BusinessLayer.PairingManager.IAndroidPairingManager>().SingleInstance();
+            containerBuilder.RegisterType<BluetoothLE.Droid.ApplicationLayer.Manager.GoogleLocationApiClientManager>().As<BluetoothLE.Droid.ApplicationLayer.Manager.IGoogleLocationApiClientManager>().SingleInstance();
+            containerBuilder.RegisterType<Foundation.Droid.ApplicationLayer.Logger.InsightsLog>().As<Foundation.Core.BusinessLayer.Logger.IInsightsLog>().SingleInstance();
+            containerBuilder.RegisterType<TeleCare.Hi.Droid.Services.SharedPairingChannel>().As<TeleCare.Hi.Services.ISharedPairingChannel>().SingleInstance();
+            containerBuilder.RegisterType<TeleCare.Hi.Droid.Services.ToneGeneratorService>().As<TeleCare.Hi.Services.IToneGeneratorService>().SingleInstance();
+            // The acoustic layer plays its tones through the phone's speaker.
+            containerBuilder.RegisterInstance(ARC.Droid.Player.Instance).As<ARC.Core.IPlayer>();
+
+            RegisterAppDatabase(containerBuilder);
         }
 
-        void SetupCultureService()
+        static void SetupCultureService(ContainerBuilder containerBuilder)
         {
-            var containerBuilder = AutofacContainer.ContainerBuilder;
             // Every culture known to the runtime is passed to DroidCultureService as its
             // IEnumerable<CultureInfo> constructor argument.
             var cultureInfos = CultureInfo.GetCultures(CultureTypes.AllCultures);
@@ -108,6 +130,12 @@ namespace GalneNix.Droid.Bootstrapper
         /// the builder afterwards never reaches IoCContainer.
         /// </summary>
         public override void InitializeAppDatabase()
+        {
+            RegisterAppDatabase(AutofacContainer.ContainerBuilder);
+            AutofacContainer.IoCContainer = AutofacContainer.ContainerBuilder.Build();
+        }
+
+        static void RegisterAppDatabase(ContainerBuilder containerBuilder)
         {
             // Same file name and folder as the foundation and Bluetooth LE databases, so all
             // layers share one SQLite file.
@@ -123,10 +151,7 @@ namespace GalneNix.Droid.Bootstrapper
                 return connectionWithLock;
             });
 
-
-            var containerBuilder = AutofacContainer.ContainerBuilder;
             containerBuilder.RegisterInstance(asyncConnection).As<SQLiteAsyncConnection>().SingleInstance();
-            AutofacContainer.IoCContainer = containerBuilder.Build();
         }
 
 

@@ -28,7 +28,7 @@ namespace GalneNix.Droid.Widgets
                 // DrawChild takes effect.
                 if ((int) Build.VERSION.SdkInt < 21)
                 {
-                    SetLayerType(LayerType.Software, null);
+                    SetLayerType(Android.Views.LayerType.Software, null);
                 }
             }
         }

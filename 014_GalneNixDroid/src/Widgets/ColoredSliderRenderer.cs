@@ -7,6 +7,8 @@ namespace GalneNix.Droid.Widgets
     using Android.Graphics;
     using GalneNix.Widgets;
     using SliderRenderer = Xamarin.Forms.Platform.Android.SliderRenderer;
+    using Slider = Xamarin.Forms.Slider;
+    using Color = Xamarin.Forms.Color;
 
     /// <summary>
     /// Tints the slider track with MaximumBarColor and the thumb with HandleColor.

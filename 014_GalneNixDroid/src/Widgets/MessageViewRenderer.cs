@@ -143,7 +143,7 @@ namespace GalneNix.Droid.Widgets
                 var recCanvas = new Canvas( bmp );
                 var paint = new Paint();
 
-                var src = new Rect(0, 0, bitmap.Width, bitmap.Height);
+                var src = new Android.Graphics.Rect(0, 0, bitmap.Width, bitmap.Height);
 
                 // Integer division: a 101x81 bitmap gives 81 / 2 = 40, then 40 - 5 = 35, centred
                 // at (50, 40).

@@ -43,8 +43,8 @@ namespace Telravio.Mobile.Droid.Audio.Services
             var volume = CreateVolumeFromPlatformVolume(VolumeChangeObserver.GetVolumeInPercentage());
 
             var speakerStatusChange = HeadsetPluggedBroadcastReceiver.IsHeadsetConnected()
-                ? SpeakerStatusChange.NewPlatformDevice
-                : SpeakerStatusChange.DeviceRemoved;
+                ? SpeakerStatusChange.HeadphonePluggedIn
+                : SpeakerStatusChange.HeadphonePluggedOut;
 
             // This snapshot is built once and never updated, so later volume or headset changes do
             // not change what RegisterForSpeakerStatusChanged returns.
@@ -72,7 +72,7 @@ namespace Telravio.Mobile.Droid.Audio.Services
 
             var speakerStatus = new SpeakerStatusBuilder()
                 .WithPlatform(EnumPlatform.Android)
-                .WithStatusChange(SpeakerStatusChange.AdjustedVolume)
+                .WithStatusChange(SpeakerStatusChange.Volume)
                 .WithVolume(volumeAsPercentage)
                 .Build();
 
@@ -90,8 +90,8 @@ namespace Telravio.Mobile.Droid.Audio.Services
         public void OnHeadsetPluggedChangedCallback(bool headsetConnected)
         {
             var speakerStatusChange = headsetConnected
-                ? SpeakerStatusChange.NewPlatformDevice
-                : SpeakerStatusChange.DeviceRemoved;
+                ? SpeakerStatusChange.HeadphonePluggedIn
+                : SpeakerStatusChange.HeadphonePluggedOut;
 
             var speakerStatus = new SpeakerStatusBuilder()
                 .WithPlatform(EnumPlatform.Android)

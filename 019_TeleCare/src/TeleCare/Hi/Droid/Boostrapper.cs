@@ -2,8 +2,8 @@ using System.IO;
 using ARC.Core;
 using Telravio.Core.MVVM;
 using SQLite.Net.Platform.XamarinAndroid;
-using TeleCare.Hi.Core.Services;
-using TeleCare.Hi.Ble.Services;
+using BluetoothLE.Core.BusinessLayer.Manager;
+using BluetoothLE.Core.BusinessLayer.Communication;
 using TeleCare.Hi.Droid.Services;
 using System;
 

@@ -1,4 +1,4 @@
-using TeleCare.Hi.Ble.Services;
+using BluetoothLE.Core.BusinessLayer.Communication;
 
 namespace TeleCare.Hi.Droid.Services
 {

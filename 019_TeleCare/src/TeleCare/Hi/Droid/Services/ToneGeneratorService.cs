@@ -12,7 +12,7 @@ namespace TeleCare.Hi.Droid.Services
     /// </summary>
     public class ToneGeneratorService : AbstractToneGeneratorService
     {
-        public ToneGeneratorService (IPairingChannelService pairingChannelService, ISpeakerStatusChangedNotifier speakerStatusChangedNotifier) : base(Player.Instance, pairingChannelService, speakerStatusChangedNotifier)
+        public ToneGeneratorService (IPairingChannelService pairingChannelService, ISpeakerStatusChangedNotifier speakerStatusChangedNotifier) : base(ARC.Droid.Player.Instance, pairingChannelService, speakerStatusChangedNotifier)
         {
         }
     }
