@@ -6,7 +6,7 @@ namespace GalneNix.Widgets
     /// Slider that carries colours for the filled track, the unfilled track and the thumb. This
     /// class only stores them; whatever draws the slider has to read them.
     /// </summary>
-    public class ColoredSlider : Slider
+    public class ColoredSlider : Xamarin.Forms.Slider
     {
         /// <summary>
         /// The default is default(Color), not a real colour. Code that draws the slider has to
