@@ -20,6 +20,7 @@ namespace Android.App
         StartResolutionForResult,
         StartService,
         Notify,
+        CancelNotification,
         RequestPermissions,
         Toast,
         Dialog,
@@ -36,6 +37,7 @@ namespace Android.App
         PlayAudioTrack,
         OpenUri,
         QuitApplication,
+        CreateBond,
     }
 
     // One thing the app asked of the system.
@@ -60,14 +62,15 @@ namespace Android.App
         // StartActivity*, StartService, RegisterReceiver (null), a PendingIntent sent (as StartActivity).
         public Intent Intent { get; internal set; }
 
-        // StartActivityForResult / StartResolutionForResult / RequestPermissions: the request code; Notify: the notification id.
+        // StartActivityForResult / StartResolutionForResult / RequestPermissions: the request code; Notify and
+        // CancelNotification: the notification id.
         public int RequestCode { get; internal set; }
 
         public Notification Notification { get; internal set; }
 
         public string[] Permissions { get; internal set; }
 
-        // Toast text, dialog title and message, URI, ringtone, volume ...
+        // Toast text, dialog title and message, URI, ringtone, volume, the device CreateBond bonds ...
         public string Text { get; internal set; }
 
         // The receiver, content observer, dialog or pending intent the call is about.
@@ -80,9 +83,9 @@ namespace Android.App
             {
                 parts.Add("from=" + Caller.GetType().Name);
             }
-            if (Kind == CallKind.Notify || Kind == CallKind.StartActivityForResult || Kind == CallKind.StartResolutionForResult || Kind == CallKind.RequestPermissions)
+            if (Kind == CallKind.Notify || Kind == CallKind.CancelNotification || Kind == CallKind.StartActivityForResult || Kind == CallKind.StartResolutionForResult || Kind == CallKind.RequestPermissions)
             {
-                parts.Add((Kind == CallKind.Notify ? "id=" : "code=") + RequestCode);
+                parts.Add((Kind == CallKind.Notify || Kind == CallKind.CancelNotification ? "id=" : "code=") + RequestCode);
             }
             if (Intent != null)
             {

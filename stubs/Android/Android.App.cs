@@ -356,6 +356,12 @@ namespace Android.App
         {
             ActivityHost.Record(new PlatformCall(CallKind.Notify, null) { RequestCode = id, Notification = notification, Target = notification?.ContentIntent });
         }
+
+        // Takes the notification with that id out of the shade: recorded (as CancelNotification) for the host.
+        public void Cancel(int id)
+        {
+            ActivityHost.Record(new PlatformCall(CallKind.CancelNotification, null) { RequestCode = id });
+        }
     }
 
     public sealed class PendingIntent : Java.Lang.Object

@@ -127,6 +127,12 @@ namespace Android.Content
 
         public string GetStringExtra(string name) => _extras?.GetString(name);
 
+        public Intent PutExtra(string name, int value)
+        {
+            (_extras ?? (_extras = new Bundle())).PutInt(name, value);
+            return this;
+        }
+
         public Intent PutExtra(string name, string value)
         {
             (_extras ?? (_extras = new Bundle())).PutString(name, value);

@@ -1,7 +1,11 @@
 // Stand-in for Google Play Services (Xamarin.GooglePlayServices.*): availability (Success unless the host says
 // otherwise), GCM (tokens made up here; no message ever arrives by itself: the host calls
-// GcmListenerService.OnMessageReceived), and the location-settings resolution (recorded in ActivityHost).
+// GcmListenerService.OnMessageReceived), the API client (connects when Play services are available), the
+// location-settings check (Success unless the host sets LocationServices.SettingsStatusCode) and its resolution
+// (recorded in ActivityHost).
 using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -51,11 +55,77 @@ namespace Android.Gms.Common
 
 namespace Android.Gms.Common.Apis
 {
-    public sealed class Statuses : Java.Lang.Object
+    // One Play services API a client can be built with (LocationServices.API ...).
+    public sealed class Api : Java.Lang.Object
     {
-        internal Statuses()
+        internal Api(string name)
+        {
+            Name = name;
+        }
+
+        internal string Name { get; }
+
+        public override string ToString() => Name;
+    }
+
+    // The connection to Google Play services. Connect() connects at once when Play services are available
+    // (GoogleApiAvailability.Instance.AvailabilityResult is Success), else the client stays disconnected.
+    public class GoogleApiClient : Java.Lang.Object
+    {
+        private readonly List<Api> _apis;
+        private volatile bool _connected;
+
+        internal GoogleApiClient(List<Api> apis)
+        {
+            _apis = apis;
+        }
+
+        public virtual bool IsConnected => _connected;
+
+        public virtual void Connect()
+        {
+            _connected = Android.Gms.Common.GoogleApiAvailability.Instance.AvailabilityResult == Android.Gms.Common.ConnectionResult.Success;
+        }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            private readonly List<Api> _apis = new List<Api>();
+
+            public Builder(Context context)
+            {
+            }
+
+            public Builder AddApi(Api api)
+            {
+                _apis.Add(api);
+                return this;
+            }
+
+            public GoogleApiClient Build() => new GoogleApiClient(new List<Api>(_apis));
+        }
+    }
+
+    // com.google.android.gms.common.api.CommonStatusCodes (the codes the stand-in answers with).
+    public class CommonStatusCodes : Java.Lang.Object
+    {
+        public const int Success = 0;
+        public const int ResolutionRequired = 6;
+        public const int ApiNotConnected = 17;
+
+        protected CommonStatusCodes()
         {
         }
+    }
+
+    // com.google.android.gms.common.api.Status.
+    public sealed class Statuses : Java.Lang.Object
+    {
+        internal Statuses(int statusCode)
+        {
+            StatusCode = statusCode;
+        }
+
+        public int StatusCode { get; }
 
         // Shows the system's "turn on location" dialog: recorded; the host answers with Activity.PerformActivityResult.
         public void StartResolutionForResult(Activity activity, int requestCode)
@@ -67,13 +137,107 @@ namespace Android.Gms.Common.Apis
 
 namespace Android.Gms.Location
 {
-    public sealed class LocationSettingsResult : Java.Lang.Object
+    using Android.Gms.Common.Apis;
+
+    public static class LocationServices
     {
-        internal LocationSettingsResult()
+        public static Api API { get; } = new Api("LocationServices.API");
+
+        public static ISettingsApi SettingsApi { get; } = new SettingsClient();
+
+        // Not Android API: what the location-settings check answers (LocationSettingsStatusCodes: 0 Success,
+        // 6 ResolutionRequired (the user can switch location on in the system dialog), 8502 SettingsChangeUnavailable).
+        public static int SettingsStatusCode { get; set; } = LocationSettingsStatusCodes.Success;
+
+        private sealed class SettingsClient : Java.Lang.Object, ISettingsApi
+        {
+            // A client that is not connected gets ApiNotConnected, as a check queued on a failed connection does.
+            public Task<LocationSettingsResult> CheckLocationSettingsAsync(GoogleApiClient client, LocationSettingsRequest locationSettingsRequest)
+            {
+                var statusCode = client != null && client.IsConnected ? SettingsStatusCode : CommonStatusCodes.ApiNotConnected;
+                return Task.FromResult(new LocationSettingsResult(statusCode));
+            }
+        }
+    }
+
+    public interface ISettingsApi
+    {
+        Task<LocationSettingsResult> CheckLocationSettingsAsync(GoogleApiClient client, LocationSettingsRequest locationSettingsRequest);
+    }
+
+    public sealed class LocationRequest : Java.Lang.Object
+    {
+        public const int PriorityBalancedPowerAccuracy = 102;
+
+        private LocationRequest()
         {
         }
 
-        public Android.Gms.Common.Apis.Statuses Status { get; } = new Android.Gms.Common.Apis.Statuses();
+        internal int Priority { get; private set; } = PriorityBalancedPowerAccuracy;
+
+        public static LocationRequest Create() => new LocationRequest();
+
+        public LocationRequest SetPriority(int priority)
+        {
+            Priority = priority;
+            return this;
+        }
+    }
+
+    public sealed class LocationSettingsRequest : Java.Lang.Object
+    {
+        private LocationSettingsRequest(IList<LocationRequest> locationRequests, bool alwaysShow)
+        {
+            LocationRequests = locationRequests;
+            AlwaysShow = alwaysShow;
+        }
+
+        internal IList<LocationRequest> LocationRequests { get; }
+
+        internal bool AlwaysShow { get; }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            private readonly List<LocationRequest> _requests = new List<LocationRequest>();
+            private bool _alwaysShow;
+
+            public Builder()
+            {
+            }
+
+            public Builder AddLocationRequest(LocationRequest request)
+            {
+                _requests.Add(request);
+                return this;
+            }
+
+            public Builder SetAlwaysShow(bool show)
+            {
+                _alwaysShow = show;
+                return this;
+            }
+
+            public LocationSettingsRequest Build() => new LocationSettingsRequest(_requests.ToArray(), _alwaysShow);
+        }
+    }
+
+    public sealed class LocationSettingsStatusCodes : CommonStatusCodes
+    {
+        public const int SettingsChangeUnavailable = 8502;
+
+        private LocationSettingsStatusCodes()
+        {
+        }
+    }
+
+    public sealed class LocationSettingsResult : Java.Lang.Object
+    {
+        internal LocationSettingsResult(int statusCode)
+        {
+            Status = new Statuses(statusCode);
+        }
+
+        public Statuses Status { get; }
     }
 }
 

@@ -77,6 +77,8 @@ namespace Android.OS
             }
         }
 
+        public void PutInt(string key, int value) => Put(key, value);
+
         public void PutString(string key, string value) => Put(key, value);
 
         private void Put(string key, object value)

@@ -146,6 +146,33 @@ namespace Android.Views
             }
         }
 
+        public int ChildCount
+        {
+            get
+            {
+                lock (_children)
+                {
+                    return _children.Count;
+                }
+            }
+        }
+
+        public View GetChildAt(int index)
+        {
+            lock (_children)
+            {
+                return index >= 0 && index < _children.Count ? _children[index] : null;
+            }
+        }
+
+        public void RemoveView(View view)
+        {
+            lock (_children)
+            {
+                _children.Remove(view);
+            }
+        }
+
         protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime) => false;
     }
 

@@ -18,6 +18,8 @@ namespace Plugin.BLE
         private readonly object _deliveryLock = new object();
         private Task _deliveries = Task.CompletedTask;
         private volatile DeviceState _state = DeviceState.Disconnected;
+        private volatile bool _paired;
+        private object _nativeDevice;
 
         public Device(Guid id, string name, int rssi, bool paired, IList<AdvertisementRecord> advertisementRecords,
             IList<Guid> advertisedServices, IList<Service> services, IList<Answer> answers)
@@ -25,7 +27,7 @@ namespace Plugin.BLE
             Id = id;
             Name = name;
             Rssi = rssi;
-            Paired = paired;
+            _paired = paired;
             AdvertisementRecords = advertisementRecords;
             AdvertisedServices = advertisedServices;
             Services = services;
@@ -49,8 +51,30 @@ namespace Plugin.BLE
 
         internal Adapter Adapter { get; set; }
 
-        /// <summary>Bonded with the phone's OS, so GetSystemConnectedOrPairedDevices lists it while disconnected.</summary>
-        internal bool Paired { get; }
+        /// <summary>
+        /// Bonded with the phone's OS, so GetSystemConnectedOrPairedDevices lists it while disconnected. The devices
+        /// file gives the first value; a bond made through the platform (NativeDevices.SetBonded) sets it.
+        /// </summary>
+        internal bool Paired
+        {
+            get { return _paired; }
+            set { _paired = value; }
+        }
+
+        public object NativeDevice
+        {
+            get
+            {
+                lock (_deliveryLock)
+                {
+                    if (_nativeDevice == null)
+                    {
+                        _nativeDevice = NativeDevices.Factory?.Invoke(this);
+                    }
+                    return _nativeDevice ?? this;
+                }
+            }
+        }
 
         internal IList<Guid> AdvertisedServices { get; }
         internal IList<Service> Services { get; }

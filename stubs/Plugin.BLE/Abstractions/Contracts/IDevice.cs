@@ -14,6 +14,12 @@ namespace Plugin.BLE.Abstractions.Contracts
         DeviceState State { get; }
         IList<AdvertisementRecord> AdvertisementRecords { get; }
 
+        /// <summary>
+        /// The platform's own object for the device (on Android a BluetoothDevice). Here: what the platform stand-in
+        /// makes for it (NativeDevices.Factory), else the radio's own device object.
+        /// </summary>
+        object NativeDevice { get; }
+
         /// <summary>The GATT service with this id, or null when the device has none (or is not connected).</summary>
         Task<IService> GetServiceAsync(Guid id, CancellationToken cancellationToken = default);
 
