@@ -26,6 +26,7 @@ namespace Foundation.Droid.ApplicationLayer.Bootstrapper
             containerBuilder.RegisterType<Logger>().As<ILogger>().SingleInstance();
             containerBuilder.RegisterType<AppCenterTracker>().As<IAppCenterTracker>().SingleInstance();
             containerBuilder.RegisterType<InsightsHelper>().SingleInstance();
+            containerBuilder.RegisterType<Foundation.Core.BusinessLayer.Commands.CommandUtils>().SingleInstance();
             containerBuilder.RegisterType<Timer>().As<ITimer>();
         }
 
