@@ -27,6 +27,26 @@ namespace GalneNix.Tests
             return activity;
         }
 
+        // Signs in with a web code as the onboarding's connect step does, and loads the journey.
+        public static void SignIn(string webCode = "ABC123")
+        {
+            Wait(App.Locator.Resolve<IAuthBackendService>().LoginWithWebCodeAndStoreCredentials(webCode));
+            Wait(App.Locator.Resolve<IJourneyDataService>().GetJourneyOnlineAsync());
+        }
+
+        // Waits for the app's work while the main thread goes on, as it does on the phone.
+        public static T Wait<T>(System.Threading.Tasks.Task<T> task)
+        {
+            Pump(() => task.IsCompleted, 30);
+            return task.Result;
+        }
+
+        public static void Wait(System.Threading.Tasks.Task task)
+        {
+            Pump(() => task.IsCompleted, 30);
+            task.Wait();
+        }
+
         public static void Pump(Func<bool> until, int seconds = 10)
         {
             if (!ActivityHost.PumpUntil(until, TimeSpan.FromSeconds(seconds)))

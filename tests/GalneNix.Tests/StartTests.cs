@@ -6,12 +6,20 @@ using Xunit;
 
 namespace GalneNix.Tests
 {
+    [Collection("app")]
     public class StartTests
     {
+        private readonly RunningApp _app;
+
+        public StartTests(RunningApp app)
+        {
+            _app = app;
+        }
+
         [Fact]
         public void ALauncherTapBuildsTheAppAndShowsTheFirstPage()
         {
-            var activity = AppStart.Launch("http://127.0.0.1:9");
+            var activity = _app.Activity;
 
             Assert.Same(activity.FormsApplication, App.Instance);
             Assert.True(App.Locator.Resolve<ILifeCycleService>().IsInitialized());
