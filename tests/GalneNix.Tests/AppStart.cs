@@ -22,7 +22,9 @@ namespace GalneNix.Tests
             preferences.PutString("UserDefinedBackendUrl", backendUrl);
             preferences.Commit();
 
+            var context = System.Threading.SynchronizationContext.Current;
             var activity = ActivityHost.Launch<MainActivity>(intent);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             Pump(() => App.Locator != null && App.Locator.Resolve<ILifeCycleService>().IsInitialized(), 30);
             return activity;
         }
@@ -47,9 +49,14 @@ namespace GalneNix.Tests
             task.Wait();
         }
 
+        // The test's thread is the main thread while it pumps; it gives the test runner its own context back, else the
+        // runner's continuations would wait in the main-thread queue that nobody pumps after the test.
         public static void Pump(Func<bool> until, int seconds = 10)
         {
-            if (!ActivityHost.PumpUntil(until, TimeSpan.FromSeconds(seconds)))
+            var context = System.Threading.SynchronizationContext.Current;
+            var reached = ActivityHost.PumpUntil(until, TimeSpan.FromSeconds(seconds));
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            if (!reached)
             {
                 throw new TimeoutException("The app did not get there in " + seconds + " s");
             }

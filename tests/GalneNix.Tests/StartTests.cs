@@ -1,5 +1,6 @@
 using System.Linq;
 using Android.App;
+using Android.Content;
 using GalneNix.Services;
 using GalneNix.Views;
 using Xunit;
@@ -25,6 +26,18 @@ namespace GalneNix.Tests
             Assert.True(App.Locator.Resolve<ILifeCycleService>().IsInitialized());
             AppStart.Pump(() => App.Instance.MainPage is Xamarin.Forms.NavigationPage);
             Assert.IsType<OnBoardingPage>(((Xamarin.Forms.NavigationPage)App.Instance.MainPage).RootPage);
+        }
+
+        [Fact]
+        public void AChatLinkOpensTheChatWithTheAudiologist()
+        {
+            _app.SignIn();
+
+            // As Android delivers a link to the running single-task activity.
+            _app.Activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse("x-brivivia-telecare://chat")));
+
+            AppStart.Pump(() => App.Instance.MainPage is Xamarin.Forms.NavigationPage navigation
+                && navigation.Navigation.NavigationStack.Concat(navigation.Navigation.ModalStack).OfType<ChatPage>().Any(), 20);
         }
     }
 }
