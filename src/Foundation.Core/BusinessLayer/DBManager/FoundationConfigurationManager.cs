@@ -40,7 +40,8 @@ namespace Foundation.Core.BusinessLayer.DBManager
         public bool IsBinuaralPairing { get { return Get<bool>(); } set { Set(value); } }
         public bool IsFitBitZoneEnabled { get { return Get<bool>(); } set { Set(value); } }
         public bool IsHiInRfState { get { return Get<bool>(); } set { Set(value); } }
-        public bool ActualHiRfState { get { return Get<bool>(); } set { Set(value); } }
+        // The aids' radio is on until flight mode switches it off (FlightModeManager).
+        public bool ActualHiRfState { get { return Get(true); } set { Set(value); } }
         public bool IsReceiverMuted { get { return Get<bool>(); } set { Set(value); } }
         public byte LowBatteryInterval { get { return Get<byte>(); } set { Set(value); } }
     }
