@@ -22,25 +22,25 @@ namespace GalneNix
         }
 
         /// <summary>
-        /// Acoustic mode is entered for BluetoothDisabled (except on Android) and for every state
-        /// not listed here, so a new enum value defaults to acoustic mode.
+        /// Online mode is entered for every state not listed here (connected), so a new enum value
+        /// defaults to online mode.
         /// </summary>
         public void ConnectionChanged(EnumBleConnectionState connectionState)
         {
             switch (connectionState)
             {
                 // On Android a timeout leaves the current mode unchanged, and elsewhere it
-                // switches to online mode.
+                // switches to acoustic mode.
                 case EnumBleConnectionState.Timeout:
                     if (AppData.ApplicationPlatform != EnumPlatform.Android)
                     {
-                        HandleConnectionStateChange(false);
+                        HandleConnectionStateChange(true);
                     }
                     break;
 
                 case EnumBleConnectionState.NotConnected:
                 case EnumBleConnectionState.Disconnected:
-                    HandleConnectionStateChange(false);
+                    HandleConnectionStateChange(true);
                     break;
 
                 // On iOS the Disconnecting state is ignored, so only the later Disconnected state
@@ -48,7 +48,7 @@ namespace GalneNix
                 case EnumBleConnectionState.Disconnecting:
                     if (AppData.ApplicationPlatform != EnumPlatform.iOS)
                     {
-                        HandleConnectionStateChange(false);
+                        HandleConnectionStateChange(true);
                     }
                     break;
 
@@ -60,7 +60,7 @@ namespace GalneNix
                     break;
 
                 default:
-                    HandleConnectionStateChange(true);
+                    HandleConnectionStateChange(false);
                     break;
             }
         }
