@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using BluetoothLE.Core.BusinessLayer.Communication;
+using BluetoothLE.Core.BusinessLayer.Configuration;
+using BluetoothLE.Core.BusinessLayer.PairingManager;
+using Foundation.Core.BusinessLayer.Configuration;
+using GalneNix.ViewModels;
+using MyHearing.Core;
+using Plugin.BLE;
+using Telravio.Core.MVVM;
+using Telravio.Core.Navigation;
+using Xunit;
+
+namespace GalneNix.Tests
+{
+    // The screens' own jobs, on the running app signed in, each view model made as the app makes it.
+    [Collection("app")]
+    public class ScreenTests
+    {
+        private readonly RunningApp _app;
+
+        public ScreenTests(RunningApp app)
+        {
+            _app = app;
+            _app.SignIn();
+        }
+
+        // Made off the main thread, which keeps pumping meanwhile.
+        private static T Make<T>() where T : class
+        {
+            return AppStart.Wait(Task.Run(() => App.Locator.Resolve<T>()));
+        }
+
+        [Fact]
+        public void TheDeviceScreenSwitchesProgramAndVolumeOnTheHearingAids()
+        {
+            // Paired as the pairing screens do it: the phone's hearing aids, then the connection callback told.
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Wait(Task.Run(() =>
+                App.Locator.Resolve<IBlePairingManager>().Pair(CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices()))));
+            var connection = App.Locator.Resolve<IBleConnectionCallback>();
+            connection.ConnectionChanged(EnumBleConnectionState.Connected);
+            try
+            {
+                var control = AppStart.Wait(Task.Run(async () => await (await App.Locator.Resolve<PairedHis>().GetHi(EnumEarSide.Left)
+                    .GetServiceAsync(Guid.Parse(BluetoothLE.Core.BusinessLayer.Configuration.Services.TaltalinHi))).GetCharacteristicAsync(Guid.Parse(TaltalinHiService.AdvancedControlCommand))));
+                var device = Make<DeviceViewModel>();
+                device.NavigatedTo(null);
+                AppStart.Pump(() => device.ProgramPresetSelectionViewModel != null && device.VolumeSliderViewModel != null);
+
+                // Through SettingsService and DeviceAccess: the program switch (classifier 3) to program 2.
+                device.ProgramPresetSelectionViewModel.SelectedItem = device.ProgramPresetSelectionViewModel.Items.Single(s => s.Name == "Tinnitus");
+                AppStart.Pump(() => control.Value.SequenceEqual(new byte[] { 0x03, 0x01, 0x00, 0x00, 0x02 }));
+                device.VolumeSliderViewModel.Value = 5;
+                AppStart.Pump(() => control.Value.SequenceEqual(new byte[] { 0x01, 0x01, 0x00, 0x00, 0x05 }));
+            }
+            finally
+            {
+                // A failed connection falls back to commands as tones, as the app starts.
+                connection.ConnectionChanged(EnumBleConnectionState.Disconnected);
+                AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
+            }
+            Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
+        }
+
+        [Fact]
+        public void TheQuestionScreenPostsTheDaysRatingWithTheOptionPicked()
+        {
+            // As the journey screen does for a low rating of the day.
+            AppStart.Wait(App.Locator.Resolve<Services.IQuizService>().StartDailySatisfactionQuiz(1));
+            var question = Make<QuestionViewModel>();
+            var navigation = App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>();
+            navigation.Navigate(question);
+
+            question.ChoiceSelected(1);
+            AppStart.Pump(() => question.FinishButtonViewModel.BottomActionButtonTitle == Resources.AppResources.CaptionFinishRating);
+            question.FinishButtonViewModel.BottomActionButtonCommand.Execute(null);
+
+            var state = Path.Combine(_app.Backend.Data, "posted", "state.json");
+            AppStart.Pump(() => File.Exists(state) && File.ReadAllText(state).Contains("/options/312"));
+            var rating = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(state))["interactions"].AsArray().Last();
+            Assert.Equal(1, (int)rating["rating"]);
+            AppStart.Pump(() => navigation.GetCurrentViewModelMaybe().Object != question);
+        }
+
+        [Fact]
+        public void TheStatisticsScreenStepsThroughTheLoggedDays()
+        {
+            var statistics = Make<HearingStatisticsViewModel>();
+            statistics.NavigatedTo(null);
+            AppStart.Pump(() => statistics.CurrentDate == new DateTime(2025, 1, 8));
+            Assert.Equal((true, false), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
+
+            statistics.ButtonLeftCommand.Execute(null);
+            statistics.ButtonLeftCommand.Execute(null);
+            Assert.Equal(new DateTime(2025, 1, 6), statistics.CurrentDate);
+            Assert.Equal(TimeSpan.FromMinutes(310), statistics.WearTimeViewModel.WearTime);
+            Assert.Equal((false, true), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
+
+            statistics.ButtonRightCommand.Execute(null);
+            Assert.Equal(new DateTime(2025, 1, 7), statistics.CurrentDate);
+            Assert.Equal(82, statistics.SoundExposureViewModel.Value1);
+            Assert.Equal((true, true), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
+        }
+    }
+}
