@@ -29,6 +29,7 @@ using TeleCare.VideoCall;
 using TeleCare.VideoCall.Enums;
 using TeleCare.VideoCall.Models;
 using TeleCare.VideoCall.Shared.Enums;
+using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
 using Connection = VALMEBEX.IceLink.Connection;
 using VideoStream = VALMEBEX.IceLink.VideoStream;
@@ -503,6 +504,7 @@ namespace Telecare.VideoCall
             // This is set before the UI is adjusted, so the join tasks run at once if a layout is
             // already attached.
             _joined = true;
+            GalneNix.App.Locator.Resolve<IVideoRemoteFittingComponent>().IsVideoCallInProcess = true;
             
             AdjustUiToJoinConferenceArgs();
 
@@ -518,6 +520,8 @@ namespace Telecare.VideoCall
                     break;
 
                 case ConnectionState.Failed:
+                    GalneNix.App.Locator.Resolve<IVoIPCallService>().NotifyConnectionLost();
+                    goto case ConnectionState.Closed;
                 case ConnectionState.Closed:
                     ProcessEndCallRequestFromRemote();
                     OnNotifyConnectionStateChange(ConnectionStatus.Disconnected);
@@ -703,6 +707,7 @@ namespace Telecare.VideoCall
         private void RaiseCallEndEvent()
         {
             var callService = GalneNix.App.Locator.Resolve<IVoIPCallService>();
+            GalneNix.App.Locator.Resolve<IVideoRemoteFittingComponent>().IsVideoCallInProcess = false;
             callService.NotifyCallEnded();
         }
 
@@ -725,6 +730,13 @@ namespace Telecare.VideoCall
         {
             Task.Run(() =>
             {
+                // The user ends the call: the Closed state that leaving and closing give the connection must not end
+                // it a second time as a remote end.
+                if (_connectionToPeer != null)
+                {
+                    _connectionToPeer.OnStateChange -= OnConnectionStateChange;
+                }
+
                 // The leave message has to go out first, while the client and args still exist,
                 // because LeaveConference clears both.
                 var callStateString = CallState.Leave.ToString().ToLower();

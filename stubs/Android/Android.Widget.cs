@@ -101,7 +101,7 @@ namespace Android.Widget
 
     public class RelativeLayout : ViewGroup
     {
-        internal RelativeLayout(Context context)
+        public RelativeLayout(Context context)
             : base(context)
         {
         }

@@ -15,3 +15,4 @@ using Xamarin.Forms;
 [assembly: ExportRenderer(typeof(DiscoveredHiPage), typeof(DiscoveredHiPageRenderer))]
 [assembly: ExportRenderer(typeof(PairingProcessPage), typeof(PairingProcessPageRenderer))]
 [assembly: ExportCell(typeof(MessageViewCell), typeof(MessageViewRenderer))]
+[assembly: ExportRenderer(typeof(Telecare.VideoCall.VideoCallPage), typeof(VideoCallPageRenderer))]
