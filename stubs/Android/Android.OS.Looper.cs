@@ -122,6 +122,20 @@ namespace Android.OS
             }
         }
 
+        // Lets the given time pass at once for the queue (what a test's idleFor does on a phone's looper): the delayed
+        // messages and timers waiting in it fall due that much sooner. Nothing runs until the queue is run.
+        public void SkipAhead(TimeSpan span)
+        {
+            lock (_gate)
+            {
+                for (var i = 0; i < _queue.Count; i++)
+                {
+                    _queue[i] = new Message(_queue[i].Action, _queue[i].Due - ToTicks(span), _queue[i].Sequence);
+                }
+                Monitor.PulseAll(_gate);
+            }
+        }
+
         // ---- posting ----
 
         internal void Post(Action action, long delayMillis)
