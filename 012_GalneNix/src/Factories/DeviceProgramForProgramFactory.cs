@@ -243,12 +243,12 @@ namespace GalneNix.Factories
             var tinnitusValue = DeviceTinnitus.TinnitusSliderMiddleValue;
             // Volume and tinnitus are taken from the paired side; any side other than left,
             // including none, uses the right-ear values.
-            if(pairedHiSide == Foundation.Core.BusinessLayer.Configuration.EnumEarSide.EarSideLeft )
+            if(pairedHiSide == Foundation.Core.BusinessLayer.Configuration.EnumEarSide.Left )
 	        {
                 vcValue = programUpdate.VcValueLeft;
                 tinnitusValue = programUpdate.TinnitusValueLeft;
 	        }
-            else if (pairedHiSide == Foundation.Core.BusinessLayer.Configuration.EnumEarSide.EarSideRight  )
+            else if (pairedHiSide == Foundation.Core.BusinessLayer.Configuration.EnumEarSide.Right  )
 	        {
                 vcValue = programUpdate.VcValueRight;
                 tinnitusValue = programUpdate.TinnitusValueRight;

@@ -208,8 +208,8 @@ namespace GalneNix.ViewModels
         private void SavePairingId()
         {
             var foundationConfigurationManager = _locator.Resolve<IFoundationConfigurationManager>();
-            _sharedPairingChannel.SavePairingId(foundationConfigurationManager.AcousticAddressLeft, EnumEarSide.EarSideLeft);
-            _sharedPairingChannel.SavePairingId(foundationConfigurationManager.AcousticAddressRight, EnumEarSide.EarSideRight);
+            _sharedPairingChannel.SavePairingId(foundationConfigurationManager.AcousticAddressLeft, EnumEarSide.Left);
+            _sharedPairingChannel.SavePairingId(foundationConfigurationManager.AcousticAddressRight, EnumEarSide.Right);
         }
 
         #region Pairing process logic
@@ -219,7 +219,7 @@ namespace GalneNix.ViewModels
         /// </summary>
         void DoPairing()
         {
-            var pairingActionResult = _acousticDeviceAccess.SendPairingRequest(EnumEarSide.EarSideRight);
+            var pairingActionResult = _acousticDeviceAccess.SendPairingRequest(EnumEarSide.Right);
             if (pairingActionResult.Item2 != CommandProcessingStatus.ProcessingOk)
             {
                 //There was a failure processing the pairing request

@@ -58,8 +58,8 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             // notified reports -1 rather than being absent from the dictionary.
             _batteryStatusDictionary = new Dictionary<EnumEarSide, int>
                     {
-                        { EnumEarSide.LeftEar, InvalidBatteryLevel},
-                        { EnumEarSide.RightEar, InvalidBatteryLevel},
+                        { EnumEarSide.Left, InvalidBatteryLevel},
+                        { EnumEarSide.Right, InvalidBatteryLevel},
                     };
         }
 
@@ -81,13 +81,13 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                 if (null != leftHi)
                 {
                     int batteryLevel = await ReadBatteryStatus(leftHi);
-                    _batteryStatusDictionary[EnumEarSide.LeftEar] = batteryLevel;
+                    _batteryStatusDictionary[EnumEarSide.Left] = batteryLevel;
                 }
 
                 if (null != rightHi)
                 {
                     int batteryLevel = await ReadBatteryStatus(rightHi);
-                    _batteryStatusDictionary[EnumEarSide.RightEar] = batteryLevel;
+                    _batteryStatusDictionary[EnumEarSide.Right] = batteryLevel;
                 }
 
                 // Returns the live dictionary, not a copy, so later notifications change what the
@@ -207,9 +207,9 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         private EnumEarSide GetEarSide(string hiId)
         {
             if (hiId.Equals(_configurationManager.RfAddressLeft))
-                return EnumEarSide.LeftEar;
+                return EnumEarSide.Left;
             if (hiId.Equals(_configurationManager.RfAddressRight))
-                return EnumEarSide.RightEar;
+                return EnumEarSide.Right;
             return EnumEarSide.None;
         }
 

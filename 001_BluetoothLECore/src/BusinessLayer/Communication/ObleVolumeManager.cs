@@ -145,11 +145,11 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             // worked out from the stored readings.
             if (null != data && ObleVolumeDataLength == data.Length)
             {
-                if (earSide == EnumEarSide.LeftEar)
+                if (earSide == EnumEarSide.Left)
                 {
                     _leftOble = data;
                 }
-                else if (EnumEarSide.RightEar == earSide)
+                else if (EnumEarSide.Right == earSide)
                 {
                     _rightOble = data;
                 }
@@ -188,9 +188,9 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         private EnumEarSide GetEarSide(string hiId)
         {
             if (hiId.Equals(_configurationManager.RfAddressLeft))
-                return EnumEarSide.LeftEar;
+                return EnumEarSide.Left;
             if (hiId.Equals(_configurationManager.RfAddressRight))
-                return EnumEarSide.RightEar;
+                return EnumEarSide.Right;
             return EnumEarSide.None;
         }
 
@@ -211,7 +211,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                     obleState = _leftOble[1] | _rightOble[1];
                 }
             }
-            else if (_configurationManager.PairedHiSide == EnumEarSide.LeftEar)
+            else if (_configurationManager.PairedHiSide == EnumEarSide.Left)
             {
                 if (null != _leftOble && _leftOble.Length == ObleVolumeDataLength)
                 {
@@ -219,7 +219,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                     obleState = _leftOble[1];
                 }
             }
-            else if (EnumEarSide.RightEar == _configurationManager.PairedHiSide)
+            else if (EnumEarSide.Right == _configurationManager.PairedHiSide)
             {
                 if (null != _rightOble && _rightOble.Length == ObleVolumeDataLength)
                 {

@@ -64,7 +64,7 @@ namespace GalneNix.ApplicationLayer.BluetoothLE
                 Dictionary<EnumEarSide, ActiveProgramInfo> activeProgramInfo = data;
                 ActiveProgramInfo programInfo = null;
                 userInfo = new Dictionary<object, string>();
-                if (activeProgramInfo.ContainsKey(EnumEarSide.EnumEarSideLeft) && activeProgramInfo.TryGetValue(EnumEarSide.EnumEarSideLeft, out programInfo) && programInfo != null)
+                if (activeProgramInfo.ContainsKey(EnumEarSide.Left) && activeProgramInfo.TryGetValue(EnumEarSide.Left, out programInfo) && programInfo != null)
                 {
                     var value = NSObjectWrapper.Wrap(programInfo);
                     var sideInfo = "left";
@@ -73,7 +73,7 @@ namespace GalneNix.ApplicationLayer.BluetoothLE
 
                 // If both sides are present, programInfo ends as the right side's value, so only
                 // that side is forwarded below; with neither present it is null.
-                if (activeProgramInfo.ContainsKey(EnumEarSide.EnumEarSideRight) && activeProgramInfo.TryGetValue(EnumEarSide.EnumEarSideRight, out programInfo) && programInfo != null)
+                if (activeProgramInfo.ContainsKey(EnumEarSide.Right) && activeProgramInfo.TryGetValue(EnumEarSide.Right, out programInfo) && programInfo != null)
                 {
                     var value = NSObjectWrapper.Wrap(programInfo);
                     var sideInfo = "right";
@@ -98,11 +98,11 @@ namespace GalneNix.ApplicationLayer.BluetoothLE
             NSObjectWrapper value;
             string sideInfo = null;
             // Left is checked first, so when both sides report, the side label says left.
-            if (batteryStatus.ContainsKey(EnumEarSide.EnumEarSideLeft))
+            if (batteryStatus.ContainsKey(EnumEarSide.Left))
             {
                 sideInfo = "left";
             }
-            else if (batteryStatus.ContainsKey(EnumEarSide.EnumEarSideRight))
+            else if (batteryStatus.ContainsKey(EnumEarSide.Right))
             {
                 sideInfo = "right";
             }

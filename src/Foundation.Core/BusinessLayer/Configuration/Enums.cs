@@ -2,6 +2,8 @@ namespace Foundation.Core.BusinessLayer.Configuration
 {
     /// <summary>
     /// The side of a hearing aid. The parts spell the sides several ways; each spelling is an alias of one value.
+    /// Left and Right have no spelling but LEFT and RIGHT: data logging stores and posts the side's name upper-cased,
+    /// and of several aliases ToString gives any one.
     /// </summary>
     public enum EnumEarSide
     {
@@ -14,13 +16,7 @@ namespace Foundation.Core.BusinessLayer.Configuration
         NoSide = None,
         UNSET = None,
         LEFT = Left,
-        LeftEar = Left,
-        EarSideLeft = Left,
-        EnumEarSideLeft = Left,
         RIGHT = Right,
-        RightEar = Right,
-        EarSideRight = Right,
-        EnumEarSideRight = Right,
         BOTH = Both,
         BINAURAL = Both,
         BinauralPairing = Both
