@@ -14,9 +14,9 @@ namespace GalneNix.Dao
         public string InternalId { get; set; }
 
         /// <summary>
-        /// Id has a private setter, which the mapping reads back as the model Id.
+        /// The mapping reads Id back as the model Id; sqlite-net maps only properties with a public setter.
         /// </summary>
-        public string Id { get; private set; }
+        public string Id { get; set; }
         public DateTimeOffset RecordCreatedOn { get; set; }
         public int OpenTimeCounter { get; set; }
         public string ActiveProgramInfoId { get; set; }
