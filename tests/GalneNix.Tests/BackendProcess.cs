@@ -14,6 +14,8 @@ namespace GalneNix.Tests
 
         public string Url { get; }
 
+        public string Data { get; }
+
         public BackendProcess()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -24,7 +26,7 @@ namespace GalneNix.Tests
 
             var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
             var dll = Path.Combine(root, "stubs/Backend/bin/Debug/net10.0/Backend.dll");
-            var data = Path.Combine(Path.GetTempPath(), "galnenix-tests", Guid.NewGuid().ToString("N"));
+            var data = Data = Path.Combine(Path.GetTempPath(), "galnenix-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             foreach (var file in Directory.GetFiles(Path.Combine(root, "stubs/Backend/data"), "*.json"))
             {
