@@ -115,7 +115,7 @@ public sealed class FittingHub
 
     public const string Help =
         "commands:\n" +
-        "  confirm <hcpName> [timeout]               ConfirmationRequestReceived (a new session)\n" +
+        "  confirm <hcpName> [timeoutMs]             ConfirmationRequestReceived (a new session; default 30000)\n" +
         "  iic <left|right> <hexbytes> <answerLen>   IICSendFrameReceived in the current session\n" +
         "  rssi                                      GetRssiRequestReceived\n" +
         "  connect [retries] [timeoutMs]             ConnectToHearingAidsReceived (default 3 10000)\n" +
@@ -203,10 +203,11 @@ public sealed class FittingHub
         return true;
     }
 
-    // confirm <hcpName…> [timeout]: the name may have spaces; a last number is the timeout (default 30).
+    // confirm <hcpName…> [timeout]: the name may have spaces; a last number is the timeout in ms, the time the app's
+    // dialog waits for the user (RemoteFittingService waits that long; default 30000).
     private void Confirm(string[] words)
     {
-        var timeout = 30;
+        var timeout = 30000;
         var nameWords = words.Skip(1).ToList();
         if (nameWords.Count > 1 && int.TryParse(nameWords[^1], out var given))
         {

@@ -10,7 +10,8 @@ namespace GalneNix.Droid.Services
     /// <summary>
     /// Values in the app's default SharedPreferences, the store the push listener (AndroidAppGcmListenerService) reads
     /// MainActivity's "activity alive" flags from. A key holds one type: strings, booleans and ints as themselves,
-    /// date-times as UTC text in the app's store format, byte arrays as Base64 text. Writes are applied at once in
+    /// date-times as UTC text in the app's store format, byte arrays as Base64 text (a key without a value reads as one
+    /// zero byte, which PushNotificationService.GetProgrammerId takes for "no id"). Writes are applied at once in
     /// memory (Apply).
     /// </summary>
     public class LocalValueStoreService : ILocalValueStoreService
@@ -106,7 +107,7 @@ namespace GalneNix.Droid.Services
         public byte[] ReadByteValue(string key)
         {
             var text = ReadStringValue(key);
-            return text == null ? null : Convert.FromBase64String(text);
+            return text == null ? new byte[1] : Convert.FromBase64String(text);
         }
 
         private static void Edit(Action<ISharedPreferencesEditor> change)
