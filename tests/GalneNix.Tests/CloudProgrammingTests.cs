@@ -20,7 +20,7 @@ namespace GalneNix.Tests
     public class CloudProgrammingTests
     {
         // The fitting cloud's hub as the test plays it: it records what the app invokes and sends the hub's calls.
-        class Hub : IHubConnectionWrapperFactory, IHubConnectionWrapper, IHubProxy
+        internal class Hub : IHubConnectionWrapperFactory, IHubConnectionWrapper, IHubProxy
         {
             private readonly Dictionary<string, Subscription> _subscriptions = new Dictionary<string, Subscription>();
             private Action<StateChange> _stateChanged = s => { };

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Contracts;
+using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices;
+using DORVINIX.SAT.FittingApps.FitAppBaseContracts;
+using FitAppBaseShared.CloudPro;
+using GalneNix.Droid;
+using GalneNix.Resources;
+using MvvmCross.Platform;
+using Newtonsoft.Json;
+using Telecare.VideoCall.BusinessLayer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace GalneNix.Tests
+{
+    [Collection("app")]
+    public class RemoteFittingTests
+    {
+        private readonly RunningApp _app;
+        private readonly CloudProgrammingTests.Hub _hub = new CloudProgrammingTests.Hub();
+        private readonly Guid _connexx = Guid.NewGuid(), _patient = Guid.NewGuid();
+        private readonly IVideoRemoteFittingComponent _session;
+
+        public RemoteFittingTests(RunningApp app)
+        {
+            _app = app;
+            _app.SignIn();
+            // The app's programmer in a container of its own, as at the app's start (other tests make programmers
+            // too), reaching the hub the test plays.
+            ((CloudProgrammerService)App.Locator.Resolve<ICloudProgrammerService>()).Init();
+            Mvx.RegisterSingleton<IHubConnectionWrapperFactory>(_hub);
+            // A remote fitting runs during the video call with the audiologist.
+            _session = App.Locator.Resolve<IVideoRemoteFittingComponent>();
+            _session.IsVideoCallInProcess = true;
+        }
+
+        private Dictionary<string, string> Fields => new Dictionary<string, string>
+        {
+            { "relayUrl", "http://127.0.0.1:5090" }, { "hubName", "fittinghub" }, { "channelToken", "token-1" },
+            { "connexxId", _connexx.ToString() }, { "patientId", _patient.ToString() }
+        };
+
+        private object[] Invoked(string method)
+        {
+            lock (_hub.Invoked) return _hub.Invoked.LastOrDefault(c => c.Item1 == method)?.Item2;
+        }
+
+        private static Xamarin.Forms.Button ConsentOk()
+        {
+            var alert = App.Instance.MainPage?.Navigation.ModalStack.LastOrDefault() as ContentPage;
+            return (alert?.Content as StackLayout)?.Children.OfType<Xamarin.Forms.Button>().FirstOrDefault(b => b.Text == AppResources.CaptionOk);
+        }
+
+        // The fitting as the hub runs it once the app is on its way: registration, the consent asked and given, the end.
+        private void RunUntilTheHubEndsIt()
+        {
+            AppStart.Pump(() => Invoked("RegisterClientWithNotification") != null, 20);
+            Assert.Equal("http://127.0.0.1:5090", _hub.Url);
+            Assert.Equal("fittinghub", _hub.HubName);
+            Assert.Equal("token-1", _hub.Headers["ChannelToken"]);
+            Assert.Equal(new object[] { _connexx, _patient }, Invoked("RegisterClientWithNotification"));
+            Assert.Equal(_connexx, _session.ConnexxId);
+
+            var consent = new ConfirmationRequestDto { SessionId = Guid.NewGuid(), MessageId = Guid.NewGuid(), HcpName = "Dr. Ear", Timeout = 30000 };
+            _hub.Send("ConfirmationRequestReceived", "cxx", consent);
+            Xamarin.Forms.Button ok = null;
+            AppStart.Pump(() => (ok = ConsentOk()) != null);
+            ok.SendClicked();
+            AppStart.Pump(() => Invoked("ConfirmationRequestAnswer") != null);
+            Assert.Equal(ConfirmationResult.Confirmed, ((ConfirmationRequestAnswerDto)Invoked("ConfirmationRequestAnswer")[2]).Result);
+
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = consent.SessionId, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            AppStart.Pump(() => !_session.IsFittingSessionInProcess && _session.ConnexxId == Guid.Empty);
+            // Ten seconds on the app pairs the hearing aids again; that is over before the next test.
+            var cleared = DateTime.UtcNow;
+            AppStart.Pump(() => DateTime.UtcNow > cleared.AddSeconds(11), 15);
+        }
+
+        [Fact]
+        public void AFittingPushRegistersTheAppAtTheHubItNamesUntilTheHubEndsTheSession()
+        {
+            var push = new Bundle();
+            push.PutString("type", "CxxRemoteFitting");
+            foreach (var field in Fields) push.PutString(field.Key, field.Value);
+
+            // As the push transport hands it over: to the app's listener service, on a worker thread.
+            Task.Run(() => new AndroidAppGcmListenerService().OnMessageReceived("gcm", push));
+
+            RunUntilTheHubEndsIt();
+        }
+
+        [Fact]
+        public void AFittingLinkStartsItAsThePushDoes()
+        {
+            var link = "x-brivivia-telecare://remotefitting?type=CxxRemoteFitting&uri=" + Uri.EscapeDataString(JsonConvert.SerializeObject(Fields));
+
+            _app.Activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)));
+
+            RunUntilTheHubEndsIt();
+        }
+    }
+}
