@@ -127,9 +127,9 @@ namespace GalneNix.ViewModels
 				}
 				else if (CurrentPairingProcessState == BLEPairingProcessState.Failed)
 				{
-					// On Android a retry pairs again in place with id 0. Elsewhere, OnRetry
-					// handlers decide what a retry means.
-					if (Foundation.Core.BusinessLayer.Configuration.AppData.ApplicationPlatform == Foundation.Core.BusinessLayer.Configuration.EnumPlatform.Android)
+					// Off Android a retry pairs again in place with id 0. On Android, OnRetry
+					// handlers (the discovered-devices page) decide what a retry means.
+					if (Foundation.Core.BusinessLayer.Configuration.AppData.ApplicationPlatform != Foundation.Core.BusinessLayer.Configuration.EnumPlatform.Android)
 					{
 						Pair(0);
 					}
@@ -146,13 +146,14 @@ namespace GalneNix.ViewModels
 
 		/// <summary>
 		/// The method is async void, so callers cannot await it or catch its exceptions. The
-		/// selectedId argument is not read here.
+		/// selectedId argument is not read here. On Android it only shows the ongoing state: the
+		/// discovered-devices page pairs through the Android pairing manager and sets the result.
 		/// </summary>
 		public async void Pair(int selectedId)
 		{
 			CurrentPairingProcessState = BLEPairingProcessState.OnGoing;
 
-			if (Foundation.Core.BusinessLayer.Configuration.AppData.ApplicationPlatform == Foundation.Core.BusinessLayer.Configuration.EnumPlatform.Android)
+			if (Foundation.Core.BusinessLayer.Configuration.AppData.ApplicationPlatform != Foundation.Core.BusinessLayer.Configuration.EnumPlatform.Android)
 			{
 				EnumBlePairingStatus result = await this.ResolvePairingManager().Pair();
 

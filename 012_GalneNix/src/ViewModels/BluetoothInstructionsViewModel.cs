@@ -130,9 +130,9 @@ namespace GalneNix.ViewModels
 				{
 					this.IsPanel1Visible = !this.IsPanel1Visible;
 
-					// On iOS, panel 2 is never shown. Both panels end up hidden while the flow
-					// moves to the discovered-devices page.
-					if (AppData.ApplicationPlatform != EnumPlatform.iOS)
+					// On Android, panel 2 is never shown. Both panels end up hidden while the flow
+					// moves to the discovered-devices page, whose scan and bonding are Android's.
+					if (AppData.ApplicationPlatform == EnumPlatform.iOS)
 					{
 						this.IsPanel2Visible = !this.IsPanel2Visible;
 					}
