@@ -19,7 +19,7 @@ using Xunit;
 namespace GalneNix.Tests
 {
     [Collection("app")]
-    public class RemoteFittingTests
+    public class RemoteFittingTests : IDisposable
     {
         private readonly RunningApp _app;
         private readonly CloudProgrammingTests.Hub _hub = new CloudProgrammingTests.Hub();
@@ -37,6 +37,11 @@ namespace GalneNix.Tests
             // A remote fitting runs during the video call with the audiologist.
             _session = App.Locator.Resolve<IVideoRemoteFittingComponent>();
             _session.IsVideoCallInProcess = true;
+        }
+
+        public void Dispose()
+        {
+            _session.IsVideoCallInProcess = false;
         }
 
         private Dictionary<string, string> Fields => new Dictionary<string, string>

@@ -89,7 +89,7 @@ namespace GalneNix.Tests
         {
             var statistics = Make<HearingStatisticsViewModel>();
             statistics.NavigatedTo(null);
-            AppStart.Pump(() => statistics.CurrentDate == new DateTime(2025, 1, 8));
+            AppStart.Pump(() => statistics.CurrentDate == new DateTime(2025, 1, 8) && statistics.ButtonLeftVisibility);
             Assert.Equal((true, false), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
 
             statistics.ButtonLeftCommand.Execute(null);
@@ -102,6 +102,33 @@ namespace GalneNix.Tests
             Assert.Equal(new DateTime(2025, 1, 7), statistics.CurrentDate);
             Assert.Equal(82, statistics.SoundExposureViewModel.Value1);
             Assert.Equal((true, true), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
+        }
+    
+
+        [Fact]
+        public void TheOnboardingPairsTheHearingAidsThePhoneFinds()
+        {
+            var instructions = Make<BluetoothInstructionsViewModel>();
+            var modals = App.Instance.MainPage.Navigation.ModalStack;
+            // On Android the instructions lead to the discovered devices, whose scan and bonding are Android's.
+            instructions.NextCommand.Execute(null);
+            AppStart.Pump(() => modals.Any(p => p.BindingContext is DiscoveredHiViewModel));
+            var discovered = modals.Select(p => p.BindingContext).OfType<DiscoveredHiViewModel>().Single();
+            discovered.ScanCommand.Execute(null);
+            AppStart.Pump(() => discovered.DiscoveredHiList?.Count > 0, 30);
+            try
+            {
+                discovered.PairCommand.Execute(discovered.DiscoveredHiList[0].Id);
+                BLEPairingProcessViewModel process = null;
+                AppStart.Pump(() => (process = modals.Select(p => p.BindingContext).OfType<BLEPairingProcessViewModel>().SingleOrDefault())?.CurrentPairingProcessState == BLEPairingProcessState.Succeeded, 30);
+            }
+            finally
+            {
+                App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
+                AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
+                var navigation = App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>();
+                while (modals.Count > 0) AppStart.Wait(navigation.BackModal());
+            }
         }
     }
 }
