@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Telravio.Core.Builder;
 using Telravio.Core.Locator.Factories;
@@ -91,17 +92,21 @@ namespace GalneNix.Tests
         {
             var service = new CommandExecutionService();
             var ran = new List<int>();
-            for (var i = 0; i < 3; i++)
+            // Called from a pool thread, as the repositories' async code calls it.
+            await Task.Run(() =>
             {
-                var n = i;
-                service.Enqueue(new EnqueableCommandBuilder().WithKey("ble").WithBody(() => { lock (ran) ran.Add(n); }).Build());
-            }
+                for (var i = 0; i < 20; i++)
+                {
+                    var n = i;
+                    service.EnqueueAsync(new EnqueableCommandBuilder().WithKey("ble").WithBody(() => { lock (ran) ran.Add(n); }).Build());
+                }
+            });
 
             var result = await service.EnqueueWithResultAsync(new EnqueableCommandWithResultBuilder<int>()
                 .WithKey("ble").WithBodyWithResult(new Func<int>(() => ran.Count * 10)).Build());
 
-            Assert.Equal(30, result);
-            Assert.Equal(new[] { 0, 1, 2 }, ran);
+            Assert.Equal(200, result);
+            Assert.Equal(Enumerable.Range(0, 20), ran);
             Assert.Equal(1, service.NumberOfCurrentlyUsedServiceThreads());
         }
 

@@ -35,8 +35,7 @@ namespace GalneNix.Tests
 
         private static T Get<T>() where T : class { return App.Locator.Resolve<T>(); }
 
-        // The repositories queue each write and read on a worker thread of its own, so a read may come before the
-        // write queued ahead of it (CommandExecutionService.EnqueueAsync): reads until the write shows.
+        // The repositories' writes are queued for the database's worker thread and land later: reads until one shows.
         private static void Eventually<T>(Func<Task<T>> read, Func<T, bool> shows)
         {
             AppStart.Pump(() => shows(Task.Run(read).Result));

@@ -30,6 +30,11 @@ namespace Telravio.Core.Services
         /// </summary>
         private readonly Dictionary<EnqueableCommandKey, DedicatedServiceThreadInfrastructure> _dedicatedForCommandKey;
 
+        /// <summary>
+        /// The last enqueue started by EnqueueAsync; the next one follows it, so commands keep the order of the calls.
+        /// </summary>
+        private Task _enqueuing = Task.CompletedTask;
+
         #endregion
         #region Constructors
 
@@ -43,14 +48,17 @@ namespace Telravio.Core.Services
         #region ICommandExecutionService implementation
 
         /// <summary>
-        /// Returns at once; the enqueue itself runs on the thread pool. The token only stops the
-        /// task from starting if it is still waiting after 60 seconds.
+        /// Returns at once; the enqueue itself runs on the thread pool, after the ones called before it. The token
+        /// only stops the task from starting if it is still waiting after 60 seconds.
         /// </summary>
         public void EnqueueAsync(IEnqueableCommand enqueableCommand)
         {
             var cancellationTokenSource = new CancellationTokenSource();
             cancellationTokenSource.CancelAfter(TimeSpan.FromSeconds(60));
-            Task.Run(() => Enqueue(enqueableCommand), cancellationTokenSource.Token);
+            lock (_dedicatedForCommandKey)
+            {
+                _enqueuing = _enqueuing.ContinueWith(previous => Enqueue(enqueableCommand), cancellationTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.Default);
+            }
         }
 
         public void Enqueue(IEnqueableCommand enqueableCommand)
