@@ -220,5 +220,22 @@ namespace GalneNix.Tests
             AppStart.Pump(() => chats() == before + 1);
             AppStart.Wait(Get<INavigationService<PropertyChangedHandlerBase>>().BackAsync());
         }
+    
+
+        [Fact]
+        public void InAcousticModeAllOfADevicesSettingsGoAsTonesToBothAids()
+        {
+            var configuration = Get<Foundation.Core.BusinessLayer.DBManager.IFoundationConfigurationManager>();
+            configuration.AcousticAddressLeft = 3;
+            configuration.AcousticAddressRight = 4;
+            var device = Get<MyHearing.Core.IDeviceAccess>();
+            Assert.True(device.IsAcousticMode);
+            var before = Android.App.ActivityHost.RecordedOf(Android.App.CallKind.PlayAudioTrack).Count;
+
+            // Program, sound balance, iZoom, noise reduction and volume: a tone for each aid.
+            device.SendDeviceSettings(2, 5, 8, 0, 1);
+
+            AppStart.Pump(() => Android.App.ActivityHost.RecordedOf(Android.App.CallKind.PlayAudioTrack).Count == before + 10);
+        }
     }
 }

@@ -6,12 +6,13 @@ namespace Foundation.Core.BusinessLayer.CommandProcessor
     {
         ProcessSucessfull,
         ProcessingOk,
-        Accepted,
         AllCommandsProcessed,
         ArcConnected,
         MaximumVolumeReached,
         MinimumVolumeReached,
-        QueueCommandFailed
+        QueueCommandFailed,
+        // The name DeviceAccess reads an acoustic step's success under.
+        Accepted = ProcessSucessfull
     }
 
     /// <summary>
