@@ -144,7 +144,7 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class AudioFrame
+    public class AudioFrame : IMediaFrame<AudioBuffer, AudioFormat>
     {
         private readonly List<AudioBuffer> _Buffers = new List<AudioBuffer>();
 
@@ -251,113 +251,24 @@ namespace VALMEBEX.IceLink
     }
 
     /// <summary>Something that raises audio frames: a pipe's input.</summary>
-    public interface IAudioOutput
+    public interface IAudioOutput : IMediaOutput<AudioFrame>
     {
         AudioConfig Config { get; }
 
         AudioFormat OutputFormat { get; }
-
-        event Action1<AudioFrame> OnRaiseFrame;
     }
 
-    public abstract class AudioPipe : MediaPipe, IAudioOutput
+    public abstract class AudioPipe : MediaPipe<AudioFrame, AudioBuffer, AudioFormat, IAudioOutput>, IAudioOutput
     {
-        private readonly List<IAudioOutput> _Inputs = new List<IAudioOutput>();
-
         protected AudioPipe(AudioFormat inputFormat, AudioFormat outputFormat)
+            : base(inputFormat, outputFormat)
         {
-            InputFormat = inputFormat;
-            OutputFormat = outputFormat;
         }
-
-        public AudioFormat InputFormat { get; private set; }
-
-        public AudioFormat OutputFormat { get; private set; }
 
         /// <summary>The output format's config.</summary>
         public AudioConfig Config
         {
             get { return OutputFormat.Config; }
-        }
-
-        /// <summary>Raised with every frame the pipe outputs (after the chained pipes got it).</summary>
-        public event Action1<AudioFrame> OnRaiseFrame;
-
-        public IAudioOutput[] Inputs
-        {
-            get { lock (_Inputs) { return _Inputs.ToArray(); } }
-        }
-
-        /// <summary>Processes every frame the input raises, and sends this pipe's control frames to the input.</summary>
-        public void AddInput(IAudioOutput input)
-        {
-            if (input == null)
-            {
-                return;
-            }
-            lock (_Inputs)
-            {
-                if (_Inputs.Contains(input))
-                {
-                    return;
-                }
-                _Inputs.Add(input);
-            }
-            input.OnRaiseFrame += ProcessFrame;
-            var inputPipe = input as MediaPipe;
-            if (inputPipe != null)
-            {
-                OnRaiseControlFrames += inputPipe.ProcessControlFrames;
-            }
-        }
-
-        public void RemoveInput(IAudioOutput input)
-        {
-            lock (_Inputs)
-            {
-                if (!_Inputs.Remove(input))
-                {
-                    return;
-                }
-            }
-            input.OnRaiseFrame -= ProcessFrame;
-            var inputPipe = input as MediaPipe;
-            if (inputPipe != null)
-            {
-                OnRaiseControlFrames -= inputPipe.ProcessControlFrames;
-            }
-        }
-
-        /// <summary>Hands the frame's buffer in InputFormat to DoProcessFrame; a frame without one is skipped.</summary>
-        public void ProcessFrame(AudioFrame frame)
-        {
-            if (IsDestroyed || frame == null)
-            {
-                return;
-            }
-            var inputBuffer = frame.GetBuffer(InputFormat);
-            if (inputBuffer == null)
-            {
-                Log.Debug(string.Format("{0}: frame has no {1} buffer; skipped.", Label, InputFormat));
-                return;
-            }
-            DoProcessFrame(frame, inputBuffer);
-        }
-
-        protected abstract void DoProcessFrame(AudioFrame frame, AudioBuffer inputBuffer);
-
-        protected void RaiseFrame(AudioFrame frame)
-        {
-            PrepareRaise(frame);
-            var handler = OnRaiseFrame;
-            if (handler != null)
-            {
-                handler(frame);
-            }
-        }
-
-        internal virtual void PrepareRaise(AudioFrame frame)
-        {
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for small shared pieces of the video SDK (VALMEBEX.IceLink): the Action1/Action2 delegates of its
 // events, Error, ParseAssistant, MathAssistant, JsonSerializer.SerializeString and the dynamic-value store that
-// Connection carries. Plain .NET underneath.
+// Connection and the WebSync client and arguments carry. Plain .NET underneath.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

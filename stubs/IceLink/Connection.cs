@@ -256,15 +256,10 @@ namespace VALMEBEX.IceLink
     {
     }
 
-    /// <summary>Base of the camera/microphone media (the platform class adds the capture and its view).</summary>
-    public class LocalMedia
+    /// <summary>What local and remote media share: an audio and a video track.</summary>
+    public abstract class TrackMedia
     {
-        public LocalMedia()
-            : this(false, false)
-        {
-        }
-
-        public LocalMedia(bool disableAudio, bool disableVideo)
+        protected TrackMedia(bool disableAudio, bool disableVideo)
         {
             Id = Guid.NewGuid().ToString("N");
             AudioTrack = new AudioTrack { Disabled = disableAudio };
@@ -290,6 +285,20 @@ namespace VALMEBEX.IceLink
             get { return VideoTrack.Muted; }
             set { VideoTrack.Muted = value; }
         }
+    }
+
+    /// <summary>Base of the camera/microphone media (the platform class adds the capture and its view).</summary>
+    public class LocalMedia : TrackMedia
+    {
+        public LocalMedia()
+            : this(false, false)
+        {
+        }
+
+        public LocalMedia(bool disableAudio, bool disableVideo)
+            : base(disableAudio, disableVideo)
+        {
+        }
 
         public bool IsStarted { get; private set; }
 
@@ -313,7 +322,7 @@ namespace VALMEBEX.IceLink
     }
 
     /// <summary>Base of the remote peer's media (the platform class adds the playback and its view).</summary>
-    public class RemoteMedia
+    public class RemoteMedia : TrackMedia
     {
         public RemoteMedia()
             : this(false, false)
@@ -321,28 +330,8 @@ namespace VALMEBEX.IceLink
         }
 
         public RemoteMedia(bool disableAudio, bool disableVideo)
+            : base(disableAudio, disableVideo)
         {
-            Id = Guid.NewGuid().ToString("N");
-            AudioTrack = new AudioTrack { Disabled = disableAudio };
-            VideoTrack = new VideoTrack { Disabled = disableVideo };
-        }
-
-        public string Id { get; private set; }
-
-        public AudioTrack AudioTrack { get; private set; }
-
-        public VideoTrack VideoTrack { get; private set; }
-
-        public bool AudioMuted
-        {
-            get { return AudioTrack.Muted; }
-            set { AudioTrack.Muted = value; }
-        }
-
-        public bool VideoMuted
-        {
-            get { return VideoTrack.Muted; }
-            set { VideoTrack.Muted = value; }
         }
     }
 

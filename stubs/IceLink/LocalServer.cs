@@ -302,22 +302,27 @@ namespace IceLinkStandIn
                     }
                     Activity("connect " + client.ClientId + " (" + client.RequestUrl + ")");
                 }
-                var success = new ConnectSuccessArgs { Client = client, Timestamp = DateTime.UtcNow, DynamicProperties = args.DynamicProperties };
-                try
-                {
-                    if (args.OnSuccess != null)
-                    {
-                        args.OnSuccess(success);
-                    }
-                }
-                finally
-                {
-                    if (completion != null)
-                    {
-                        completion.TrySetResult(success);
-                    }
-                }
+                Succeed(args.OnSuccess, new ConnectSuccessArgs { Client = client, Timestamp = DateTime.UtcNow, DynamicProperties = args.DynamicProperties }, completion);
             });
+        }
+
+        // Hands the success to the request's handler, then completes the awaited task (even if the handler throws).
+        private static void Succeed<T>(Action<T> onSuccess, T success, System.Threading.Tasks.TaskCompletionSource<T> completion)
+        {
+            try
+            {
+                if (onSuccess != null)
+                {
+                    onSuccess(success);
+                }
+            }
+            finally
+            {
+                if (completion != null)
+                {
+                    completion.TrySetResult(success);
+                }
+            }
         }
 
         internal static void Disconnect(Client client)
@@ -437,21 +442,7 @@ namespace IceLinkStandIn
                         subscription.Args.OnReceive(receive);
                     });
                 }
-                var success = new PublishSuccessArgs { Client = client, Channel = args.Channel, Timestamp = DateTime.UtcNow, DynamicProperties = args.DynamicProperties };
-                try
-                {
-                    if (args.OnSuccess != null)
-                    {
-                        args.OnSuccess(success);
-                    }
-                }
-                finally
-                {
-                    if (completion != null)
-                    {
-                        completion.TrySetResult(success);
-                    }
-                }
+                Succeed(args.OnSuccess, new PublishSuccessArgs { Client = client, Channel = args.Channel, Timestamp = DateTime.UtcNow, DynamicProperties = args.DynamicProperties }, completion);
             });
         }
 

@@ -137,4 +137,115 @@ namespace VALMEBEX.IceLink
 
         public string Reason { get; private set; }
     }
+
+    /// <summary>Something that raises frames: a pipe's input.</summary>
+    public interface IMediaOutput<TFrame>
+    {
+        event Action1<TFrame> OnRaiseFrame;
+    }
+
+    /// <summary>A frame holding its media in buffers, one a format.</summary>
+    public interface IMediaFrame<TBuffer, TFormat>
+    {
+        TBuffer GetBuffer(TFormat format);
+    }
+
+    /// <summary>What the audio and video pipes share: their inputs, and the frames they take in and raise.</summary>
+    public abstract class MediaPipe<TFrame, TBuffer, TFormat, TOutput> : MediaPipe, IMediaOutput<TFrame>
+        where TFrame : class, IMediaFrame<TBuffer, TFormat>
+        where TBuffer : class
+        where TOutput : class, IMediaOutput<TFrame>
+    {
+        private readonly List<TOutput> _Inputs = new List<TOutput>();
+
+        protected MediaPipe(TFormat inputFormat, TFormat outputFormat)
+        {
+            InputFormat = inputFormat;
+            OutputFormat = outputFormat;
+        }
+
+        public TFormat InputFormat { get; private set; }
+
+        public TFormat OutputFormat { get; private set; }
+
+        /// <summary>Raised with every frame the pipe outputs (after the chained pipes got it).</summary>
+        public event Action1<TFrame> OnRaiseFrame;
+
+        public TOutput[] Inputs
+        {
+            get { lock (_Inputs) { return _Inputs.ToArray(); } }
+        }
+
+        /// <summary>Processes every frame the input raises, and sends this pipe's control frames to the input.</summary>
+        public void AddInput(TOutput input)
+        {
+            if (input == null)
+            {
+                return;
+            }
+            lock (_Inputs)
+            {
+                if (_Inputs.Contains(input))
+                {
+                    return;
+                }
+                _Inputs.Add(input);
+            }
+            input.OnRaiseFrame += ProcessFrame;
+            var inputPipe = input as MediaPipe;
+            if (inputPipe != null)
+            {
+                OnRaiseControlFrames += inputPipe.ProcessControlFrames;
+            }
+        }
+
+        public void RemoveInput(TOutput input)
+        {
+            lock (_Inputs)
+            {
+                if (!_Inputs.Remove(input))
+                {
+                    return;
+                }
+            }
+            input.OnRaiseFrame -= ProcessFrame;
+            var inputPipe = input as MediaPipe;
+            if (inputPipe != null)
+            {
+                OnRaiseControlFrames -= inputPipe.ProcessControlFrames;
+            }
+        }
+
+        /// <summary>Hands the frame's buffer in InputFormat to DoProcessFrame; a frame without one is skipped.</summary>
+        public void ProcessFrame(TFrame frame)
+        {
+            if (IsDestroyed || frame == null)
+            {
+                return;
+            }
+            var inputBuffer = frame.GetBuffer(InputFormat);
+            if (inputBuffer == null)
+            {
+                Log.Debug(string.Format("{0}: frame has no {1} buffer; skipped.", Label, InputFormat));
+                return;
+            }
+            DoProcessFrame(frame, inputBuffer);
+        }
+
+        protected abstract void DoProcessFrame(TFrame frame, TBuffer inputBuffer);
+
+        protected void RaiseFrame(TFrame frame)
+        {
+            PrepareRaise(frame);
+            var handler = OnRaiseFrame;
+            if (handler != null)
+            {
+                handler(frame);
+            }
+        }
+
+        internal virtual void PrepareRaise(TFrame frame)
+        {
+        }
+    }
 }

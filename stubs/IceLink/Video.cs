@@ -122,7 +122,7 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class VideoFrame
+    public class VideoFrame : IMediaFrame<VideoBuffer, VideoFormat>
     {
         private readonly List<VideoBuffer> _Buffers = new List<VideoBuffer>();
 
@@ -202,99 +202,16 @@ namespace VALMEBEX.IceLink
     }
 
     /// <summary>Something that raises video frames: a pipe's input.</summary>
-    public interface IVideoOutput
+    public interface IVideoOutput : IMediaOutput<VideoFrame>
     {
         VideoFormat OutputFormat { get; }
-
-        event Action1<VideoFrame> OnRaiseFrame;
     }
 
-    public abstract class VideoPipe : MediaPipe, IVideoOutput
+    public abstract class VideoPipe : MediaPipe<VideoFrame, VideoBuffer, VideoFormat, IVideoOutput>, IVideoOutput
     {
-        private readonly List<IVideoOutput> _Inputs = new List<IVideoOutput>();
-
         protected VideoPipe(VideoFormat inputFormat, VideoFormat outputFormat)
+            : base(inputFormat, outputFormat)
         {
-            InputFormat = inputFormat;
-            OutputFormat = outputFormat;
-        }
-
-        public VideoFormat InputFormat { get; private set; }
-
-        public VideoFormat OutputFormat { get; private set; }
-
-        public event Action1<VideoFrame> OnRaiseFrame;
-
-        public IVideoOutput[] Inputs
-        {
-            get { lock (_Inputs) { return _Inputs.ToArray(); } }
-        }
-
-        /// <summary>Processes every frame the input raises, and sends this pipe's control frames to the input.</summary>
-        public void AddInput(IVideoOutput input)
-        {
-            if (input == null)
-            {
-                return;
-            }
-            lock (_Inputs)
-            {
-                if (_Inputs.Contains(input))
-                {
-                    return;
-                }
-                _Inputs.Add(input);
-            }
-            input.OnRaiseFrame += ProcessFrame;
-            var inputPipe = input as MediaPipe;
-            if (inputPipe != null)
-            {
-                OnRaiseControlFrames += inputPipe.ProcessControlFrames;
-            }
-        }
-
-        public void RemoveInput(IVideoOutput input)
-        {
-            lock (_Inputs)
-            {
-                if (!_Inputs.Remove(input))
-                {
-                    return;
-                }
-            }
-            input.OnRaiseFrame -= ProcessFrame;
-            var inputPipe = input as MediaPipe;
-            if (inputPipe != null)
-            {
-                OnRaiseControlFrames -= inputPipe.ProcessControlFrames;
-            }
-        }
-
-        /// <summary>Hands the frame's buffer in InputFormat to DoProcessFrame; a frame without one is skipped.</summary>
-        public void ProcessFrame(VideoFrame frame)
-        {
-            if (IsDestroyed || frame == null)
-            {
-                return;
-            }
-            var inputBuffer = frame.GetBuffer(InputFormat);
-            if (inputBuffer == null)
-            {
-                Log.Debug(string.Format("{0}: frame has no {1} buffer; skipped.", Label, InputFormat));
-                return;
-            }
-            DoProcessFrame(frame, inputBuffer);
-        }
-
-        protected abstract void DoProcessFrame(VideoFrame frame, VideoBuffer inputBuffer);
-
-        protected void RaiseFrame(VideoFrame frame)
-        {
-            var handler = OnRaiseFrame;
-            if (handler != null)
-            {
-                handler(frame);
-            }
         }
     }
 

@@ -18,32 +18,9 @@ namespace FM.WebSync
     }
 
     /// <summary>Named values the caller attaches, plus extensions carried along with a request.</summary>
-    public class Extensible
+    public class Extensible : VALMEBEX.IceLink.Dynamic
     {
-        private Dictionary<string, object> _DynamicProperties = new Dictionary<string, object>();
         private readonly Dictionary<string, string> _Extensions = new Dictionary<string, string>();
-
-        public Dictionary<string, object> DynamicProperties
-        {
-            get { return _DynamicProperties; }
-            set { _DynamicProperties = value ?? new Dictionary<string, object>(); }
-        }
-
-        public object GetDynamicValue(string key)
-        {
-            object value;
-            return _DynamicProperties.TryGetValue(key, out value) ? value : null;
-        }
-
-        public void SetDynamicValue(string key, object value)
-        {
-            _DynamicProperties[key] = value;
-        }
-
-        public bool UnsetDynamicValue(string key)
-        {
-            return _DynamicProperties.Remove(key);
-        }
 
         public string[] ExtensionNames
         {
@@ -277,10 +254,9 @@ namespace FM.WebSync
         public bool Retry { get; set; }
     }
 
-    public class Client
+    public class Client : VALMEBEX.IceLink.Dynamic
     {
         private readonly object _Lock = new object();
-        private readonly Dictionary<string, object> _DynamicProperties = new Dictionary<string, object>();
         internal readonly Dictionary<string, Record> Records = new Dictionary<string, Record>();
         internal readonly Dictionary<string, Chat.ChatSubscription> Subscriptions = new Dictionary<string, Chat.ChatSubscription>();
 
@@ -327,31 +303,6 @@ namespace FM.WebSync
             if (handler != null)
             {
                 handler(new StreamFailureArgs { Client = this, Exception = exception, Retry = true, Timestamp = DateTime.UtcNow });
-            }
-        }
-
-        public object GetDynamicValue(string key)
-        {
-            lock (_Lock)
-            {
-                object value;
-                return _DynamicProperties.TryGetValue(key, out value) ? value : null;
-            }
-        }
-
-        public void SetDynamicValue(string key, object value)
-        {
-            lock (_Lock)
-            {
-                _DynamicProperties[key] = value;
-            }
-        }
-
-        public bool UnsetDynamicValue(string key)
-        {
-            lock (_Lock)
-            {
-                return _DynamicProperties.Remove(key);
             }
         }
 
