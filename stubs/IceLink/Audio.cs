@@ -36,7 +36,7 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class AudioFormat
+    public class AudioFormat : IMediaFormat<AudioFormat>
     {
         private string _Parameters;
         private bool _ParametersSet;
@@ -103,7 +103,7 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class AudioBuffer
+    public class AudioBuffer : IMediaBuffer<AudioFormat>
     {
         public AudioBuffer(DataBuffer dataBuffer, AudioFormat format)
         {
@@ -144,10 +144,8 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class AudioFrame : IMediaFrame<AudioBuffer, AudioFormat>
+    public class AudioFrame : MediaFrame<AudioBuffer, AudioFormat>
     {
-        private readonly List<AudioBuffer> _Buffers = new List<AudioBuffer>();
-
         public AudioFrame()
         {
         }
@@ -174,40 +172,10 @@ namespace VALMEBEX.IceLink
         /// <summary>Length in milliseconds.</summary>
         public double Duration { get; set; }
 
-        /// <summary>RTP timestamp.</summary>
-        public long Timestamp { get; set; }
-
-        /// <summary>The buffers, one per format (a copy of the list).</summary>
-        public AudioBuffer[] Buffers
-        {
-            get { lock (_Buffers) { return _Buffers.ToArray(); } }
-        }
-
         /// <summary>The last buffer added (null when none).</summary>
         public AudioBuffer LastBuffer
         {
             get { lock (_Buffers) { return _Buffers.Count == 0 ? null : _Buffers[_Buffers.Count - 1]; } }
-        }
-
-        /// <summary>Adds the buffer; one already held in an equivalent format is replaced.</summary>
-        public void AddBuffer(AudioBuffer buffer)
-        {
-            if (buffer == null)
-            {
-                return;
-            }
-            lock (_Buffers)
-            {
-                for (var i = 0; i < _Buffers.Count; i++)
-                {
-                    if (_Buffers[i].Format != null && _Buffers[i].Format.IsEquivalent(buffer.Format, false))
-                    {
-                        _Buffers.RemoveAt(i);
-                        break;
-                    }
-                }
-                _Buffers.Add(buffer);
-            }
         }
 
         public bool RemoveBuffer(AudioBuffer buffer)
@@ -215,29 +183,6 @@ namespace VALMEBEX.IceLink
             lock (_Buffers)
             {
                 return _Buffers.Remove(buffer);
-            }
-        }
-
-        /// <summary>The buffer in this format (an exact match first, else one that differs only in IsPacketized).</summary>
-        public AudioBuffer GetBuffer(AudioFormat format)
-        {
-            lock (_Buffers)
-            {
-                foreach (var buffer in _Buffers)
-                {
-                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, false))
-                    {
-                        return buffer;
-                    }
-                }
-                foreach (var buffer in _Buffers)
-                {
-                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, true))
-                    {
-                        return buffer;
-                    }
-                }
-                return null;
             }
         }
 

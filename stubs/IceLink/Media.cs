@@ -1,7 +1,7 @@
 // Stand-in for the video SDK's media pipe base and RTCP control frames (VALMEBEX.IceLink MediaPipe,
 // MediaControlFrame, ReportControlFrame, ReportBlock, PliControlFrame). Pipes are chained: a pipe added as the
 // input of another hands it every frame it raises; control frames travel the other way, from a pipe to its
-// inputs.
+// inputs. The generic MediaPipe and MediaFrame bases hold what the audio and video pipes and frames share.
 using System;
 using System.Collections.Generic;
 
@@ -144,16 +144,84 @@ namespace VALMEBEX.IceLink
         event Action1<TFrame> OnRaiseFrame;
     }
 
-    /// <summary>A frame holding its media in buffers, one a format.</summary>
-    public interface IMediaFrame<TBuffer, TFormat>
+    /// <summary>A media format: whether another is the same format.</summary>
+    public interface IMediaFormat<TFormat>
     {
-        TBuffer GetBuffer(TFormat format);
+        bool IsEquivalent(TFormat format, bool ignoreIsPacketized);
+    }
+
+    /// <summary>Media data in a format.</summary>
+    public interface IMediaBuffer<TFormat>
+    {
+        TFormat Format { get; }
+    }
+
+    /// <summary>What audio and video frames share: their media held in buffers, one a format.</summary>
+    public abstract class MediaFrame<TBuffer, TFormat>
+        where TBuffer : class, IMediaBuffer<TFormat>
+        where TFormat : class, IMediaFormat<TFormat>
+    {
+        protected readonly List<TBuffer> _Buffers = new List<TBuffer>();
+
+        /// <summary>RTP timestamp.</summary>
+        public long Timestamp { get; set; }
+
+        /// <summary>The buffers, one per format (a copy of the list).</summary>
+        public TBuffer[] Buffers
+        {
+            get { lock (_Buffers) { return _Buffers.ToArray(); } }
+        }
+
+        /// <summary>Adds the buffer; one already held in an equivalent format is replaced.</summary>
+        public void AddBuffer(TBuffer buffer)
+        {
+            if (buffer == null)
+            {
+                return;
+            }
+            lock (_Buffers)
+            {
+                for (var i = 0; i < _Buffers.Count; i++)
+                {
+                    if (_Buffers[i].Format != null && _Buffers[i].Format.IsEquivalent(buffer.Format, false))
+                    {
+                        _Buffers.RemoveAt(i);
+                        break;
+                    }
+                }
+                _Buffers.Add(buffer);
+            }
+        }
+
+        /// <summary>The buffer in this format (an exact match first, else one that differs only in IsPacketized).</summary>
+        public TBuffer GetBuffer(TFormat format)
+        {
+            lock (_Buffers)
+            {
+                foreach (var buffer in _Buffers)
+                {
+                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, false))
+                    {
+                        return buffer;
+                    }
+                }
+                foreach (var buffer in _Buffers)
+                {
+                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, true))
+                    {
+                        return buffer;
+                    }
+                }
+                return null;
+            }
+        }
     }
 
     /// <summary>What the audio and video pipes share: their inputs, and the frames they take in and raise.</summary>
     public abstract class MediaPipe<TFrame, TBuffer, TFormat, TOutput> : MediaPipe, IMediaOutput<TFrame>
-        where TFrame : class, IMediaFrame<TBuffer, TFormat>
-        where TBuffer : class
+        where TFrame : MediaFrame<TBuffer, TFormat>
+        where TBuffer : class, IMediaBuffer<TFormat>
+        where TFormat : class, IMediaFormat<TFormat>
         where TOutput : class, IMediaOutput<TFrame>
     {
         private readonly List<TOutput> _Inputs = new List<TOutput>();

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace VALMEBEX.IceLink
 {
-    public class VideoFormat
+    public class VideoFormat : IMediaFormat<VideoFormat>
     {
         public const string I420Name = "I420";
         public const string Vp8Name = "VP8";
@@ -60,7 +60,7 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class VideoBuffer
+    public class VideoBuffer : IMediaBuffer<VideoFormat>
     {
         public VideoBuffer(int width, int height, DataBuffer dataBuffer, VideoFormat format)
             : this(width, height, new[] { dataBuffer }, format)
@@ -122,10 +122,8 @@ namespace VALMEBEX.IceLink
         }
     }
 
-    public class VideoFrame : IMediaFrame<VideoBuffer, VideoFormat>
+    public class VideoFrame : MediaFrame<VideoBuffer, VideoFormat>
     {
-        private readonly List<VideoBuffer> _Buffers = new List<VideoBuffer>();
-
         public VideoFrame()
         {
         }
@@ -135,57 +133,6 @@ namespace VALMEBEX.IceLink
             if (buffer != null)
             {
                 _Buffers.Add(buffer);
-            }
-        }
-
-        public long Timestamp { get; set; }
-
-        public VideoBuffer[] Buffers
-        {
-            get { lock (_Buffers) { return _Buffers.ToArray(); } }
-        }
-
-        /// <summary>Adds the buffer; one already held in an equivalent format is replaced.</summary>
-        public void AddBuffer(VideoBuffer buffer)
-        {
-            if (buffer == null)
-            {
-                return;
-            }
-            lock (_Buffers)
-            {
-                for (var i = 0; i < _Buffers.Count; i++)
-                {
-                    if (_Buffers[i].Format != null && _Buffers[i].Format.IsEquivalent(buffer.Format, false))
-                    {
-                        _Buffers.RemoveAt(i);
-                        break;
-                    }
-                }
-                _Buffers.Add(buffer);
-            }
-        }
-
-        /// <summary>The buffer in this format (an exact match first, else one that differs only in IsPacketized).</summary>
-        public VideoBuffer GetBuffer(VideoFormat format)
-        {
-            lock (_Buffers)
-            {
-                foreach (var buffer in _Buffers)
-                {
-                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, false))
-                    {
-                        return buffer;
-                    }
-                }
-                foreach (var buffer in _Buffers)
-                {
-                    if (buffer.Format != null && buffer.Format.IsEquivalent(format, true))
-                    {
-                        return buffer;
-                    }
-                }
-                return null;
             }
         }
 
