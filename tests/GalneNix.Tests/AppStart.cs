@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Android.App;
 using Android.Preferences;
 using Autofac;
@@ -34,6 +35,13 @@ namespace GalneNix.Tests
         {
             Wait(App.Locator.Resolve<IAuthBackendService>().LoginWithWebCodeAndStoreCredentials(webCode));
             Wait(App.Locator.Resolve<IJourneyDataService>().GetJourneyOnlineAsync());
+        }
+
+        // The pages on screen: the navigation stack, then the modal pages.
+        public static Xamarin.Forms.Page[] Pages()
+        {
+            var navigation = App.Instance.MainPage.Navigation;
+            return navigation.NavigationStack.Concat(navigation.ModalStack).ToArray();
         }
 
         // Waits for the app's work while the main thread goes on, as it does on the phone.

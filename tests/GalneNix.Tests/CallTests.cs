@@ -32,12 +32,6 @@ namespace GalneNix.Tests
 
         private static bool InProcess => App.Locator.Resolve<IVideoRemoteFittingComponent>().IsVideoCallInProcess;
 
-        private static Page[] Pages()
-        {
-            var navigation = App.Instance.MainPage.Navigation;
-            return navigation.NavigationStack.Concat(navigation.ModalStack).ToArray();
-        }
-
         // A VoIP push as Google Play services hands it to the app's listener (on a worker thread), the audiologist
         // waiting in the conference; returns once the call rings and the app is linked to the audiologist.
         private static CallForegroundViewModel Ring(string session, out RemotePeer audiologist)
@@ -48,15 +42,15 @@ namespace GalneNix.Tests
             data.PutString("payload", "{\"sessionId\":\"" + session + "\",\"callType\":\"VIDEO\",\"callerName\":\"Tom\",\"lastname\":\"Hughes\"}");
             Task.Run(() => new AndroidAppGcmListenerService().OnMessageReceived("gcm", data));
             var peer = audiologist;
-            AppStart.Pump(() => peer.IsLinked && Pages().OfType<CallForegroundPage>().Any(), 20);
-            return (CallForegroundViewModel)Pages().OfType<CallForegroundPage>().Single().BindingContext;
+            AppStart.Pump(() => peer.IsLinked && AppStart.Pages().OfType<CallForegroundPage>().Any(), 20);
+            return (CallForegroundViewModel)AppStart.Pages().OfType<CallForegroundPage>().Single().BindingContext;
         }
 
         private static ActiveCallPage Accept(CallForegroundViewModel ringing)
         {
             ringing.AcceptCommand.Execute(null);
-            AppStart.Pump(() => Pages().OfType<ActiveCallPage>().Any());
-            var page = Pages().OfType<ActiveCallPage>().Single();
+            AppStart.Pump(() => AppStart.Pages().OfType<ActiveCallPage>().Any());
+            var page = AppStart.Pages().OfType<ActiveCallPage>().Single();
             // As the platform puts the page on screen: with the renderer the head exports for it.
             var renderer = Activator.CreateInstance(Xamarin.Forms.Internals.Registrar.Registered.GetHandlerType(page.GetType()));
             ((Xamarin.Forms.Platform.Android.PageRenderer)renderer).SetElement(page);
@@ -66,7 +60,7 @@ namespace GalneNix.Tests
         // The call is over: no call page, the app out of the conference, ended once.
         private void AssertEnded(RemotePeer audiologist)
         {
-            AppStart.Pump(() => !Pages().Any(page => page is CallForegroundPage || page is ActiveCallPage)
+            AppStart.Pump(() => !AppStart.Pages().Any(page => page is CallForegroundPage || page is ActiveCallPage)
                 && LocalServer.UsersIn(audiologist.ConferenceChannel).All(user => user.UserId == audiologist.UserId) && _ended > 0);
             ActivityHost.PumpFor(TimeSpan.FromSeconds(1));
             Assert.Equal(1, _ended);
@@ -138,7 +132,7 @@ namespace GalneNix.Tests
             // The ringing's timer falls due as if its time had passed.
             Looper.MainLooper.SkipAhead(TimeSpan.FromSeconds(Constants.VideoCallAcceptanceTimeOutDuration - 1));
             ActivityHost.PumpFor(TimeSpan.FromMilliseconds(300));
-            Assert.Contains(Pages(), page => page is CallForegroundPage);
+            Assert.Contains(AppStart.Pages(), page => page is CallForegroundPage);
             Looper.MainLooper.SkipAhead(TimeSpan.FromSeconds(1));
 
             AssertEnded(audiologist);
@@ -162,9 +156,9 @@ namespace GalneNix.Tests
             audiologist.DropLinks();
 
             AssertEnded(audiologist);
-            var popUp = Pages().OfType<ContentPage>().Single(page => page.Title == AppResources.VideoCallDown);
+            var popUp = AppStart.Pages().OfType<ContentPage>().Single(page => page.Title == AppResources.VideoCallDown);
             ((IButtonController)((StackLayout)popUp.Content).Children.OfType<Button>().Single()).SendClicked();
-            AppStart.Pump(() => !Pages().Contains(popUp));
+            AppStart.Pump(() => !AppStart.Pages().Contains(popUp));
         }
     }
 }

@@ -203,8 +203,7 @@ namespace GalneNix.Tests
             _app.SignIn();
             var resolving = Get<IDeepLinkResolvingService>();
             var pending = Get<IDeepLinkToPendingActionsTranslationService>();
-            var stack = App.Instance.MainPage.Navigation;
-            Func<int> chats = () => stack.NavigationStack.Concat(stack.ModalStack).OfType<ChatPage>().Count();
+            Func<int> chats = () => AppStart.Pages().OfType<ChatPage>().Count();
             var before = chats();
 
             resolving.LogicState = LogicState.NotReady;

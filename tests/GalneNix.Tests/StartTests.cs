@@ -36,8 +36,7 @@ namespace GalneNix.Tests
             // As Android delivers a link to the running single-task activity.
             _app.Activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse("x-brivivia-telecare://chat")));
 
-            AppStart.Pump(() => App.Instance.MainPage is Xamarin.Forms.NavigationPage navigation
-                && navigation.Navigation.NavigationStack.Concat(navigation.Navigation.ModalStack).OfType<ChatPage>().Any(), 20);
+            AppStart.Pump(() => App.Instance.MainPage is Xamarin.Forms.NavigationPage && AppStart.Pages().OfType<ChatPage>().Any(), 20);
         }
     }
 }
