@@ -35,6 +35,7 @@ namespace GalneNix.Tests
             public readonly List<Tuple<string, object>> Notifications = new List<Tuple<string, object>>();
             public readonly List<Fb4HPackage> Packages = new List<Fb4HPackage>();
             public void ConnectionChanged(EnumBleConnectionState state) { lock (States) States.Add(state); }
+            public bool Saw(EnumBleConnectionState state) { lock (States) return States.Contains(state); }
             public void NotificationReceived(string uuid, dynamic data) { lock (Notifications) Notifications.Add(Tuple.Create(uuid, (object)data)); }
             public void Fb4HDataUpdated(bool notifyUiAboutListeningEffort) { }
             public void Fb4HDataUpdated(List<Fb4HPackage> packages, EnumEarSide earSide) { lock (Packages) Packages.AddRange(packages); }
@@ -125,7 +126,7 @@ namespace GalneNix.Tests
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x12, 0, 0 });
             await DeviceSide.Send(right.Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x09, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x13, 0, 0 });
-            Func<Dictionary<EnumEarSide, ActiveProgramInfo>> rightInfo = () => _app.Notifications.Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
+            Func<Dictionary<EnumEarSide, ActiveProgramInfo>> rightInfo = () => _app.Notifications.ToArray().Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
                 .Select(n => (Dictionary<EnumEarSide, ActiveProgramInfo>)n.Item2).LastOrDefault(d => d.ContainsKey(EnumEarSide.Right));
             await Until(() => _app.Packages.Count > 0 && rightInfo() != null);
 
@@ -148,9 +149,8 @@ namespace GalneNix.Tests
             var left = Aid(EnumEarSide.Left);
 
             Assert.True(DeviceSide.LoseConnection(left.Id));
-            await Until(() => _app.States.Contains(EnumBleConnectionState.OnHiReConnected));
+            await Until(() => _app.Saw(EnumBleConnectionState.OnHiReConnected));
 
-            Assert.Contains(EnumBleConnectionState.OnHiReConnected, _app.States);
             Assert.Contains(left, CrossBluetoothLE.Current.Adapter.ConnectedDevices);
         }
 

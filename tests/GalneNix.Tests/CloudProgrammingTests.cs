@@ -67,6 +67,8 @@ namespace GalneNix.Tests
                 onReceived.Invoke(_subscriptions[method], new object[] { args.Select(a => JToken.FromObject(a, JsonSerializer)).ToList() });
             }
 
+            public List<Tuple<string, object[]>> Calls() { lock (Invoked) return Invoked.ToList(); }
+
             public async Task<T> Answer<T>(string method, Guid messageId) where T : CloudBaseDto
             {
                 for (var i = 0; i < 300; i++)
@@ -118,9 +120,9 @@ namespace GalneNix.Tests
             Assert.Equal("http://127.0.0.1:5090/signalr", _hub.Url);
             Assert.Equal("fittingHub", _hub.HubName);
             Assert.Equal("token-1", _hub.Headers["ChannelToken"]);
-            Assert.Equal(_patient, (Guid)_hub.Invoked.First(c => c.Item1 == "RegisterClientWithNotification").Item2[1]);
+            Assert.Equal(_patient, (Guid)_hub.Calls().First(c => c.Item1 == "RegisterClientWithNotification").Item2[1]);
             await ConfirmSession();
-            Assert.Contains(_hub.Invoked, c => c.Item1 == "AckMessage");
+            Assert.Contains(_hub.Calls(), c => c.Item1 == "AckMessage");
         }
 
         [Fact]
@@ -149,7 +151,7 @@ namespace GalneNix.Tests
 
             _hub.Send("IICSendFrameReceived", "cxx", frame);
             await Task.Delay(300);
-            Assert.Single(_hub.Invoked, c => c.Item1 == "IICSendFrameAnswer");
+            Assert.Single(_hub.Calls(), c => c.Item1 == "IICSendFrameAnswer");
         }
 
         [Fact]
@@ -167,7 +169,7 @@ namespace GalneNix.Tests
 
             var refused = await _hub.Answer<ConnectToHearingAidsRequestAnswerDto>("ConnectToHearingAidsAnswer", newer.MessageId);
             Assert.Equal(CloudProErrorCode.DtoNotSupported, refused.ErrorCode);
-            Assert.DoesNotContain(_hub.Invoked, c => c.Item1 == "SendRssiRequestAnswer");
+            Assert.DoesNotContain(_hub.Calls(), c => c.Item1 == "SendRssiRequestAnswer");
         }
     }
 }
