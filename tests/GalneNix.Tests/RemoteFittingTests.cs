@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
+using BluetoothLE.Core.BusinessLayer.Communication;
+using BluetoothLE.Core.BusinessLayer.PairingManager;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Contracts;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices;
 using DORVINIX.SAT.FittingApps.FitAppBaseContracts;
@@ -11,7 +13,10 @@ using FitAppBaseShared.CloudPro;
 using GalneNix.Droid;
 using GalneNix.Resources;
 using MvvmCross.Platform;
+using MyHearing.Core;
 using Newtonsoft.Json;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
 using Xunit;
@@ -34,14 +39,18 @@ namespace GalneNix.Tests
             // too), reaching the hub the test plays.
             ((CloudProgrammerService)App.Locator.Resolve<ICloudProgrammerService>()).Init();
             Mvx.RegisterSingleton<IHubConnectionWrapperFactory>(_hub);
-            // A remote fitting runs during the video call with the audiologist.
+            // A remote fitting runs during the video call with the audiologist, with the hearing aids paired.
             _session = App.Locator.Resolve<IVideoRemoteFittingComponent>();
             _session.IsVideoCallInProcess = true;
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Wait(Task.Run(() =>
+                App.Locator.Resolve<IBlePairingManager>().Pair(CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices()))));
         }
 
         public void Dispose()
         {
             _session.IsVideoCallInProcess = false;
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
+            AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
         }
 
         private Dictionary<string, string> Fields => new Dictionary<string, string>
@@ -81,9 +90,13 @@ namespace GalneNix.Tests
 
             _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = consent.SessionId, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
             AppStart.Pump(() => !_session.IsFittingSessionInProcess && _session.ConnexxId == Guid.Empty);
-            // Ten seconds on the app pairs the hearing aids again; that is over before the next test.
-            var cleared = DateTime.UtcNow;
-            AppStart.Pump(() => DateTime.UtcNow > cleared.AddSeconds(11), 15);
+            // Ten seconds on the app pairs the hearing aids again (and, told they are paired, once more).
+            var aids = App.Locator.Resolve<PairedHis>();
+            AppStart.Pump(() => !App.Locator.Resolve<IDeviceAccess>().IsAcousticMode, 15);
+            var paired = DateTime.UtcNow;
+            AppStart.Pump(() => DateTime.UtcNow > paired.AddSeconds(2));
+            Assert.Equal(DeviceState.Connected, aids.LeftHi?.State);
+            Assert.Equal(DeviceState.Connected, aids.RightHi?.State);
         }
 
         [Fact]

@@ -152,7 +152,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
                             }
 
                             _hiList =
-                                androidPairingManager.GetDevicesToBeConnected(EnumEarSide.None);
+                                androidPairingManager.GetDevicesToBeConnected(EnumEarSide.BOTH);
                         }
                         else
                         {                           

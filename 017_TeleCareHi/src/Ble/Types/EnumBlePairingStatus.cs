@@ -52,12 +52,13 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         NO_DEVICES_SCANNED,
         PARTNER_DEVICE_NOT_PELAIRED,
         // The app's own names for the outcomes the pairing manager returns.
-        BLEStatus_Successful = PairingSuccess,
         Succeeded = PairingSuccess,
         Paired = PairingSuccess,
         PairedToAnyDevice = PairingSuccess,
         ValidationOfFirmwareVersionFailed = FirmwareValidationFailed,
         FirmwareUpdated = FirmwareValidationFailed,
+        // A firmware update that succeeded: the aids no longer match the stored firmware version.
+        BLEStatus_Successful = FirmwareValidationFailed,
         NoSuccessBecauseNoDeviceFound = HiDiscoveyFailed,
         PoweredOffHi = HiConnectFailed,
         PairingInProgress = PairingAlreadyGoingOn
