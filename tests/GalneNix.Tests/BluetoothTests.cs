@@ -151,6 +151,7 @@ namespace GalneNix.Tests
             Assert.True(DeviceSide.LoseConnection(left.Id));
             await Until(() => _app.Saw(EnumBleConnectionState.OnHiReConnected));
 
+            Assert.True(_app.Saw(EnumBleConnectionState.OnHiReConnected));
             Assert.Contains(left, CrossBluetoothLE.Current.Adapter.ConnectedDevices);
         }
 

@@ -61,7 +61,7 @@ namespace GalneNix.Tests
 
         private object[] Invoked(string method)
         {
-            lock (_hub.Invoked) return _hub.Invoked.LastOrDefault(c => c.Item1 == method)?.Item2;
+            return _hub.Calls().LastOrDefault(c => c.Item1 == method)?.Item2;
         }
 
         private static Xamarin.Forms.Button ConsentOk()
