@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Preferences;
 using Autofac;
+using BluetoothLE.Core.BusinessLayer.Communication;
+using BluetoothLE.Core.BusinessLayer.PairingManager;
 using Foundation.Core.BusinessLayer.Configuration;
 using GalneNix.Droid;
 using GalneNix.Services;
@@ -35,6 +38,20 @@ namespace GalneNix.Tests
         {
             Wait(App.Locator.Resolve<IAuthBackendService>().LoginWithWebCodeAndStoreCredentials(webCode));
             Wait(App.Locator.Resolve<IJourneyDataService>().GetJourneyOnlineAsync());
+        }
+
+        // Unpairs the hearing aids once no pairing runs. The app pairs them again by itself on a connection change
+        // (App.OnFallBackInfoUpdated), and an unpairing amid that pairing races its notification set-up; a pairing
+        // tried until the pairing manager no longer refuses it as one in progress ends after it.
+        public static void Unpair()
+        {
+            var pairing = App.Locator.Resolve<IBlePairingManager>();
+            while (Wait(Task.Run(() => pairing.Pair(null))) == EnumBlePairingStatus.PairingInProgress)
+            {
+            }
+            // A failed connection falls back to commands as tones, as the app starts.
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
+            Wait(pairing.Unpair());
         }
 
         // The pages on screen: the navigation stack, then the modal pages.

@@ -49,8 +49,7 @@ namespace GalneNix.Tests
         public void Dispose()
         {
             _session.IsVideoCallInProcess = false;
-            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
-            AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
+            AppStart.Unpair();
         }
 
         private Dictionary<string, string> Fields => new Dictionary<string, string>

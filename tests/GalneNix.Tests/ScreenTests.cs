@@ -57,9 +57,7 @@ namespace GalneNix.Tests
             }
             finally
             {
-                // A failed connection falls back to commands as tones, as the app starts.
-                connection.ConnectionChanged(EnumBleConnectionState.Disconnected);
-                AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
+                AppStart.Unpair();
             }
             Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
         }
@@ -124,8 +122,7 @@ namespace GalneNix.Tests
             }
             finally
             {
-                App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
-                AppStart.Wait(App.Locator.Resolve<IBlePairingManager>().Unpair());
+                AppStart.Unpair();
                 var navigation = App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>();
                 while (modals.Count > 0) AppStart.Wait(navigation.BackModal());
             }
