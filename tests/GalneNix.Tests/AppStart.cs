@@ -9,6 +9,7 @@ using BluetoothLE.Core.BusinessLayer.PairingManager;
 using Foundation.Core.BusinessLayer.Configuration;
 using GalneNix.Droid;
 using GalneNix.Services;
+using Plugin.BLE;
 
 namespace GalneNix.Tests
 {
@@ -38,6 +39,12 @@ namespace GalneNix.Tests
         {
             Wait(App.Locator.Resolve<IAuthBackendService>().LoginWithWebCodeAndStoreCredentials(webCode));
             Wait(App.Locator.Resolve<IJourneyDataService>().GetJourneyOnlineAsync());
+        }
+
+        // Pairs the hearing aids the phone has, as the pairing screens do.
+        public static EnumBlePairingStatus Pair()
+        {
+            return Wait(Task.Run(() => App.Locator.Resolve<IBlePairingManager>().Pair(CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices())));
         }
 
         // Unpairs the hearing aids once no pairing runs. The app pairs them again by itself on a connection change

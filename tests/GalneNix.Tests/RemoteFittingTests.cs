@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using BluetoothLE.Core.BusinessLayer.Communication;
-using BluetoothLE.Core.BusinessLayer.PairingManager;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Contracts;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices;
 using DORVINIX.SAT.FittingApps.FitAppBaseContracts;
@@ -15,7 +14,6 @@ using GalneNix.Resources;
 using MvvmCross.Platform;
 using MyHearing.Core;
 using Newtonsoft.Json;
-using Plugin.BLE;
 using Plugin.BLE.Abstractions;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
@@ -42,8 +40,7 @@ namespace GalneNix.Tests
             // A remote fitting runs during the video call with the audiologist, with the hearing aids paired.
             _session = App.Locator.Resolve<IVideoRemoteFittingComponent>();
             _session.IsVideoCallInProcess = true;
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Wait(Task.Run(() =>
-                App.Locator.Resolve<IBlePairingManager>().Pair(CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices()))));
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
         }
 
         public void Dispose()

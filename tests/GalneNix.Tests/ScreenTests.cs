@@ -4,11 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using BluetoothLE.Core.BusinessLayer.Configuration;
-using BluetoothLE.Core.BusinessLayer.PairingManager;
 using Foundation.Core.BusinessLayer.Configuration;
 using GalneNix.ViewModels;
 using MyHearing.Core;
-using Plugin.BLE;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
 using Xunit;
@@ -37,10 +35,8 @@ namespace GalneNix.Tests
         public void TheDeviceScreenSwitchesProgramAndVolumeOnTheHearingAids()
         {
             // Paired as the pairing screens do it: the phone's hearing aids, then the connection callback told.
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Wait(Task.Run(() =>
-                App.Locator.Resolve<IBlePairingManager>().Pair(CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices()))));
-            var connection = App.Locator.Resolve<IBleConnectionCallback>();
-            connection.ConnectionChanged(EnumBleConnectionState.Connected);
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
             try
             {
                 var control = AppStart.Wait(Task.Run(async () => await (await App.Locator.Resolve<PairedHis>().GetHi(EnumEarSide.Left)
@@ -101,7 +97,6 @@ namespace GalneNix.Tests
             Assert.Equal(82, statistics.SoundExposureViewModel.Value1);
             Assert.Equal((true, true), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
         }
-    
 
         [Fact]
         public void TheOnboardingPairsTheHearingAidsThePhoneFinds()
