@@ -10,11 +10,14 @@ using Android.Content;
 using BluetoothLE.Core.BusinessLayer.DataStructures;
 using BluetoothLE.Core.BusinessLayer.Fb4H;
 using Foundation.Core.BusinessLayer.Configuration;
+using GalneNix.Builder;
+using GalneNix.Dao;
 using GalneNix.Enums;
 using GalneNix.Models;
 using GalneNix.Repositories;
 using GalneNix.Services;
 using GalneNix.Views;
+using SQLite.Net.Async;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
@@ -158,6 +161,28 @@ namespace GalneNix.Tests
             AppStart.Wait(chat.UpdateInteractionsAsync());
 
             Eventually(chat.GetStoredInteractions, stored => stored.Any(m => m.Text == text && !m.IsIncoming) && stored.Any(m => m.IsIncoming));
+        }
+
+        [Fact]
+        public void ALessonQuizFromTheDatabaseAsksTheOptionsNextQuestionAndPostsBothAnswers()
+        {
+            _app.SignIn();
+            var quiz = Get<ILessonsQuizService>();
+            // As the lesson screen starts it for a rating of 1 of "A conversation".
+            var assignment = AppStart.Wait(Get<IJourneyDataService>().GetJourneyOnlineAsync()).Assignments.First(a => a.Lesson.Title == "A conversation");
+            var lessonQuiz = new LessonQuizBuilder().WithRating(1).WithStartQuestion(new QuestionId(assignment.Lesson.StartQuestion.Id.Value)).WithAssignmentUri(assignment.Uri).Build();
+            AppStart.Wait(quiz.TryStartLessonQuizAsync(lessonQuiz));
+            // Once the questions are stored, every read of them comes from the database.
+            Eventually(() => Get<SQLiteAsyncConnection>().Table<QuestionDao>().ToListAsync(), rows => rows.Any(row => row.Id == "201"));
+
+            AppStart.Wait(quiz.SelectOptionInCurrentQuestion(1, lessonQuiz));
+            Assert.Equal(FinishedQuizSectionStatus.HasNextSection, AppStart.Wait(quiz.FinishQuizSection(lessonQuiz)).SectionStatus);
+            Assert.Equal(202, lessonQuiz.CurrentQuestionId.Value);
+            AppStart.Wait(quiz.SelectOptionInCurrentQuestion(0, lessonQuiz));
+            Assert.Equal(FinishedQuizSectionStatus.Finished, AppStart.Wait(quiz.FinishQuizSection(lessonQuiz)).SectionStatus);
+
+            var requests = Path.Combine(_app.Backend.Data, "posted", "requests.jsonl");
+            AppStart.Pump(() => File.Exists(requests) && File.ReadAllText(requests).Contains("\"selectedOptions\":[302,304]"));
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace GalneNix.Dao
                 Text = Text,
                 Order = Order,
                 NextQuestionUri = NextQuestionUri,
+                NextQuestion = NextQuestionUri == null ? null : new Question { Id = int.Parse(ApiLink.GetIdFromLink(NextQuestionUri)), Uri = NextQuestionUri },
                 Uri = Uri
             };
         }

@@ -75,13 +75,13 @@ namespace GalneNix.Services
             // it depends on the question just answered.
             var isQuizFinished = await IsQuizFinished(lessonQuiz);
             var finishSectionResult = isQuizFinished ? FinishedQuizSectionStatus.Finished : FinishedQuizSectionStatus.HasNextSection;
-            // This moves CurrentQuestionId to the next question before the section is recorded.
-            // The section recorded next is therefore keyed by the new current question, unless no
-            // next question was set.
+            // This moves CurrentQuestionId to the next question before the section is recorded,
+            // so the section is keyed by the question just answered, kept here.
+            var answeredQuestionId = lessonQuiz.CurrentQuestionId;
             await HandleInitNextQuizSectionAsync(lessonQuiz);
             // This step clears SelectedOptionIds after copying them into a FinishedQuizSection, so
             // selections start empty for the next question.
-            await HandleAddQuizSectionToFinishedAsync(lessonQuiz);
+            await HandleAddQuizSectionToFinishedAsync(lessonQuiz, answeredQuestionId);
             // This is fire-and-forget (async void). It reads FinishedSections, and the section
             // added above is already there.
             HandleSendQuizResultToApi(lessonQuiz);
@@ -99,9 +99,9 @@ namespace GalneNix.Services
             lessonQuiz.CurrentQuestionId = lessonQuiz.StartQuestionId;
         }
 
-        private async Task HandleAddQuizSectionToFinishedAsync(LessonQuiz lessonQuiz)
+        private async Task HandleAddQuizSectionToFinishedAsync(LessonQuiz lessonQuiz, QuestionId answeredQuestionId)
         {
-            var currentQuestion = await GetQuestionForIdAsync(lessonQuiz.CurrentQuestionId);
+            var currentQuestion = await GetQuestionForIdAsync(answeredQuestionId);
             if (currentQuestion == null)
                 return;
 
