@@ -1,7 +1,8 @@
 // Stands in for Android itself as the program that starts the app: the launcher tap (string resources, the app's
 // stored backend choice, MainActivity with the launcher intent and its life cycle), the main thread that runs the
 // app's message queue for as long as the phone is on, and the finger and keys: commands read from a script and from
-// standard input (tap, type, set, back, home, open a deep link, push a message ...). See README.md.
+// standard input (tap, type, set, back, home, open a deep link, push a message ...), and the events of the hearing
+// aids and of the video call's remote peer (aid, peer). See README.md.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -283,6 +284,8 @@ namespace AndroidHost
                     var transport = rest.StartsWith("--pushy") ? "pushy" : "gcm";
                     _phone.Push(rest.StartsWith("--") ? rest.Substring(rest.IndexOf(' ') + 1) : rest, transport);
                     return;
+                case "aid": Aid(rest); return;
+                case "peer": Peer(rest); return;
                 case "swipe": Swipe(rest.StartsWith("r", StringComparison.OrdinalIgnoreCase) ? -1 : 1); return;
                 case "wait": _readyAt = Clock.ElapsedMilliseconds + (long.TryParse(rest, out var ms) ? ms : 1000); return;
                 case "waitfor":
@@ -301,7 +304,7 @@ namespace AndroidHost
                 case "quit":
                 case "exit": Stop(); return;
                 default:
-                    Say("[host] commands: tap <text|#n|notification n>, type <entry|#n> <text> [--enter], set <#n|name> <value>, back, home, launcher, open <uri>, push [--pushy] <json>, swipe left|right, wait <ms>, waitfor <text> [ms], screen, notifications, quit");
+                    Say("[host] commands: tap <text|#n|notification n>, type <entry|#n> <text> [--enter], set <#n|name> <value>, back, home, launcher, open <uri>, push [--pushy] <json>, aid <name> notify <characteristic> <hex>, aid <name> lose, peer leave|drop, swipe left|right, wait <ms>, waitfor <text> [ms], screen, notifications, quit");
                     return;
             }
         }
@@ -344,6 +347,52 @@ namespace AndroidHost
             return items.FirstOrDefault(i => string.Equals(i.Name, what, StringComparison.OrdinalIgnoreCase))
                 ?? items.FirstOrDefault(i => i.Name.StartsWith(what, StringComparison.OrdinalIgnoreCase))
                 ?? items.FirstOrDefault(i => i.Name.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        // The hearing aid's own doing, through the Plugin.BLE stand-in's device side, off the main thread as the radio's:
+        // "<name> notify <characteristic> <hex>" (a value it notifies by itself) or "<name> lose" (it goes away).
+        private static void Aid(string text)
+        {
+            var (name, command) = Split(text);
+            var (verb, args) = Split(command);
+            var (characteristic, hex) = Split(args);
+            var aid = Plugin.BLE.CrossBluetoothLE.Current.Adapter.GetSystemConnectedOrPairedDevices().FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (aid == null || (verb != "lose" && (verb != "notify" || !Guid.TryParse(characteristic, out _))))
+            {
+                Say(aid == null ? "[host] no connected or paired aid is called \"" + name + "\"" : "[host] usage: aid <name> notify <characteristic> <hex> | aid <name> lose");
+                return;
+            }
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                var done = verb == "lose"
+                    ? Plugin.BLE.DeviceSide.LoseConnection(aid.Id)
+                    : await Plugin.BLE.DeviceSide.Send(aid.Id, Guid.Parse(characteristic), Convert.FromHexString(new string(hex.Where(Uri.IsHexDigit).ToArray())));
+                Say("[host] aid " + aid.Name + " " + verb + (done ? string.Empty : ": nothing happened (not connected, or no such characteristic)"));
+            }).ContinueWith(t => _phone.Report("aid " + verb, t.Exception), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        // The video call's remote peer (the IceLink stand-in's): "leave" (the audiologist hangs up) or "drop" (the
+        // connection breaks), off the main thread as the network's.
+        private static void Peer(string text)
+        {
+            var peer = IceLinkStandIn.LocalServer.RemotePeers.LastOrDefault(p => p.IsJoined);
+            if (peer == null || (text != "leave" && text != "drop"))
+            {
+                Say(peer == null ? "[host] no remote peer is in a call" : "[host] usage: peer leave | peer drop");
+                return;
+            }
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                if (text == "leave")
+                {
+                    peer.Leave();
+                }
+                else
+                {
+                    peer.DropLinks();
+                }
+                Say("[host] peer " + peer.Name + " " + text);
+            }).ContinueWith(t => _phone.Report("peer " + text, t.Exception), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         // A swipe turns the first carousel or tabbed page on the way down one page further.
