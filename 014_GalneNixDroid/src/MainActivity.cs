@@ -61,6 +61,7 @@ namespace GalneNix.Droid
         private const string VOIP_PAYLOAD_CONSUMED = "voip-payload-consumed";
         private Maybe<bool> _receivedVoipCallIntent;
         private ILifeCycleService _lifeCycleService;
+        private bool _playServicesAvailable;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -88,12 +89,9 @@ namespace GalneNix.Droid
             ActionBar.Hide();
 
             // Push registration runs only with Play Services present; an unresolvable error
-            // finishes the activity.
-            if (IsPlayServicesAvailable())
-            {
-                var intent = new Intent(this, typeof(RegistrationIntentService));
-                StartService(intent);
-            }
+            // finishes the activity. It starts once the core is initialized (CoreInitialized): the
+            // token is stored through the app's container.
+            _playServicesAvailable = IsPlayServicesAvailable();
 
             HandleIntent(Intent);
 
@@ -138,6 +136,12 @@ namespace GalneNix.Droid
             SetActivityStatusSharedPreference(true);
 
             TurnOnBlutooth();
+
+            if (_playServicesAvailable)
+            {
+                var intent = new Intent(this, typeof(RegistrationIntentService));
+                StartService(intent);
+            }
 
             HandleReceivedVoipCallIntent();
         }

@@ -708,6 +708,8 @@ namespace Telecare.VideoCall
         {
             var callService = GalneNix.App.Locator.Resolve<IVoIPCallService>();
             GalneNix.App.Locator.Resolve<IVideoRemoteFittingComponent>().IsVideoCallInProcess = false;
+            // A fitting runs only during the call: the call's end ends a running fitting session too.
+            GalneNix.App.Locator.Resolve<IVideoRemoteFittingComponent>().RemoteFittingEnded();
             callService.NotifyCallEnded();
         }
 

@@ -34,7 +34,7 @@ namespace GalneNix.Tests
 
         // A VoIP push as Google Play services hands it to the app's listener (on a worker thread), the audiologist
         // waiting in the conference; returns once the call rings and the app is linked to the audiologist.
-        private static CallForegroundViewModel Ring(string session, out RemotePeer audiologist)
+        internal static CallForegroundViewModel Ring(string session, out RemotePeer audiologist)
         {
             audiologist = LocalServer.AddRemotePeer("/" + session);
             var data = new Bundle();
@@ -46,7 +46,7 @@ namespace GalneNix.Tests
             return (CallForegroundViewModel)AppStart.Pages().OfType<CallForegroundPage>().Single().BindingContext;
         }
 
-        private static ActiveCallPage Accept(CallForegroundViewModel ringing)
+        internal static ActiveCallPage Accept(CallForegroundViewModel ringing)
         {
             ringing.AcceptCommand.Execute(null);
             AppStart.Pump(() => AppStart.Pages().OfType<ActiveCallPage>().Any());

@@ -69,6 +69,13 @@ namespace GalneNix.Tests
         // The fitting as the hub runs it once the app is on its way: registration, the consent asked and given, the end.
         private void RunUntilTheHubEndsIt()
         {
+            var consent = RunUntilConsented();
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = consent.SessionId, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            AssertTheSessionIsOver();
+        }
+
+        private ConfirmationRequestDto RunUntilConsented()
+        {
             AppStart.Pump(() => Invoked("RegisterClientWithNotification") != null, 20);
             Assert.Equal("http://127.0.0.1:5090", _hub.Url);
             Assert.Equal("fittinghub", _hub.HubName);
@@ -83,8 +90,12 @@ namespace GalneNix.Tests
             ok.SendClicked();
             AppStart.Pump(() => Invoked("ConfirmationRequestAnswer") != null);
             Assert.Equal(ConfirmationResult.Confirmed, ((ConfirmationRequestAnswerDto)Invoked("ConfirmationRequestAnswer")[2]).Result);
+            return consent;
+        }
 
-            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = consent.SessionId, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+        // The session is over: cleared, and the hearing aids back on Bluetooth.
+        private void AssertTheSessionIsOver()
+        {
             AppStart.Pump(() => !_session.IsFittingSessionInProcess && _session.ConnexxId == Guid.Empty);
             // Ten seconds on the app pairs the hearing aids again (and, told they are paired, once more).
             var aids = App.Locator.Resolve<PairedHis>();
@@ -108,14 +119,30 @@ namespace GalneNix.Tests
             RunUntilTheHubEndsIt();
         }
 
+        private void OpenTheFittingLink()
+        {
+            var link = "x-brivivia-telecare://remotefitting?type=CxxRemoteFitting&uri=" + Uri.EscapeDataString(JsonConvert.SerializeObject(Fields));
+            _app.Activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)));
+        }
+
         [Fact]
         public void AFittingLinkStartsItAsThePushDoes()
         {
-            var link = "x-brivivia-telecare://remotefitting?type=CxxRemoteFitting&uri=" + Uri.EscapeDataString(JsonConvert.SerializeObject(Fields));
-
-            _app.Activity.PerformNewIntent(new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)));
+            OpenTheFittingLink();
 
             RunUntilTheHubEndsIt();
+        }
+
+        [Fact]
+        public void TheCallsEndEndsTheFittingSession()
+        {
+            CallTests.Accept(CallTests.Ring("call-fitting", out var audiologist));
+            OpenTheFittingLink();
+            RunUntilConsented();
+
+            audiologist.Leave();
+
+            AssertTheSessionIsOver();
         }
     }
 }
