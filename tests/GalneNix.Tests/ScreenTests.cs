@@ -5,7 +5,10 @@ using System.Threading.Tasks;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using BluetoothLE.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.Configuration;
+using GalneNix.Droid;
+using GalneNix.Services;
 using GalneNix.ViewModels;
+using GalneNix.Views;
 using MyHearing.Core;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
@@ -56,6 +59,54 @@ namespace GalneNix.Tests
                 AppStart.Unpair();
             }
             Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
+        }
+
+        [Fact]
+        public void AProgramPushInFrontShowsItsBannerWhoseAcceptSwitchesTheAidsToTheProgram()
+        {
+            var navigation = App.Locator.Resolve<IPlatformNavigationProvider>();
+            var first = navigation.GetCurrentNavigationPage();
+            // The aids' writes, as the Plugin.BLE stand-in prints them.
+            var output = Console.Out;
+            var written = new StringWriter();
+            var writes = TextWriter.Synchronized(written);
+            bool Written(string line)
+            {
+                lock (writes) return written.ToString().Contains(line);
+            }
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            Console.SetOut(writes);
+            try
+            {
+                // The main screen in front, as the onboarding's last step shows it: the device screen appears.
+                AppStart.Wait(App.Instance.ShowFirstPage(false, false));
+                DevicePage devicePage = null;
+                AppStart.Pump(() => (devicePage = ((App.Instance.MainPage as Xamarin.Forms.NavigationPage)?.CurrentPage as MainDrawerPage)?.Detail as DevicePage) != null);
+                var device = (DeviceViewModel)devicePage.BindingContext;
+
+                // The audiologist sends the Tinnitus program (number 2), as the push transport hands it over.
+                var push = new Android.OS.Bundle();
+                push.PutString("type", "ActivateProgram");
+                push.PutString("program", _app.Backend.Url + "/api/custom/customer/hearingDevicePrograms/43");
+                Task.Run(() => new AndroidAppGcmListenerService().OnMessageReceived("gcm", push));
+                AppStart.Pump(() => device.IsNotificationVisible && device.InAppNotificationViewModel?.Title?.EndsWith("Tinnitus") == true, 20);
+                Assert.True(device.InAppNotificationViewModel.IsConfirmationButtonVisible);
+                var programWrite = "write Taltalin-HI-L " + TaltalinHiService.AdvancedControlCommand.ToUpperInvariant() + " 0301000002";
+                Assert.False(Written(programWrite));
+
+                device.InAppNotificationViewModel.ConfirmationCommand.Execute(null);
+                AppStart.Pump(() => Written(programWrite), 20);
+            }
+            finally
+            {
+                Console.SetOut(output);
+                var modals = App.Instance.MainPage.Navigation.ModalStack;
+                while (modals.Count > 0) AppStart.Wait(App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>().BackModal());
+                navigation.SetCurrentNavigation(first);
+                AppStart.Pump(() => App.Instance.MainPage == first);
+                AppStart.Unpair();
+            }
         }
 
         [Fact]
