@@ -59,6 +59,29 @@ namespace GalneNix.Tests
         }
 
         [Fact]
+        public void OnBluetoothANewSettingPickedOnTheDeviceScreenIsAcceptedWithoutTheEqualizerPage()
+        {
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            try
+            {
+                var device = Make<DeviceViewModel>();
+                device.NavigatedTo(null);
+                AppStart.Pump(() => device.ProgramPresetSelectionViewModel != null);
+                var setting = device.ProgramPresetSelectionViewModel.Items.Single(s => s.Name == "Noisy environment");
+
+                // On Bluetooth its program and equalizer go to the aids and it is accepted; the page that asks is for tones.
+                device.ProgramPresetSelectionViewModel.SelectedItem = setting;
+                AppStart.Pump(() => setting.Accepted);
+                Assert.DoesNotContain(AppStart.Pages(), p => p.BindingContext is BandEqualizerInterstitalViewModel);
+            }
+            finally
+            {
+                AppStart.Unpair();
+            }
+        }
+
+        [Fact]
         public void TheQuestionScreenPostsTheDaysRatingWithTheOptionPicked()
         {
             // As the journey screen does for a low rating of the day.

@@ -86,25 +86,26 @@ namespace Foundation.Core.BusinessLayer.Configuration
 
     /// <summary>
     /// How the app reaches the hearing aids: acoustically (AcMode), over Bluetooth LE (RfMode), or a step of pairing.
+    /// The parts name the two ways several ways; each name is an alias of one value (the mode is stored as its number).
     /// </summary>
     public enum EnumAppMode
     {
-        Default,
-        Idle,
-        Running,
         AcMode,
+        Idle,
         RfMode,
         TryMe,
         FirmwareUpdate,
         FIRST_FIT_REMIND,
-        Online,
-        Connected,
-        Bluetooth,
         ARCDevice,
         CustomerApp,
         AppModeV2,
         Service,
-        Max
+        Max,
+        Default = AcMode,
+        Connected = AcMode,
+        Running = RfMode,
+        Online = RfMode,
+        Bluetooth = RfMode
     }
 
     public enum SoundIndicator
