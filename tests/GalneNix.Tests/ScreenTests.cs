@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using BluetoothLE.Core.BusinessLayer.Configuration;
+using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
+using GalneNix.Enums;
+using GalneNix.Services;
 using GalneNix.ViewModels;
 using MyHearing.Core;
 using Telravio.Core.MVVM;
@@ -77,6 +81,29 @@ namespace GalneNix.Tests
             }
             finally
             {
+                AppStart.Unpair();
+            }
+        }
+
+        [Fact]
+        public void OnBluetoothTheBusyNoticeOfAnEqualizerEndsOnceTheAidsHaveIt()
+        {
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            var notifier = App.Locator.Resolve<IHiCommunicationNotifier>();
+            var statuses = new List<HiCommunicationType>();
+            EventHandler<TeleCare.Models.HiCommunicationStatus> record = (sender, status) => { lock (statuses) statuses.Add(status.Type); };
+            notifier.RegisterForStatusChanged(record);
+            try
+            {
+                App.Locator.Resolve<IDeviceAccess>().SendFourBandEqualizerCommand(new Dictionary<EnumFourBandEqualizer, int>
+                    { { EnumFourBandEqualizer.Band1, 0 }, { EnumFourBandEqualizer.Band2, 3 }, { EnumFourBandEqualizer.Band3, 3 }, { EnumFourBandEqualizer.Band4, 0 } });
+                // Busy at once; idle again once the aids have processed the command.
+                AppStart.Pump(() => { lock (statuses) return statuses.LastOrDefault() == HiCommunicationType.Idle; });
+            }
+            finally
+            {
+                notifier.UnregisterOfStatusChanged(record);
                 AppStart.Unpair();
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BluetoothLE.Core.BusinessLayer.Commands;
 using BluetoothLE.Core.BusinessLayer.Communication;
+using Foundation.Core.BusinessLayer.CommandProcessor;
 using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
 using Foundation.Core.BusinessLayer.Logger;
@@ -14,7 +15,8 @@ namespace BluetoothLE.Core.BusinessLayer.DeviceAccess
     /// Commands are chained, so a command starts only when the one before it has finished: the aids
     /// take one write at a time, and a program change reaches them before the settings that follow
     /// it. After a successful write the value is stored through ICommandPersistence where it keeps
-    /// one (program, volume, tinnitus, sound control, receiver mute).
+    /// one (program, volume, tinnitus, sound control, receiver mute). Each written command is reported to the
+    /// command processor callbacks, and AllCommandsProcessed once no command is left.
     /// </summary>
     public class BleDeviceAccess : IBleDeviceAccess
     {
@@ -22,14 +24,18 @@ namespace BluetoothLE.Core.BusinessLayer.DeviceAccess
         private readonly IBleCommandManager _bleCommandManager;
         private readonly ICommandPersistence _commandPersistence;
         private readonly ILogger _logger;
+        private readonly IEnumerable<ICommandProcessorCallback> _commandProcessorCallbacks;
         private readonly object _lock = new object();
         private Task _lastCommand = Task.FromResult(true);
+        private int _pendingCommands;
 
-        public BleDeviceAccess(IBleCommandManager bleCommandManager, ICommandPersistence commandPersistence, ILogger logger)
+        public BleDeviceAccess(IBleCommandManager bleCommandManager, ICommandPersistence commandPersistence, ILogger logger,
+            IEnumerable<ICommandProcessorCallback> commandProcessorCallbacks)
         {
             _bleCommandManager = bleCommandManager;
             _commandPersistence = commandPersistence;
             _logger = logger;
+            _commandProcessorCallbacks = commandProcessorCallbacks;
         }
 
         public Task SendProgramCommand(byte program, SoundIndicator soundIndicator)
@@ -118,6 +124,7 @@ namespace BluetoothLE.Core.BusinessLayer.DeviceAccess
         {
             lock (_lock)
             {
+                _pendingCommands++;
                 _lastCommand = _lastCommand.ContinueWith(previous => Execute(command, persist),
                     TaskScheduler.Default).Unwrap();
                 return _lastCommand;
@@ -131,6 +138,7 @@ namespace BluetoothLE.Core.BusinessLayer.DeviceAccess
                 if (await _bleCommandManager.ExecuteCommand(command))
                 {
                     persist?.Invoke();
+                    Report(CommandProcessingStatus.ProcessSucessfull, command);
                 }
                 else
                 {
@@ -140,6 +148,22 @@ namespace BluetoothLE.Core.BusinessLayer.DeviceAccess
             catch (Exception exception)
             {
                 _logger.File(LogTag, "Exception occured in " + command.CommandType + " command\n" + exception.Message + "\n" + exception.StackTrace);
+            }
+            lock (_lock)
+            {
+                if (--_pendingCommands > 0)
+                {
+                    return;
+                }
+            }
+            Report(CommandProcessingStatus.AllCommandsProcessed, command);
+        }
+
+        private void Report(CommandProcessingStatus status, ICommand command)
+        {
+            foreach (ICommandProcessorCallback commandProcessorCallback in _commandProcessorCallbacks)
+            {
+                commandProcessorCallback.CommandProcessed(status, command);
             }
         }
     }
