@@ -129,7 +129,10 @@ namespace Plugin.BLE
             }
         }
 
-        /// <summary>Called after a write was stored: the first answer rule that matches sets its characteristic's value and notifies it.</summary>
+        /// <summary>
+        /// Called after a write was stored: the first answer rule that matches sets its characteristic's value (its first
+        /// Keep bytes as they were) and notifies it.
+        /// </summary>
         internal void AnswerWrite(Characteristic written, byte[] data)
         {
             var answer = Answers.FirstOrDefault(a => a.On == written.Id && data.Length >= a.Prefix.Length && data.Take(a.Prefix.Length).SequenceEqual(a.Prefix));
@@ -140,7 +143,7 @@ namespace Plugin.BLE
             var notified = FindCharacteristic(answer.Notify);
             if (notified != null)
             {
-                Deliver(notified, answer.Value, AnswerDelay);
+                Deliver(notified, notified.Value.Take(answer.Keep).Concat(answer.Value.Skip(answer.Keep)).ToArray(), AnswerDelay);
             }
         }
 
@@ -166,12 +169,16 @@ namespace Plugin.BLE
         }
     }
 
-    /// <summary>One answer rule of the device file: a write on On that starts with Prefix makes the device notify Value on Notify.</summary>
+    /// <summary>
+    /// One answer rule of the device file: a write on On that starts with Prefix makes the device notify Value on Notify,
+    /// whose first Keep bytes stay as they were.
+    /// </summary>
     internal class Answer
     {
         public Guid On { get; set; }
         public byte[] Prefix { get; set; }
         public Guid Notify { get; set; }
         public byte[] Value { get; set; }
+        public int Keep { get; set; }
     }
 }

@@ -83,7 +83,7 @@ namespace Plugin.BLE
                     .Select(c => new Characteristic(c.Uuid, ValueOf(c))).ToList()))
                 .ToList();
             var answers = (json.Answers ?? new List<AnswerJson>())
-                .Select(a => new Answer { On = a.On, Prefix = Hex.Parse(a.Prefix), Notify = a.Notify, Value = Hex.Parse(a.Value) })
+                .Select(a => new Answer { On = a.On, Prefix = Hex.Parse(a.Prefix), Notify = a.Notify, Value = Hex.Parse(a.Value), Keep = a.Keep })
                 .ToList();
             var device = new Device(json.Id, json.Name ?? string.Empty, json.Rssi, json.Paired, records, advertisedServices, services, answers);
             foreach (var answer in answers.Where(a => device.FindCharacteristic(a.Notify) == null))
@@ -140,6 +140,7 @@ namespace Plugin.BLE
             public string Prefix { get; set; }
             public Guid Notify { get; set; }
             public string Value { get; set; }
+            public int Keep { get; set; }
         }
     }
 }
