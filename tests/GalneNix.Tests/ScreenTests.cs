@@ -37,12 +37,18 @@ namespace GalneNix.Tests
             return AppStart.Wait(Task.Run(() => App.Locator.Resolve<T>()));
         }
 
+        // The phone's hearing aids paired, and the app told of the connection as the Bluetooth stack tells it.
+        private static void PairOnBluetooth()
+        {
+            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
+            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+        }
+
         [Fact]
         public void TheDeviceScreenSwitchesProgramAndVolumeOnTheHearingAids()
         {
             // Paired as the pairing screens do it: the phone's hearing aids, then the connection callback told.
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
-            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            PairOnBluetooth();
             try
             {
                 var control = AppStart.Wait(Task.Run(async () => await (await App.Locator.Resolve<PairedHis>().GetHi(EnumEarSide.Left)
@@ -77,8 +83,7 @@ namespace GalneNix.Tests
             {
                 lock (writes) return written.ToString().Contains(line);
             }
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
-            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            PairOnBluetooth();
             Console.SetOut(writes);
             try
             {
@@ -115,8 +120,7 @@ namespace GalneNix.Tests
         [Fact]
         public void OnBluetoothANewSettingPickedOnTheDeviceScreenIsAcceptedWithoutTheEqualizerPage()
         {
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
-            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            PairOnBluetooth();
             try
             {
                 var device = Make<DeviceViewModel>();
@@ -138,8 +142,7 @@ namespace GalneNix.Tests
         [Fact]
         public void OnBluetoothTheBusyNoticeOfAnEqualizerEndsOnceTheAidsHaveIt()
         {
-            Assert.Equal(EnumBlePairingStatus.PairingSuccess, AppStart.Pair());
-            App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Connected);
+            PairOnBluetooth();
             var notifier = App.Locator.Resolve<IHiCommunicationNotifier>();
             var statuses = new List<HiCommunicationType>();
             EventHandler<TeleCare.Models.HiCommunicationStatus> record = (sender, status) => { lock (statuses) statuses.Add(status.Type); };
