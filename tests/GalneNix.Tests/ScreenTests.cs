@@ -139,10 +139,9 @@ namespace GalneNix.Tests
             }
         }
 
-        [Fact]
-        public void OnBluetoothTheBusyNoticeOfAnEqualizerEndsOnceTheAidsHaveIt()
+        // An equalizer sent as the equalizer page sends it: busy at once, idle again once the aids have it.
+        private static void SendAnEqualizerUntilTheBusyNoticeEnds()
         {
-            PairOnBluetooth();
             var notifier = App.Locator.Resolve<IHiCommunicationNotifier>();
             var statuses = new List<HiCommunicationType>();
             EventHandler<TeleCare.Models.HiCommunicationStatus> record = (sender, status) => { lock (statuses) statuses.Add(status.Type); };
@@ -151,14 +150,34 @@ namespace GalneNix.Tests
             {
                 App.Locator.Resolve<IDeviceAccess>().SendFourBandEqualizerCommand(new Dictionary<EnumFourBandEqualizer, int>
                     { { EnumFourBandEqualizer.Band1, 0 }, { EnumFourBandEqualizer.Band2, 3 }, { EnumFourBandEqualizer.Band3, 3 }, { EnumFourBandEqualizer.Band4, 0 } });
-                // Busy at once; idle again once the aids have processed the command.
                 AppStart.Pump(() => { lock (statuses) return statuses.LastOrDefault() == HiCommunicationType.Idle; });
             }
             finally
             {
                 notifier.UnregisterOfStatusChanged(record);
+            }
+        }
+
+        [Fact]
+        public void OnBluetoothTheBusyNoticeOfAnEqualizerEndsOnceTheAidsHaveIt()
+        {
+            PairOnBluetooth();
+            try
+            {
+                SendAnEqualizerUntilTheBusyNoticeEnds();
+            }
+            finally
+            {
                 AppStart.Unpair();
             }
+        }
+
+        [Fact]
+        public void InAcousticModeTheBusyNoticeOfAnEqualizerEndsOnceItsTonesArePlayed()
+        {
+            // Without a Bluetooth connection the app sends its commands as tones.
+            Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
+            SendAnEqualizerUntilTheBusyNoticeEnds();
         }
 
         [Fact]

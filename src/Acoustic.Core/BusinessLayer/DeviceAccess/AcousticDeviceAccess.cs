@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Acoustic.Core.BusinessLayer.AcousticInterface;
 using ARC.Core;
 using Foundation.Core.BusinessLayer.CommandProcessor;
@@ -15,7 +16,8 @@ namespace Acoustic.Core.BusinessLayer.DeviceAccess
     /// Turns each setting into its ARC command code (CommandEnumList, CommandSLNF, CommandReceiverMute,
     /// CommandEqualizerBand1..4) and plays it through the player once for each acoustic address of the side: the
     /// left and right addresses of the configuration, or ConfigurationManager.Instance.PairingAdress when the side has
-    /// none. A value the hearing aids have no command for sends nothing and gives QueueCommandFailed.
+    /// none. A value the hearing aids have no command for sends nothing and gives QueueCommandFailed. Each played
+    /// command is reported to the command processor callbacks, and AllCommandsProcessed once no command is left to play.
     /// </summary>
     public class AcousticDeviceAccess : IAcousticDeviceAccess
     {
@@ -27,16 +29,20 @@ namespace Acoustic.Core.BusinessLayer.DeviceAccess
         private readonly IFoundationConfigurationManager _configurationManager;
         private readonly ISharedPairingChannel _sharedPairingChannel;
         private readonly IAcousticPairingManager _acousticPairingManager;
+        private readonly IEnumerable<ICommandProcessorCallback> _commandProcessorCallbacks;
+        private int _pendingCommands;
 
         public AcousticDeviceAccess(IPlayer player,
             IFoundationConfigurationManager configurationManager,
             ISharedPairingChannel sharedPairingChannel,
-            IAcousticPairingManager acousticPairingManager)
+            IAcousticPairingManager acousticPairingManager,
+            IEnumerable<ICommandProcessorCallback> commandProcessorCallbacks)
         {
             _player = player;
             _configurationManager = configurationManager;
             _sharedPairingChannel = sharedPairingChannel;
             _acousticPairingManager = acousticPairingManager;
+            _commandProcessorCallbacks = commandProcessorCallbacks;
         }
 
         public CommandProcessingStatus SendClusterCommand(int program, EnumEarSide earSide)
@@ -132,12 +138,14 @@ namespace Acoustic.Core.BusinessLayer.DeviceAccess
         /// </summary>
         public CommandProcessingStatus SendFourBandEqualizerCommand(IDictionary<EnumFourBandEqualizer, int> fourBand, EnumEarSide earSide)
         {
+            Interlocked.Increment(ref _pendingCommands);
             foreach (var band in fourBand.OrderBy(band => band.Key))
             {
                 var gain = Clamp(band.Value, EqualizerMinimumGain, EqualizerMaximumGain);
                 var step = (int)Math.Round((gain - EqualizerMinimumGain) / (double)EqualizerGainStep, MidpointRounding.AwayFromZero);
                 Send(GetEqualizerCommand(band.Key, step), earSide);
             }
+            Played();
             return CommandProcessingStatus.ProcessSucessfull;
         }
 
@@ -163,11 +171,31 @@ namespace Acoustic.Core.BusinessLayer.DeviceAccess
 
         private CommandProcessingStatus Send(byte command, EnumEarSide earSide)
         {
+            Interlocked.Increment(ref _pendingCommands);
             foreach (var address in GetAddresses(earSide))
             {
                 CommandSender.SendCommand(command, address, _player);
             }
+            Report(CommandProcessingStatus.ProcessSucessfull);
+            Played();
             return CommandProcessingStatus.ProcessSucessfull;
+        }
+
+        private void Played()
+        {
+            if (Interlocked.Decrement(ref _pendingCommands) == 0)
+            {
+                Report(CommandProcessingStatus.AllCommandsProcessed);
+            }
+        }
+
+        // A tone has no command object, so the callbacks are given none.
+        private void Report(CommandProcessingStatus status)
+        {
+            foreach (ICommandProcessorCallback commandProcessorCallback in _commandProcessorCallbacks)
+            {
+                commandProcessorCallback.CommandProcessed(status, null);
+            }
         }
 
         private IEnumerable<byte> GetAddresses(EnumEarSide earSide)
