@@ -20,7 +20,7 @@ namespace Plugin.BLE
             {
                 return false;
             }
-            await device.Deliver(characteristic, value ?? new byte[0], 0);
+            await device.Deliver(characteristic, () => value ?? new byte[0], 0);
             return true;
         }
 

@@ -131,7 +131,7 @@ namespace Plugin.BLE
 
         /// <summary>
         /// Called after a write was stored: the first answer rule that matches sets its characteristic's value (its first
-        /// Keep bytes as they were) and notifies it.
+        /// Keep bytes as they are when the answer is delivered, after the deliveries ahead of it) and notifies it.
         /// </summary>
         internal void AnswerWrite(Characteristic written, byte[] data)
         {
@@ -143,16 +143,16 @@ namespace Plugin.BLE
             var notified = FindCharacteristic(answer.Notify);
             if (notified != null)
             {
-                Deliver(notified, notified.Value.Take(answer.Keep).Concat(answer.Value.Skip(answer.Keep)).ToArray(), AnswerDelay);
+                Deliver(notified, () => notified.Value.Take(answer.Keep).Concat(answer.Value.Skip(answer.Keep)).ToArray(), AnswerDelay);
             }
         }
 
         /// <summary>
         /// Sets a characteristic's value from the device side and, if updates were started on it and the device
         /// is connected, raises its ValueUpdated. Deliveries of one device run one after another, in order, off
-        /// the caller's thread; the task completes once the handlers have run.
+        /// the caller's thread, each value made when its turn comes; the task completes once the handlers have run.
         /// </summary>
-        internal Task Deliver(Characteristic characteristic, byte[] value, int delay)
+        internal Task Deliver(Characteristic characteristic, Func<byte[]> value, int delay)
         {
             lock (_deliveryLock)
             {
@@ -162,7 +162,7 @@ namespace Plugin.BLE
                     {
                         await Task.Delay(delay);
                     }
-                    characteristic.Receive(value, State == DeviceState.Connected);
+                    characteristic.Receive(value(), State == DeviceState.Connected);
                 }, TaskScheduler.Default).Unwrap();
                 return _deliveries;
             }
