@@ -131,7 +131,8 @@ namespace Plugin.BLE
 
         /// <summary>
         /// Called after a write was stored: the first answer rule that matches sets its characteristic's value (its first
-        /// Keep bytes as they are when the answer is delivered, after the deliveries ahead of it) and notifies it.
+        /// Keep bytes as they are when the answer is delivered, after the deliveries ahead of it, then the written value
+        /// carried into it) and notifies it.
         /// </summary>
         internal void AnswerWrite(Characteristic written, byte[] data)
         {
@@ -143,8 +144,25 @@ namespace Plugin.BLE
             var notified = FindCharacteristic(answer.Notify);
             if (notified != null)
             {
-                Deliver(notified, () => notified.Value.Take(answer.Keep).Concat(answer.Value.Skip(answer.Keep)).ToArray(), AnswerDelay);
+                Deliver(notified, () => Carry(answer, data, notified.Value.Take(answer.Keep).Concat(answer.Value.Skip(answer.Keep)).ToArray()), AnswerDelay);
             }
+        }
+
+        /// <summary>
+        /// Puts the written byte after the rule's prefix into the CarryBits bits of the value from CarryBit on (bit 0 the
+        /// first byte's most significant, as the app's parsers count), flipping the rule value's bits there: a field the
+        /// aid stores inverted, as the volume, is all ones in the rule's value.
+        /// </summary>
+        private static byte[] Carry(Answer answer, byte[] written, byte[] value)
+        {
+            for (var n = 0; n < answer.CarryBits && written.Length > answer.Prefix.Length; n++)
+            {
+                var bit = answer.CarryBit + n;
+                var mask = 0x80 >> (bit % 8);
+                var set = ((answer.Value[bit / 8] & mask) != 0) ^ (((written[answer.Prefix.Length] >> (answer.CarryBits - 1 - n)) & 1) == 1);
+                value[bit / 8] = (byte)(set ? value[bit / 8] | mask : value[bit / 8] & ~mask);
+            }
+            return value;
         }
 
         /// <summary>
@@ -171,7 +189,7 @@ namespace Plugin.BLE
 
     /// <summary>
     /// One answer rule of the device file: a write on On that starts with Prefix makes the device notify Value on Notify,
-    /// whose first Keep bytes stay as they were.
+    /// whose first Keep bytes stay as they were and whose CarryBits bits from CarryBit on take the written byte after Prefix.
     /// </summary>
     internal class Answer
     {
@@ -180,5 +198,7 @@ namespace Plugin.BLE
         public Guid Notify { get; set; }
         public byte[] Value { get; set; }
         public int Keep { get; set; }
+        public int CarryBit { get; set; }
+        public int CarryBits { get; set; }
     }
 }

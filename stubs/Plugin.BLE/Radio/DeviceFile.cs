@@ -83,7 +83,7 @@ namespace Plugin.BLE
                     .Select(c => new Characteristic(c.Uuid, ValueOf(c))).ToList()))
                 .ToList();
             var answers = (json.Answers ?? new List<AnswerJson>())
-                .Select(a => new Answer { On = a.On, Prefix = Hex.Parse(a.Prefix), Notify = a.Notify, Value = Hex.Parse(a.Value), Keep = a.Keep })
+                .Select(a => new Answer { On = a.On, Prefix = Hex.Parse(a.Prefix), Notify = a.Notify, Value = Hex.Parse(a.Value), Keep = a.Keep, CarryBit = a.CarryBit, CarryBits = a.CarryBits })
                 .ToList();
             var device = new Device(json.Id, json.Name ?? string.Empty, json.Rssi, json.Paired, records, advertisedServices, services, answers);
             foreach (var answer in answers.Where(a => device.FindCharacteristic(a.Notify) == null))
@@ -141,6 +141,8 @@ namespace Plugin.BLE
             public Guid Notify { get; set; }
             public string Value { get; set; }
             public int Keep { get; set; }
+            public int CarryBit { get; set; }
+            public int CarryBits { get; set; }
         }
     }
 }
