@@ -155,11 +155,16 @@ namespace Plugin.BLE
         /// </summary>
         private static byte[] Carry(Answer answer, byte[] written, byte[] value)
         {
-            for (var n = 0; n < answer.CarryBits && written.Length > answer.Prefix.Length; n++)
+            if (written.Length <= answer.Prefix.Length)
+            {
+                return value;
+            }
+            var carried = written[answer.Prefix.Length];
+            for (var n = 0; n < answer.CarryBits; n++)
             {
                 var bit = answer.CarryBit + n;
                 var mask = 0x80 >> (bit % 8);
-                var set = ((answer.Value[bit / 8] & mask) != 0) ^ (((written[answer.Prefix.Length] >> (answer.CarryBits - 1 - n)) & 1) == 1);
+                var set = ((answer.Value[bit / 8] & mask) != 0) ^ (((carried >> (answer.CarryBits - 1 - n)) & 1) == 1);
                 value[bit / 8] = (byte)(set ? value[bit / 8] | mask : value[bit / 8] & ~mask);
             }
             return value;
