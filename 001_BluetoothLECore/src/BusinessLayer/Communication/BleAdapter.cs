@@ -187,10 +187,10 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                                   * When ScanTimeoutElapsed fires, stop scannings.
                 */
                 _adapter.ScanTimeout = HiScanDuration;
-                // The handlers are added each time this method runs and are never removed, so
-                // repeated scans add more handlers to the shared adapter.
-                _adapter.ScanTimeoutElapsed += (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
-                _adapter.DeviceDiscovered += (sender, e) =>
+                // The handlers are added each time this method runs and removed once the scan has
+                // finished, so repeated scans do not add more handlers to the shared adapter.
+                EventHandler scanTimeoutHandler = (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
+                EventHandler<DeviceEventArgs> deviceDiscoveredHandler = (sender, e) =>
                 {
                     // Only devices whose advertisement passes IsValidHi are returned; every
                     // discovered device is still logged.
@@ -200,8 +200,18 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                     }
                     _logger.Log(LogTag, "Discovered: " + e.Device.Name);
                 };
+                _adapter.ScanTimeoutElapsed += scanTimeoutHandler;
+                _adapter.DeviceDiscovered += deviceDiscoveredHandler;
 
-                await _adapter.StartScanningForDevicesAsync();
+                try
+                {
+                    await _adapter.StartScanningForDevicesAsync();
+                }
+                finally
+                {
+                    _adapter.ScanTimeoutElapsed -= scanTimeoutHandler;
+                    _adapter.DeviceDiscovered -= deviceDiscoveredHandler;
+                }
                 return devices;
             }
             catch (NotSupportedException exception)
