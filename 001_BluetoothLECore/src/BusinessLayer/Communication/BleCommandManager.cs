@@ -60,9 +60,10 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         /// <param name="command">Command.</param>
         public async Task<bool> ExecuteCommand(ICommand command)
         {
-            // Holds the result of the last device only, so with two devices a failure on the first
-            // is hidden by a success on the second.
+            // Holds the result of the last device only; failures on earlier devices are tracked
+            // separately so that a success on the second does not hide a failure on the first.
             var cmdExecutionStatus = false;
+            var anyDeviceFailed = false;
             var bleCommand = _commandFactory.GetCommand(command);
             if (null == bleCommand)
             {
@@ -104,6 +105,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                             default:
                                 break;
                         }
+                        anyDeviceFailed |= !cmdExecutionStatus;
                         _logger.Log(LogTag, "Executed Command on HI : " + pairedHi.Id);
                     }
                 }
@@ -118,6 +120,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                 _logger.Log(LogTag, "BluetoothLeException occured in ExecuteCommand()\n" + exception.Message + "\n" + exception.StackTrace);
                 _logger.File(LogTag, "BluetoothLeException occured in ExecuteCommand()\n" + exception.Message + "\n" + exception.StackTrace);
                 _appCenterTracker.TrackEvents(exception);
+                cmdExecutionStatus = false;
                 if (null != _commandProcessorCallbacks)
                 {
                     foreach (ICommandProcessorCallback commandProcessor in _commandProcessorCallbacks)
@@ -126,7 +129,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                     }
                 }
             }
-            return cmdExecutionStatus;
+            return cmdExecutionStatus && !anyDeviceFailed;
         }
 
         /// <summary>
