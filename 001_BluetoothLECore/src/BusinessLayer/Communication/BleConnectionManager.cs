@@ -556,8 +556,19 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                     return;
                 }
 
-                pairingStatus = await this._blePairingManager.Pair(
-                    new List<IDevice> { this._pairedHis.LeftHi, this._pairedHis.RightHi });
+                try
+                {
+                    pairingStatus = await this._blePairingManager.Pair(
+                        new List<IDevice> { this._pairedHis.LeftHi, this._pairedHis.RightHi });
+                }
+                catch (Exception exception)
+                {
+                    this._isPairing = false;
+                    this._logger.Log(LogTag, "IntiatePairing - catch exception - OnHiReConnectionFailed");
+                    this._logger.File(LogTag, exception.StackTrace);
+                    this.NotifyConnectionChangeToUi(EnumBleConnectionState.OnHiReConnectionFailed);
+                    return;
+                }
                 if (EnumBlePairingStatus.PairingSuccess == pairingStatus)
                 {
 
