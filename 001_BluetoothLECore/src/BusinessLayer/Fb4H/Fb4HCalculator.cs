@@ -126,7 +126,7 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
                 // moderate, high decides which bucket gets a point first.
                 List<KeyValuePair<string, double>> myList = fractions.OrderByDescending(x => x.Value).ToList();
                 var remainder = 100 - total;
-                for (var k = 0; k < remainder; k++)
+                for (var k = 0; remainder < myList.Count && k < remainder; k++)
                 {
                     if ("low" == myList[k].Key)
                     {
@@ -328,7 +328,7 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
         private double GetCommunicationData(List<int> eval_data)
         {
             double length = eval_data.Count;
-            return eval_data.Sum() / length;
+            return length > 0 ? eval_data.Sum() / length : 0;
         }
 
         private List<int> GetEvalData(List<int> data_sum_median)
