@@ -160,7 +160,7 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
         /// <summary>
         /// A date is valid only when it is not in the future and not before the first stored
         /// summary. The first element of the summary list is taken to be the oldest. An empty list
-        /// makes the index throw.
+        /// makes every date invalid.
         /// </summary>
         public Boolean IsValidDate(DateTime date)
         {
@@ -173,6 +173,10 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
             }
 
             var fb4HSummaryData = _fb4HDataManager.GetAllFb4HSummary();
+            if (fb4HSummaryData.Count == 0)
+            {
+                return false;
+            }
             var oldestRecordedDate = GetDateObject(fb4HSummaryData[0].Date);
 
             if (DateTime.Compare(date, oldestRecordedDate) < 0)
@@ -195,8 +199,9 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
         {
             // Uses ISO-style rules: weeks start on Monday and week 1 is the one holding at least
             // four days of the new year. The year prefix is the calendar year of the date, not the
-            // ISO week-year. So 30 Dec 2024 (ISO week 1 of 2025) gives "2024-01", and 1 Jan 2021
-            // (week 53) gives "2021-53".
+            // ISO week-year, and a December date stays in week 53. So 30 Dec 2024 gives "2024-53"
+            // and 2 Jan 2025 of the same week "2025-01"; 28 Dec 2020 and 1 Jan 2021 give "2020-53"
+            // and "2021-53".
             var weekNumber = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek,
                 DayOfWeek.Monday);
             // Zero-pads single digits so keys compare as fixed-width text and end in "01" or "53",
@@ -443,9 +448,9 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
         }
 
         /// <summary>
-        /// For each year Y with an edge week, joins "Y-01" into "(Y-1)-53" when both exist. Only
-        /// days of the week-01 entry that fall in year Y replace the week-53 days, and the "Y-01"
-        /// key is removed.
+        /// For each year Y with an edge week, joins "Y-01" or "Y-53", whichever starts on the same
+        /// Monday, into "(Y-1)-53". Only days of that entry that fall in year Y replace the
+        /// "(Y-1)-53" days, and its key is removed.
         /// </summary>
         private IDictionary<String, VoiceActivityWeek> MergeFirstAndLastWeek(
             IDictionary<String, VoiceActivityWeek> voiceActivityWeeks, IList<String> edgeWeeks)
@@ -460,14 +465,14 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
                 }
 
                 // Sorted so the years are handled in ascending order. Duplicate years are handled
-                // twice, but after the first pass "Y-01" is gone and the check fails.
+                // twice, but after the first pass the joined key is gone and the check fails.
                 yearList.Sort();
 
                 foreach (int year in yearList)
                 {
-                    String edgeWeek01 = year + "-01";
                     String edgeWeek53 = (year - 1) + "-53";
-                    if (voiceActivityWeeks.ContainsKey(edgeWeek01) && voiceActivityWeeks.ContainsKey(edgeWeek53))
+                    String edgeWeek01 = IsSameWeek(voiceActivityWeeks, year + "-01", edgeWeek53) ? year + "-01" : year + "-53";
+                    if (IsSameWeek(voiceActivityWeeks, edgeWeek01, edgeWeek53))
                     {
                         VoiceActivityWeek mergedVoiceActivityWeek = new VoiceActivityWeek();
                         // Works on the stored week-53 instance itself, not a copy.
@@ -475,7 +480,7 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
                         mergedVoiceActivityWeek.IsAnyVoiceActivityAvailable =
                             voiceActivityWeeks[edgeWeek01].IsAnyVoiceActivityAvailable ||
                             voiceActivityWeeks[edgeWeek53].IsAnyVoiceActivityAvailable;
-                        // The week-01 entry spans the same Monday to Sunday, so only the days it
+                        // That entry spans the same Monday to Sunday, so only the days it
                         // dates in the new year are taken from it.
                         if (GetOvdDateObject(voiceActivityWeeks[edgeWeek01].Monday.Date).Year == year)
                         {
@@ -511,6 +516,12 @@ namespace BluetoothLE.Core.BusinessLayer.Fb4H
                 }
             }
             return voiceActivityWeeks;
+        }
+
+        private static bool IsSameWeek(IDictionary<String, VoiceActivityWeek> voiceActivityWeeks, String key, String otherKey)
+        {
+            return voiceActivityWeeks.ContainsKey(key) && voiceActivityWeeks.ContainsKey(otherKey)
+                && voiceActivityWeeks[key].FromDate == voiceActivityWeeks[otherKey].FromDate;
         }
 
         /// <summary>
