@@ -107,6 +107,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
         /// <returns></returns>
         public async Task<EnumBlePairingStatus> Pair(IList<IDevice> hiList = null)
         {
+            Task<EnumBlePairingStatus> pairingManagerTask = null;
             try
             {
                 if (!_isPairingInProgress)
@@ -234,7 +235,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
                     // LongRunning gives PairingTask its own thread, so blocking on
                     // PairMethod().Result there does not take a pool thread from the caller. The
                     // token only affects whether the task starts; PairingTask does not read it.
-                    var pairingManagerTask = Task.Factory.StartNew(PairingTask, _cancellationToken,
+                    pairingManagerTask = Task.Factory.StartNew(PairingTask, _cancellationToken,
                         TaskCreationOptions.LongRunning, TaskScheduler.Current);
                     // Whichever finishes first decides the result: the pairing task, or a
                     // PairingTimeOut-second delay. The delay shares the token, so cancelling after
@@ -256,7 +257,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
                         return await pairingManagerTask;
                     }
                     // Reached only when the delay won. The catch below turns this into
-                    // PairingTimeOut and clears the in-progress flag.
+                    // PairingTimeOut and clears the in-progress flag once the pairing task ends.
                     throw new TimeoutException("The operation has timed out.");
                 }
                 _logger.Log(LogTag, "Pairing is already going on");
@@ -264,9 +265,17 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
             }
             catch (TimeoutException te)
             {
-                // Both catches reset the flag. Any exception escaping the try, including one from
+                // Both catches reset the flag; after a timeout it is reset when the still-running
+                // pairing task ends. Any exception escaping the try, including one from
                 // ResolveContainerObjects, leaves Pair callable again.
-                _isPairingInProgress = false;
+                if (pairingManagerTask != null)
+                {
+                    pairingManagerTask.ContinueWith(t => _isPairingInProgress = false);
+                }
+                else
+                {
+                    _isPairingInProgress = false;
+                }
                 _logger.Log(LogTag, " _isPairingInProgress flag : " + _isPairingInProgress);
                 _logger.Log(LogTag, "TimeoutException while Pair() = " + te.Message + " = " + te.StackTrace);
                 return EnumBlePairingStatus.PairingTimeOut;
@@ -426,7 +435,7 @@ namespace BluetoothLE.Core.BusinessLayer.PairingManager
                 }
                 if (rightHi != null)
                 {
-                    if (rightConfig != null && crcRight != rightConfig.CrcLeft)
+                    if (rightConfig != null && crcRight != rightConfig.CrcRight)
                     {
                         return EnumBlePairingStatus.CrcAuthenticationFailed;
                     }
