@@ -14,7 +14,7 @@ namespace BluetoothLE.Core.DataAccessLayer
     public class Fb4HDataDemoRepository : IFb4HDataRepository
         {
         // Pre-defined demo FB4H Values
-        private static readonly IList<Fb4HSummary> _fb4hSummaryList = new List<Fb4HSummary>();
+        private readonly IList<Fb4HSummary> _fb4hSummaryList = new List<Fb4HSummary>();
         /// <summary>
         /// Returned for every date, so every day in demo mode shows the same calculation details.
         /// </summary>
