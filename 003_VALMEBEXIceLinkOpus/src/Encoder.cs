@@ -116,11 +116,14 @@ namespace VALMEBEX.IceLink.Opus
 				// Input is clamped to 0 to 1 and truncated, so 0.55 becomes complexity 5.
 				double val = value < 0.0 ? 0.0 : (value > 1.0 ? 1.0 : value);
 				encCfg.Complexity = (int)(val * 10.0);
-				// With no native encoder the change is dropped, since SetCodecConfig is not called
-				// and the copy is discarded.
+				// With no native encoder the copy is stored and used when the encoder is created.
 				if (_Encoder != null)
 				{
 					SetCodecConfig(encCfg);
+				}
+				else
+				{
+					_CodecConfig = encCfg;
 				}
 			}
 		}
@@ -136,10 +139,13 @@ namespace VALMEBEX.IceLink.Opus
 			}
 			set
 			{
-				// Also stored as the encoder bitrate so a new native encoder starts with it;
-				// MaxOutputBitrate then caps it by the base limit.
+				// With no native encoder it is also stored as the encoder bitrate so a new native
+				// encoder starts with it; MaxOutputBitrate then caps it by the base limit.
 				_UserSetBitrate = value;
-				_EncoderBitrate = _UserSetBitrate;
+				if (_Encoder == null)
+				{
+					_EncoderBitrate = _UserSetBitrate;
+				}
 			}
 		}
 
@@ -159,6 +165,10 @@ namespace VALMEBEX.IceLink.Opus
 				if (_Encoder != null)
 				{
 					SetCodecConfig(encCfg);
+				}
+				else
+				{
+					_CodecConfig = encCfg;
 				}
 			}
 		}
@@ -254,10 +264,10 @@ namespace VALMEBEX.IceLink.Opus
 				_CurrentPacketTime = bufferDuration;
 				Log.Debug("(Re)creating new Opus native encoder.");
 				_Encoder = new Native(true, _CurrentClockRate, _CurrentChannelCount, _CurrentPacketTime);
-				// FEC follows remote support on each rebuild, overriding any FEC state set earlier
-				// by loss reports.
+				// FEC follows remote support on each rebuild unless DisableFec is set, overriding
+				// any FEC state set earlier by loss reports.
 				EncoderConfig enCfg = CodecConfig;
-				enCfg.ForwardErrorCorrection = enableFec;
+				enCfg.ForwardErrorCorrection = enableFec && !DisableFec;
 				SetCodecConfig(enCfg);
 				_Encoder.Bitrate = _EncoderBitrate;
 			}
