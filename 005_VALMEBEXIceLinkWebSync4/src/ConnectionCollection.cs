@@ -60,8 +60,7 @@ namespace VALMEBEX.IceLink.WebSync4
 
 			value.OnLocalCandidate -= ProcessLocalCandidate;
 
-			// A connection without a remote description counts as session -1, so two such
-			// connections for one user match each other.
+			// A connection without a remote description counts as session -1.
 			long removeSessionId = (value.RemoteDescription != null) ? value.RemoteDescription.SessionId : -1;
 			lock (_LookupByRemoteUserIdLock)
 			{
@@ -72,9 +71,9 @@ namespace VALMEBEX.IceLink.WebSync4
 					if (storedValue != null)
 					{
 						long storedSessionId = (storedValue.RemoteDescription != null) ? storedValue.RemoteDescription.SessionId : -1;
-						// Only drop the lookup entry if it still points at this session; a newer
+						// Only drop the lookup entry if it still points at this connection; a newer
 						// connection for the same user must stay findable.
-						if (storedSessionId == removeSessionId)
+						if (object.ReferenceEquals(storedValue, value))
 						{
 							_LookupByRemoteUserId.Remove(remoteUserId);
 						}
