@@ -39,6 +39,8 @@ namespace Telravio.Core.Notifications
 
         private EnqueueNotificationArgs _currentlyShownNotificationArgs;
 
+        private EnqueueNotificationArgs _closeHandlerAttachedArgs;
+
         #endregion
 
         #region Constructors
@@ -84,6 +86,12 @@ namespace Telravio.Core.Notifications
             // With an empty queue this is a fresh args object with no view model, which clears any
             // pop-up on the new screen.
             var notificationArgs = GetCurrentNotificationArgs();
+
+            if (_enqueuedNotificationArgs.Any())
+            {
+                CallOnNotificationClosed();
+                _currentlyShownNotificationArgs = notificationArgs;
+            }
 
             SetNotificationInViewModel(notificationArgs, viewModelWithNotificationSupport);
         }
@@ -152,8 +160,7 @@ namespace Telravio.Core.Notifications
             try {
                 System.Threading.Monitor.Enter(_lockObject);
 
-                // Immediate notifications bypass the queue, so closing one later dequeues whatever
-                // queued item is at the head.
+                // Immediate notifications bypass the queue and are shown at once.
                 if (notificationArgs.AppearanceMode == NotificationAppearanceMode.Immediately)
                 {
                     HandleNotificationHasToAppearImmediately(notificationArgs);
@@ -180,6 +187,7 @@ namespace Telravio.Core.Notifications
             }
 
             _currentlyShownNotificationArgs = notificationArgs;
+            notificationArgs.OnNotificationClosed(OnCurrentNotificationClosed);
 
             var notificationViewModel = notificationArgs.NotificationViewModel;
             SetNotificationViewModel(viewModelWithNotificationSupport, notificationViewModel);
@@ -213,8 +221,8 @@ namespace Telravio.Core.Notifications
                 return;
             }
 
-            // Chains the dequeue-on-close handler onto the head item before it is shown. Each pass
-            // that reaches here adds another link.
+            // Chains the dequeue-on-close handler onto the head item before it is shown. The link
+            // is added once per head item.
             CallOnNotificationClosed();
 
             var notificationArgs = _enqueuedNotificationArgs.Peek();
@@ -237,6 +245,11 @@ namespace Telravio.Core.Notifications
         void CallOnNotificationClosed()
         {
             var notificationArgs = GetCurrentNotificationArgs();
+            if (notificationArgs == _closeHandlerAttachedArgs)
+            {
+                return;
+            }
+            _closeHandlerAttachedArgs = notificationArgs;
             notificationArgs.OnNotificationClosed(OnCurrentNotificationClosed);
         }
 
@@ -348,9 +361,12 @@ namespace Telravio.Core.Notifications
         {
             try {
 
-                // Always drops the queue head, which is assumed to be the shown item. Dequeue
-                // throws on an empty queue; that exception is logged here.
-                RemoveFirstNotificationInQueue();
+                // Drops the queue head, which is assumed to be the shown item, unless an immediate
+                // notification is shown. Dequeue throws on an empty queue; that exception is logged here.
+                if (_currentlyShownNotificationArgs?.AppearanceMode != NotificationAppearanceMode.Immediately)
+                {
+                    RemoveFirstNotificationInQueue();
+                }
 
                 INotificationSupport viewModelWithNotificationSupport;
                 var hasViewModelWithNotificationSupport = TryGetCurrentViewModelWithNotificationSupport(out viewModelWithNotificationSupport);
