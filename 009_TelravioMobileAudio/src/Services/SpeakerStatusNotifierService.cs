@@ -62,6 +62,11 @@ namespace Telravio.Mobile.Audio.Services
                 .WithVolume(platformSpeakerStatus.Volume)
                 .Build();
 
+            _currentSpeakerStatus = new SpeakerStatusBuilder()
+                .WithStatusChange(_currentSpeakerStatus.StatusChange)
+                .WithVolume(platformSpeakerStatus.Volume)
+                .Build();
+
             OnSpeakerStatusChange(speakerStatus);
         }
 
@@ -72,6 +77,12 @@ namespace Telravio.Mobile.Audio.Services
                 .WithVolume(platformSpeakerStatus.Volume)
                 .Build();
 
+            // Headset events carry no volume, so the recorded volume stays.
+            _currentSpeakerStatus = new SpeakerStatusBuilder()
+                .WithStatusChange(Types.SpeakerStatusChange.HeadphonePluggedIn)
+                .WithVolume(_currentSpeakerStatus.Volume)
+                .Build();
+
             OnSpeakerStatusChange(speakerStatus);
         }
 
@@ -80,6 +91,11 @@ namespace Telravio.Mobile.Audio.Services
             SpeakerStatus speakerStatus = new SpeakerStatusBuilder()
                 .WithStatusChange(Types.SpeakerStatusChange.HeadphonePluggedOut)
                 .WithVolume(platformSpeakerStatus.Volume)
+                .Build();
+
+            _currentSpeakerStatus = new SpeakerStatusBuilder()
+                .WithStatusChange(Types.SpeakerStatusChange.HeadphonePluggedOut)
+                .WithVolume(_currentSpeakerStatus.Volume)
                 .Build();
 
             OnSpeakerStatusChange(speakerStatus);
@@ -94,7 +110,7 @@ namespace Telravio.Mobile.Audio.Services
             SpeakerStatusChange-= handler;
             SpeakerStatusChange+= handler;
 
-            // Returns the snapshot taken at construction so a new listener can start from a known
+            // Returns the latest recorded snapshot so a new listener can start from a known
             // state.
             return _currentSpeakerStatus;
         }
