@@ -29,8 +29,8 @@ namespace Telravio.Mobile.Droid.Interaction.Services
             // or an outside tap, so the callback runs once per close.
             alertDialog.DismissEvent+= (sender, args) =>
             {
-                // The text is read from whichever view has focus when the dialog closes.
-                var editTextResult = alertDialog.CurrentFocus as TextView;
+                // The text is read from the edit box when the dialog closes.
+                var editTextResult = editText;
                 inputAlertCreationArgs.CallbackOnCloseAlert(editTextResult.Text);
             };
             alertDialog.Show();
