@@ -85,7 +85,7 @@ namespace GalneNix.Adapters
                     HandleConnectionLost();
                     break;
                 case EnumBleConnectionState.Disconnected:
-                    await HandleConnectionRegained( side );
+                    HandleConnectionLost();
                     break;
                 case EnumBleConnectionState.Connected:
                     await HandleConnectionRegained( side );
