@@ -254,7 +254,8 @@ namespace GalneNix
 			base.OnSleep();
 
 			IContainer appContainer = GetAppContainer();
-			if (appContainer == null)
+			if (appContainer == null ||
+				!appContainer.IsRegistered<ILifeCycleService>())
 			{
 				return;
 			}
