@@ -46,8 +46,8 @@ namespace GalneNix.ApplicationLayer.BluetoothLE
         }
 
         /// <summary>
-        /// Success events show nothing, and a speaker connection gets its own notification. Every
-        /// other status ends up in the single VolumeWarning notification slot.
+        /// Success events show nothing, and a speaker connection gets its own notification. Volume
+        /// limit statuses end up in the single VolumeWarning notification slot.
         /// </summary>
         public void OnCommandProcessed(object sender, EventArgs eventArgs)
         {
@@ -80,6 +80,9 @@ namespace GalneNix.ApplicationLayer.BluetoothLE
                     notificationStyle = InAppNotificationStyle.DeviceVolumeLow;
                     TrackVolumeWarningAlert("VolumeLow");
                     break;
+                default:
+                    _communicationNotifier.UpdateHiCommunicationNotifierToIdle();
+                    return;
             }
 
             // Accepting the notification runs the caller's optional callback before clearing the
