@@ -34,7 +34,7 @@ namespace GalneNix.Behaviours
             propertyChanged: OnSelectedItemChanged);
 
         /// <summary>
-        /// Only Add, Remove and Replace are handled. Move and Reset are logged in
+        /// Only Add, Remove, Replace and Reset are handled. Move is logged in
         /// OnCollectionChanged and otherwise ignored.
         /// </summary>
         private readonly Dictionary<NotifyCollectionChangedAction, Action<NotifyCollectionChangedEventArgs>> _onCollectionChanged;
@@ -59,7 +59,8 @@ namespace GalneNix.Behaviours
             {
                 { NotifyCollectionChangedAction.Add, OnAdded },
                 { NotifyCollectionChangedAction.Remove, OnRemoved },
-                { NotifyCollectionChangedAction.Replace, OnReplaced }
+                { NotifyCollectionChangedAction.Replace, OnReplaced },
+                { NotifyCollectionChangedAction.Reset, args => InitPickerItemsWithCollection(Collection) }
             };
         }
 
@@ -119,8 +120,8 @@ namespace GalneNix.Behaviours
             var oldCollection = oldValue as ObservableCollection<Setting>;
             var newCollection = newValue as ObservableCollection<Setting>;
 
-            behavior.InitPickerItemsWithCollection(newCollection);
             behavior.RemoveListenersOfOldCollection(oldCollection);
+            behavior.InitPickerItemsWithCollection(newCollection);
             behavior.StopListeningTo(oldCollection);
             behavior.StartListeningTo(newCollection);
         }
@@ -197,7 +198,7 @@ namespace GalneNix.Behaviours
         /// </summary>
         private void HandleNameOfSettingChanged(Setting changedSetting)
         {
-            var indexOfChangedSetting = Collection.IndexOf(changedSetting);
+            var indexOfChangedSetting = Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ToList().IndexOf(changedSetting);
             if (indexOfChangedSetting < 0)
             {
                 return;
@@ -233,7 +234,7 @@ namespace GalneNix.Behaviours
             }
             else
             {
-                SelectedItem = Collection.ElementAt(selectedIndex);
+                SelectedItem = Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ElementAt(selectedIndex);
             }
 
         }
@@ -391,7 +392,7 @@ namespace GalneNix.Behaviours
 
             var targetPicker = behavior.Picker;
             var selectedSetting = newItem as Setting;
-            var indexOfSetting = behavior.Collection.IndexOf(selectedSetting);
+            var indexOfSetting = behavior.Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ToList().IndexOf(selectedSetting);
             targetPicker.SelectedIndex = indexOfSetting;
         }
     }
