@@ -32,8 +32,9 @@ namespace GalneNix.Behaviours
 
             bindable.BindingContextChanged += OnMasterDetailBindingContextChanged;
             OnMasterDetailBindingContextChanged(bindable, EventArgs.Empty);
-            // A blank page is put in place on attach, whatever Detail currently holds.
-            SetDetailPage(this, new Page());
+            // The bound Detail is put in place on attach; a blank page of its own while none is
+            // bound, as the shared default page can have only one parent.
+            SetDetailPage(this, Detail != null && !ReferenceEquals(Detail, DetailProperty.DefaultValue) ? Detail : new Page());
         }
 
         private void OnMasterDetailBindingContextChanged(object sender, EventArgs e)
