@@ -18,8 +18,7 @@ namespace GalneNix.Builder
         private string _imageSource;
         private ICommand _command;
         /// <summary>
-        /// Stored but left out of Build, so a value passed to WithCommandParameter does not reach
-        /// the view model.
+        /// Passed to the view model by Build along with the command.
         /// </summary>
         private object _commandParameter;
         private bool _visibility;
@@ -79,6 +78,7 @@ namespace GalneNix.Builder
                 Title = _title,
                 ImageSource = _imageSource,
                 Command = _command,
+                CommandParameter = _commandParameter,
                 IsVisible = _visibility,
                 RightLabelText = _textToBeAppliedToRightLabel,
                 IsEnabled = _isEnabled,
