@@ -42,17 +42,17 @@ namespace GalneNix.Dao
         }
 
         /// <summary>
-        /// Without options the column holds the text of List.ToString(), not JSON, so reading it
-        /// back as JSON would not yield an empty list.
+        /// Without options the column holds the JSON of an empty list, so reading it back as JSON
+        /// yields an empty list.
         /// </summary>
         public static PrefittingQuestionDao FromModel(PrefittingQuestion model)
         {
             var serializedPrefittingQuizOptions = model.Options == null
-                ? new List<PrefittingQuizOption>().ToString()
+                ? JsonConvert.SerializeObject(new List<PrefittingQuizOption>())
                 : JsonConvert.SerializeObject(model.Options);
-            // The anonymous object's hash depends only on its value, so every question without an
-            // Id gets the same key and they overwrite each other.
-            var id = model.Id.HasValue ? model.Id.ToString() : new { int.MaxValue }.GetHashCode().ToString();
+            // Every question without an Id gets the hash of a new object as its key, as OptionDao
+            // does, so they do not overwrite each other and the key still parses as an int.
+            var id = model.Id.HasValue ? model.Id.ToString() : new object().GetHashCode().ToString();
             return new PrefittingQuestionDao
             {
                 Id = id,
