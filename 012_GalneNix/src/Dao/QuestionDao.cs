@@ -30,7 +30,7 @@ namespace GalneNix.Dao
         }
 
         /// <summary>
-        /// Without an Id, Id becomes an empty string, which int.Parse in ToModel cannot read back.
+        /// Without an Id, Id becomes an empty string, which ToModel reads back as no Id.
         /// </summary>
         public QuestionDao(Question question)
         {
@@ -59,7 +59,7 @@ namespace GalneNix.Dao
             var options = Options == null ? new List<Option>() : Options.Select(optionDao => optionDao.ToModel()).ToList();
             return new Question
             {
-                Id = int.Parse(Id),
+                Id = string.IsNullOrEmpty(Id) ? (int?)null : int.Parse(Id),
                 Title = Title,
                 Text = Text,
                 Options = options,
