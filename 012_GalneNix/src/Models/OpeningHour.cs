@@ -51,8 +51,8 @@ namespace GalneNix.Models
 
         public int CompareTo(OpeningHour other)
         {
-            // Sorts by weekday first and then by opening time. Any null date on either side
-            // returns 1, so such entries sort after the one they are compared with.
+            // Sorts by weekday first and then by opening time. Entries lacking a weekday or an
+            // opening time sort after those that have one.
             if (DayOfWeek != null && other.DayOfWeek != null)
             {
                 int result = ((int)DayOfWeek).CompareTo((int)other.DayOfWeek);
@@ -62,13 +62,17 @@ namespace GalneNix.Models
                     return result;
                 }
             }
+            else if (DayOfWeek != null || other.DayOfWeek != null)
+            {
+                return DayOfWeek != null ? -1 : 1;
+            }
             if (OpenDate != null && other.OpenDate != null)
             {
                 return OpenDate.Value.CompareTo(other.OpenDate.Value);
             }
             else
             {
-                return 1;
+                return OpenDate == other.OpenDate ? 0 : (OpenDate != null ? -1 : 1);
             }
         }
 
