@@ -130,9 +130,9 @@ namespace MyHearing.Core
                 }
                 else
                 {
-                    // Without Bluetooth the receiver is unmuted first, in case an earlier zero
-                    // volume muted it; the volume command below is still sent in either case.
-                    if (!_deviceSelectionService.BluetoothEnabled)
+                    // Without Bluetooth or with older firmware the receiver is unmuted first, in case
+                    // an earlier zero volume muted it; the volume command below is still sent in either case.
+                    if (!_deviceSelectionService.BluetoothEnabled  || _firmwareVolumeTuning.IsLowerVersionFirmware())
                     {
                         var receiverResult = _acousticDeviceAccess.SendReceiverMuteCommand((int)EnumAcousticMuteUnmuteValues.Unmute, EnumEarSide.Both);
                         OnCommandProcessed(receiverResult, () => { SendVolumeCommand(volume); });
@@ -169,6 +169,8 @@ namespace MyHearing.Core
                 }
                 else
                 {
+                    if (_firmwareVolumeTuning.IsLowerVersionFirmware())
+                        _bleDeviceAccess.SendReceiverMuteCommand((byte)EnumAcousticMuteUnmuteValues.Unmute);
                     _bleDeviceAccess.SendVolumeCommand((byte)volume, EnumEarSide.Both);
                 }
             }
