@@ -144,9 +144,16 @@ namespace GalneNix
         /// </summary>
         private async void ProcessChatPush(PushNotificationType type, string chatMessage)
         {
-            await _journeyDataService.GetJourneyDataOnlineAsync();
-            await _chatRepository.UpdateInteractionsAsync();
-            _inAppNotificationService.ShowInfoNotification(chatMessage);
+            try
+            {
+                await _journeyDataService.GetJourneyDataOnlineAsync();
+                await _chatRepository.UpdateInteractionsAsync();
+                _inAppNotificationService.ShowInfoNotification(chatMessage);
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(ex);
+            }
         }
         
         private void ProcessJourneyStartPush(PushNotificationType type, string message)
@@ -210,7 +217,14 @@ namespace GalneNix
 
         private async void UpdateJourneyDataOnline()
         {
-            await _journeyDataService.GetJourneyDataOnlineAsync();
+            try
+            {
+                await _journeyDataService.GetJourneyDataOnlineAsync();
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(ex);
+            }
         }
 
         #endregion
