@@ -51,7 +51,7 @@ namespace GalneNix.Repositories
         /// </summary>
         public async Task SetTrackingState(AdobeTrackingState state)
         {
-            var latestConfig = await GetLatestConfiguration();
+            var latestConfig = await GetLatestConfiguration(true);
             latestConfig.CreatedOn = DateTime.UtcNow;
             latestConfig.TrackingState = state;
             StoreConfiguration(latestConfig);
@@ -59,7 +59,7 @@ namespace GalneNix.Repositories
 
         public async Task SetDataLoggingState(BluetoothDataLoggingState state)
         {
-            var latestConfig = await GetLatestConfiguration();
+            var latestConfig = await GetLatestConfiguration(true);
             latestConfig.CreatedOn = DateTime.UtcNow;
             latestConfig.DataLoggingState = state;
             StoreConfiguration(latestConfig);
@@ -67,7 +67,7 @@ namespace GalneNix.Repositories
 
         public async Task SetHearingSuccessState(HearingSuccessState state)
         {
-            var latestConfig = await GetLatestConfiguration();
+            var latestConfig = await GetLatestConfiguration(true);
             latestConfig.CreatedOn = DateTime.UtcNow;
             latestConfig.HearingSuccessState = state;
             StoreConfiguration(latestConfig);
@@ -75,7 +75,7 @@ namespace GalneNix.Repositories
 
         public async Task SetMotionSensorState(MotionSensorState state)
         {
-            var latestConfig = await GetLatestConfiguration();
+            var latestConfig = await GetLatestConfiguration(true);
             latestConfig.CreatedOn = DateTime.UtcNow;
             latestConfig.MotionSensorState = state;
             StoreConfiguration(latestConfig);
@@ -100,6 +100,11 @@ namespace GalneNix.Repositories
         /// </summary>
         public async Task<Configuration> GetLatestConfiguration()
         {
+            return await GetLatestConfiguration(false);
+        }
+
+        private async Task<Configuration> GetLatestConfiguration(bool rethrow)
+        {
             await WaitForInitiated();
             try
             {
@@ -119,6 +124,10 @@ namespace GalneNix.Repositories
             catch (Exception e)
             {
                 Log.Exception(e);
+                if (rethrow)
+                {
+                    throw;
+                }
             }
             // A read error returns a default without storing it.
             return Configuration.Default();
