@@ -42,9 +42,9 @@ namespace GalneNix.Services.Bluetooth
                 // result only shows the write was issued.
                 deviceTypeCharacteristic.WriteType = Plugin.BLE.Abstractions.CharacteristicWriteType.WithoutResponse;
                 var writeSuccess = await deviceTypeCharacteristic.WriteAsync(deviceTypeInBytes.ToArray());
-                // The message carries the write result as text ("True"/"False"), but Success is
-                // true whenever no exception was thrown.
-                return new WriteDeviceTypeResult(true, writeSuccess.ToString());
+                // The message carries the write result as text ("True"/"False"), and Success
+                // mirrors that write result.
+                return new WriteDeviceTypeResult(writeSuccess, writeSuccess.ToString());
             }
             catch(Exception e)
             {
