@@ -59,8 +59,8 @@ namespace GalneNix.Services.Bluetooth
 
             try
             {
-                // The 5-second token is passed only to the first write; the waits for answers and
-                // the later steps have no timeout.
+                // The 5-second token covers the first write and its answer; each later answer has
+                // its own 5-second wait.
                 using (var cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
                 {
 
@@ -107,15 +107,23 @@ namespace GalneNix.Services.Bluetooth
             try
             {
                 await transmitCharacteristic.WriteAsync(ProgramModeRequestMessage, cancellationTokenSource.Token);
+                // Waiting inside the try means a missing answer returns a failure.
+                await WaitForAnswerAsync(cancellationTokenSource.Token);
             }
             catch (Exception e)
             {
                 return new TryRebootHiResult(false, e.Message);
             }
-            // Waiting outside the try means a missing answer blocks here instead of returning a
-            // failure.
-            await _receivedWriteAnswer.Task;
             return new TryRebootHiResult(true, null);
+        }
+
+        private async Task WaitForAnswerAsync(CancellationToken cancellationToken)
+        {
+            var answer = _receivedWriteAnswer;
+            using (cancellationToken.Register(() => answer.TrySetCanceled()))
+            {
+                await answer.Task;
+            }
         }
 
         private async Task<TryRebootHiResult> StartHighPerformanceMode(ICharacteristic transmitCharacteristic)
@@ -124,7 +132,10 @@ namespace GalneNix.Services.Bluetooth
             try
             {
                 await transmitCharacteristic.WriteAsync(StartHighPerformanceMessage);
-                await _receivedWriteAnswer.Task;
+                using (var answerTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
+                {
+                    await WaitForAnswerAsync(answerTimeout.Token);
+                }
                 return new TryRebootHiResult(true, null);
             }
             catch (Exception e)
@@ -139,7 +150,10 @@ namespace GalneNix.Services.Bluetooth
             try
             {
                 await transmitCharacteristic.WriteAsync(ProgramModeStopMessage);
-                await _receivedWriteAnswer.Task;
+                using (var answerTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
+                {
+                    await WaitForAnswerAsync(answerTimeout.Token);
+                }
                 return new TryRebootHiResult(true, null);
             }
             catch(Exception e)
