@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using Telravio.Core.Services;
 
 namespace GalneNix.Services
@@ -20,7 +21,7 @@ namespace GalneNix.Services
             var upperChars = "abcdefghijklmnopqrstuvwxyz".ToUpperInvariant();
             var allChars = "0123456789" + "abcdefghijklmnopqrstuvwxyz" + upperChars;
 
-            var random = new Random();
+            var random = new SecureRandom();
 
             var requiredPositions = GetRandomPositionsForRequiredCharacters(PasswordLength);
 
@@ -56,7 +57,7 @@ namespace GalneNix.Services
 
         private IList<int> GetRandomPositionsForRequiredCharacters(int numberOfCharsInResultString)
         {
-            var rnd = new Random();
+            var rnd = new SecureRandom();
             var result = new List<int>();
             
             int i = 0;
@@ -75,6 +76,31 @@ namespace GalneNix.Services
             } while (i < 3);
 
             return result;
+        }
+
+        private sealed class SecureRandom : Random
+        {
+            public override int Next(int maxValue)
+            {
+                if (maxValue <= 1)
+                {
+                    return 0;
+                }
+
+                var bytes = new byte[4];
+                var limit = uint.MaxValue - (uint.MaxValue % (uint)maxValue);
+                uint value;
+                using (var rng = RandomNumberGenerator.Create())
+                {
+                    do
+                    {
+                        rng.GetBytes(bytes);
+                        value = BitConverter.ToUInt32(bytes, 0);
+                    } while (value >= limit);
+                }
+
+                return (int)(value % (uint)maxValue);
+            }
         }
 
         public void SaveCredentials(string userId, string password)
