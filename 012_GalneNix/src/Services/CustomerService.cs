@@ -93,7 +93,12 @@ namespace GalneNix.Services
                 Log.Error("Got invalid customer (null)");
                 return null;
             }
-            // Country is used as a culture name. A null or unknown value makes the CultureInfo
+            if (customer.Country == null)
+            {
+                Log.Error("Got invalid customer country (null)");
+                return null;
+            }
+            // Country is used as a culture name. An unknown value makes the CultureInfo
             // constructor throw.
             return new CultureInfo(customer.Country);
         }
