@@ -173,8 +173,15 @@ namespace GalneNix.Services
             // FitBit data goes before active-program data.
             if (connectivityState == ConnectivityState.Connected)
             {
-                await SendCachedFitBitDataPackages();
-                await SendCachedActiveProgramInfoPackagesStoredWhileOffline();
+                try
+                {
+                    await SendCachedFitBitDataPackages();
+                    await SendCachedActiveProgramInfoPackagesStoredWhileOffline();
+                }
+                catch (Exception e)
+                {
+                    Log.Exception(e);
+                }
             }
             _lastConnectivityState = connectivityState;
         }
