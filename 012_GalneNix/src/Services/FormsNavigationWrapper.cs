@@ -155,8 +155,8 @@ namespace GalneNix.Services
         }
 
         /// <summary>
-        /// Returns the first entry of the navigation stack, which is the root page rather than the
-        /// top page.
+        /// Returns the last entry of the navigation stack, which is the top page rather than the
+        /// root page.
         /// </summary>
         public Maybe<Page> CurrentPageOnNavigationStack()
         {
@@ -168,7 +168,7 @@ namespace GalneNix.Services
             }
 
             return new MaybeBuilder<Page>()
-                .WithWrappedObject(navigationStack.First())
+                .WithWrappedObject(navigationStack.Last())
                 .WithIsValid(true)
                 .Build();
         }
