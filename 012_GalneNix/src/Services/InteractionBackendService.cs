@@ -59,10 +59,11 @@ namespace GalneNix.Services
             // Despite its name, this call returns a string directly and is not awaited.
             var messageJson = _serializationService.SerializeJsonStringAsync(messagePostObject);
             _activityIndicationService.StartActivityIndicator();
+            try
+            {
             // This post goes straight to the backend service, so it skips the offline check and
             // the one-time sign-in retry that ModelBackendService applies on 401.
             var response = await _backendService.PostJsonStringAsync(interactionUri, messageJson, _userDataService.AccessToken);
-            _activityIndicationService.EndActivityIndicator();
 
             // A failed chat post is only logged, and the caller is not told the message was not
             // sent.
@@ -70,6 +71,11 @@ namespace GalneNix.Services
             {
                 var backendException = new BackendException(response);
                 Log.Exception(backendException);
+            }
+            }
+            finally
+            {
+                _activityIndicationService.EndActivityIndicator();
             }
         }
 
@@ -147,10 +153,9 @@ namespace GalneNix.Services
             // the interaction URI.
             var body = Newtonsoft.Json.JsonConvert.SerializeObject(dict, Newtonsoft.Json.Formatting.None);
             _activityIndicationService.StartActivityIndicator();
+            try
+            {
             var response = await _backendService.PutJsonStringAsync(markInteractionAsReadUri, body, _userDataService.AccessToken);
-            // If the PUT throws, this End call is skipped and the activity indicator stays
-            // started.
-            _activityIndicationService.EndActivityIndicator();
 
             if (!response.IsSuccessStatusCode)
             {
@@ -159,6 +164,12 @@ namespace GalneNix.Services
                 // The exception is thrown after logging so the caller can decide how to react; the
                 // public methods log it a second time.
                 throw backendException;
+            }
+            }
+            finally
+            {
+                // The activity indicator is ended even if the PUT throws.
+                _activityIndicationService.EndActivityIndicator();
             }
         }
     }
