@@ -100,9 +100,8 @@ namespace GalneNix.Services
 			}
 			catch (Exception) 
 			{
-				// Falls back to the cached value; Result blocks the current thread until
-				// GetJourneyDataAsync completes.
-				return this.GetJourneyDataAsync().Result.Object;
+				// Falls back to the cached value without querying the backend again.
+				return this.GetStoredJourneyData().Object;
 			} 
 		}
 		public async Task<Journey> GetJourneyOnlineAsync ()
