@@ -65,17 +65,23 @@ namespace GalneNix.Services
                 var requestWatch = new System.Diagnostics.Stopwatch();
                 requestWatch.Start();
 
-                // If this call throws, the catch block skips EndActivityIndicator and the
-                // indicator stays started.
-                var response = await _backendService.GetAsync(uri, _userDataService.AccessToken);
+                // If this call throws, the finally block still ends the indicator before the
+                // catch block runs.
+                HttpResponseMessage response;
+                try
+                {
+                    response = await _backendService.GetAsync(uri, _userDataService.AccessToken);
 
-                Log.Message(response.ToString());
-                Log.Message(response.RequestMessage.ToString());
+                    Log.Message(response.ToString());
+                    Log.Message(response.RequestMessage.ToString());
 
-                requestWatch.Stop();
-                Log.Warning($"[B]Retrieving duration: {requestWatch.ElapsedMilliseconds}");
-
-                _acitivityIndicationService.EndActivityIndicator();
+                    requestWatch.Stop();
+                    Log.Warning($"[B]Retrieving duration: {requestWatch.ElapsedMilliseconds}");
+                }
+                finally
+                {
+                    _acitivityIndicationService.EndActivityIndicator();
+                }
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -209,11 +215,17 @@ namespace GalneNix.Services
 
             _acitivityIndicationService.StartActivityIndicator();
 
-            Log.Message($"Posting json:D {body}");
+            HttpResponseMessage response;
+            try
+            {
+                Log.Message($"Posting json:D {body}");
 
-            var response = await _backendService.PostJsonStringAsync(filteredUri, body, _userDataService.AccessToken);
-
-            _acitivityIndicationService.EndActivityIndicator();
+                response = await _backendService.PostJsonStringAsync(filteredUri, body, _userDataService.AccessToken);
+            }
+            finally
+            {
+                _acitivityIndicationService.EndActivityIndicator();
+            }
 
             Log.Message($"Got response: {response.ToString()}");
 
