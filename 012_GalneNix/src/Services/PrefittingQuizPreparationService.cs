@@ -89,7 +89,7 @@ namespace GalneNix.Services
             var allQuestions = prefittingQuiz.Questions;
             var questionList = new List<PrefittingQuestion>();
 
-            foreach (var question in allQuestions)
+            foreach (var question in allQuestions ?? Enumerable.Empty<PrefittingQuestion>())
             {
                 if (question.Options.Any())
                 {
