@@ -160,7 +160,14 @@ namespace GalneNix.Services
         /// </summary>
         private async void StoreDataInLocalCacheAsync(Presets presetsFromBackend)
         {
-            await _localPresetDataService.StoreDataItemAsync(presetsFromBackend);
+            try
+            {
+                await _localPresetDataService.StoreDataItemAsync(presetsFromBackend);
+            }
+            catch (Exception exception)
+            {
+                Log.Exception(exception);
+            }
         }
 
         private async Task<Maybe<PresetData>> GetPresetDataOfflineAsync()
