@@ -272,7 +272,7 @@ namespace GalneNix.Services
                             programDataBackend = await GetProgramDataOnlineAsync();
                         }
 
-                        foreach (var item in programDataBackend.Programs)
+                        foreach (var item in programDataBackend?.Programs ?? Enumerable.Empty<DeviceProgram>())
                         {
                             // A backend program matches on program number and on name with any
                             // trailing unaccepted marker removed. If several match, the last one
