@@ -127,7 +127,12 @@ namespace GalneNix.Services
         {
             var dailyStartQuestionUri = _backendUrlProviderService.DailySatisfactionStartQuestion;
 
-            return await GetQuestionFromBackendService(dailyStartQuestionUri);
+            var dailyStartQuestion = await _modelBackendService.GetModelObject<Question>(dailyStartQuestionUri, false);
+            if (dailyStartQuestion == null)
+            {
+                Log.Error("Got no daily satisfaction start question");
+            }
+            return dailyStartQuestion;
         }
     }
 }
