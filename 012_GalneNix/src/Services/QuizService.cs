@@ -73,9 +73,9 @@ namespace GalneNix.Services
 				_quizMode = QuizMode.Lesson;
 			}
 
-			// Returns true when no question loaded, which is the opposite of
+			// Returns true when a question loaded, the same as
 			// StartDailySatisfactionQuiz.
-			return _currentQuestion == null;
+			return _currentQuestion != null;
 		}
 
 		private void SetCurrentQuizToUnfinishedState(int ratingBefore)
