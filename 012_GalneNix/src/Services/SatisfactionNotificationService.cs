@@ -149,7 +149,7 @@ namespace GalneNix.Services
             var isJourneyDeactived = await IsJourneyDeactivated();
             bool journeyIsActivated = !isJourneyDeactived;
 
-            var isPrefittingModeActiveAsync = await _journeyService.IsPrefittingModeActiveAsync();
+            var isPrefittingModeActiveAsync = _journeyService != null && await _journeyService.IsPrefittingModeActiveAsync();
             var isPrefittingModeInactive = !isPrefittingModeActiveAsync;
 
             // Reminders are set only for an active journey outside prefitting mode; otherwise the
@@ -272,7 +272,7 @@ namespace GalneNix.Services
         {
             var currentDateTime = DateTime.Now;
 
-            var isPrefittingCustomer = await _journeyService.IsPrefittingCustomer();
+            var isPrefittingCustomer = _journeyService != null && await _journeyService.IsPrefittingCustomer();
 
             var userCreatedDate = currentDateTime;
 
