@@ -112,13 +112,12 @@ namespace GalneNix.Services
                         object value = null;
                         try
                         {
-                            // Picks the first JToken method whose name contains "ToObject" and
-                            // makes it generic for the property type. It relies on that method
-                            // taking no parameters.
+                            // Picks the generic, parameterless JToken ToObject method and
+                            // makes it generic for the property type.
                             value =
                                 typeof(JToken)
                                     .GetTypeInfo()
-                                    .DeclaredMethods.Where(m => m.Name.Contains("ToObject"))
+                                    .DeclaredMethods.Where(m => m.Name == "ToObject" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0)
                                     .FirstOrDefault()
                                     .MakeGenericMethod(prop.PropertyType)
                                     .Invoke(jtoken, null);
@@ -196,7 +195,7 @@ namespace GalneNix.Services
                     }
                     else
                     {
-                    section[jsonPathSegments[i]] = new JValue(jsonPropertyValue);
+                    section[jsonPathSegments[i]] = jsonPropertyValue == null ? (JToken)new JValue(jsonPropertyValue) : JToken.FromObject(jsonPropertyValue);
                     }
                 }
                 catch (Exception e)
