@@ -540,7 +540,7 @@ namespace GalneNix.Services
                     HandleSettingAddRemoveCases(offlineSettings, onlineSettings);
                     return;
                 }
-                ApplyNewSettings(validNewSettings, offlineSettings);
+                await ApplyNewSettings(validNewSettings, offlineSettings);
 
                 // The notification goes to the newest named setting in the delta. If every new
                 // setting has an empty name, lastOrDefault is null.
@@ -590,10 +590,10 @@ namespace GalneNix.Services
         }
 
         /// <summary>
-        /// This is async void and not awaited by its caller, so the notification step that follows
-        /// may run before the cache updates finish.
+        /// The caller awaits this, so the notification step that follows runs after the cache
+        /// updates finish.
         /// </summary>
-        private async void ApplyNewSettings(IEnumerable<Setting> newSettings, IEnumerable<Setting> offlineSettings)
+        private async Task ApplyNewSettings(IEnumerable<Setting> newSettings, IEnumerable<Setting> offlineSettings)
         {
             if (newSettings == null || !newSettings.Any())
                 return;
