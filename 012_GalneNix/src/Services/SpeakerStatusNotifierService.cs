@@ -10,10 +10,12 @@ namespace GalneNix.Services
     public class SpeakerStatusNotifierService : TeleCare.Hi.Services.ISpeakerStatusChangedNotifier
     {
         /// <summary>
-        /// Set once in the constructor and never updated, so every caller of
-        /// RegisterForSpeakerStatusChanged gets the status from construction time.
+        /// Set in the constructor and updated on each handled platform event, so every caller of
+        /// RegisterForSpeakerStatusChanged gets the latest headphone state and volume.
         /// </summary>
-        private readonly TeleCare.Hi.Models.SpeakerStatus _currentSpeakerStatus;
+        private TeleCare.Hi.Models.SpeakerStatus _currentSpeakerStatus;
+
+        private TeleCare.Hi.Types.SpeakerStatusChange _currentHeadphoneStatus;
 
         private event EventHandler<TeleCare.Hi.Models.SpeakerStatus> SpeakerStatusChange;
 
@@ -26,6 +28,7 @@ namespace GalneNix.Services
             // Any platform state other than HeadphonePluggedIn, including DeviceVolumeChanged,
             // counts as unplugged for the initial status.
             var speakerStatusChange = platformSpeakerStatus.StatusChange.Equals( Telravio.Mobile.Audio.Types.SpeakerStatusChange.HeadphonePluggedIn ) ? TeleCare.Hi.Types.SpeakerStatusChange.HeadphonePluggedIn : TeleCare.Hi.Types.SpeakerStatusChange.HeadphoneUnplugged;
+            _currentHeadphoneStatus = speakerStatusChange;
 
             // The platform Volume is read with .Value, so it must be set both here and in each
             // event handled below.
@@ -59,6 +62,11 @@ namespace GalneNix.Services
                 .WithCurrentVolume( platformSpeakerStatus.Volume.Value )
                 .Build();
 
+            _currentSpeakerStatus = new TeleCare.Hi.Builder.SpeakerStatusBuilder()
+                .WithStatusChange( _currentHeadphoneStatus )
+                .WithCurrentVolume( platformSpeakerStatus.Volume.Value )
+                .Build();
+
             OnSpeakerStatusChange( speakerStatus );
         }
 
@@ -69,6 +77,8 @@ namespace GalneNix.Services
                .WithCurrentVolume( platformSpeakerStatus.Volume.Value )
                .Build();
 
+            _currentHeadphoneStatus = TeleCare.Hi.Types.SpeakerStatusChange.HeadphonePluggedIn;
+            _currentSpeakerStatus = speakerStatus;
             OnSpeakerStatusChange( speakerStatus );
         }
 
@@ -79,11 +89,13 @@ namespace GalneNix.Services
                .WithCurrentVolume( platformSpeakerStatus.Volume.Value )
                .Build();
 
+            _currentHeadphoneStatus = TeleCare.Hi.Types.SpeakerStatusChange.HeadphoneUnplugged;
+            _currentSpeakerStatus = speakerStatus;
             OnSpeakerStatusChange( speakerStatus );
         }
 
         /// <summary>
-        /// Returns the initial status so a caller can start from a known state before the first
+        /// Returns the current status so a caller can start from a known state before the next
         /// event arrives.
         /// </summary>
         public TeleCare.Hi.Models.SpeakerStatus RegisterForSpeakerStatusChanged( EventHandler<TeleCare.Hi.Models.SpeakerStatus> handler )
