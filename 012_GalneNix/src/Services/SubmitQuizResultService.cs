@@ -41,11 +41,13 @@ namespace GalneNix.Services
             // placeholder.
             var assignmentUri = string.Format(_backendUrlService.AssignmentRating.OriginalString, assigmentId);
          
-            // Without data logging, the rating is posted with no device IDs. This path returns
-            // before either message is sent.
+            // Without data logging, the rating is posted with no device IDs. This path still
+            // sends both messages before returning.
             if (!_locator.IsRegistered<IDataLoggingService>())
             {
                 await PostAssignment(rating, options, assignmentUri, null, null, null, null);
+                MessagingCenter.Send<object, AppDataUpdateRequestMessage>(this, typeof(AppDataUpdateRequestMessage).Name, new AppDataUpdateRequestMessage());
+                MessagingCenter.Send<ISubmitQuizResultService, AssignmentResultSubmittedMessage>(this, typeof(AssignmentResultSubmittedMessage).Name, new AssignmentResultSubmittedMessage());
                 return;
             }
 
