@@ -31,7 +31,11 @@ namespace GalneNix.Services
                     };
                     // Asks every cache along the way not to answer this POST from a stored copy.
                     message.Headers.Add( "Cache-Control", "no-cache" );
-                    response = client.SendAsync( message ).Result;
+                    if ( !string.IsNullOrEmpty( authToken ) )
+                    {
+                        message.Headers.Authorization = new AuthenticationHeaderValue( "Bearer", authToken );
+                    }
+                    response = await client.SendAsync( message ).ConfigureAwait( false );
                 }
                 return response;
             }
