@@ -69,9 +69,9 @@ namespace GalneNix
 
         private static string AddOrReplaceQueryParameter(string url, string key, string value)
         {
-            // Key matching is by prefix, so "?id" also matches "?idx". The key is not
+            // Key matching requires the whole key followed by '='. The key is not
             // regex-escaped, and an empty existing value is not replaced.
-            if (url.Contains("?" + key) || url.Contains("&" + key))
+            if (url.Contains("?" + key + "=") || url.Contains("&" + key + "="))
             {
                 return Regex.Replace(url, "([?&]" + key + ")=[^?&]+", "$1=" + value);
             }
