@@ -264,7 +264,7 @@ namespace GalneNix.VideoCall.Services
 			var propertyDictionary = new Dictionary<string, string>
 			{
 				{"Time", $"{DateTime.Now:yyyy-MM-dd_hh-mm-ss-tt}" },
-				{"SessionId", VoIPModel.SessionId}
+				{"SessionId", VoIPModel?.SessionId}
 			};
 			Analytics.TrackEvent(eventName, propertyDictionary);
 
@@ -277,7 +277,7 @@ namespace GalneNix.VideoCall.Services
 			var propertyDictionary = new Dictionary<string, string>
 			{
 				{"Time", $"{DateTime.Now:yyyy-MM-dd_hh-mm-ss-tt}" },
-				{"SessionId", VoIPModel.SessionId}
+				{"SessionId", VoIPModel?.SessionId}
 			};
 			Analytics.TrackEvent(eventName, propertyDictionary);
 
