@@ -29,6 +29,7 @@ namespace GalneNix.ViewModels
         private bool _isActivityIndicatorRunning;
         private bool _isNotificationVisible;
         private InAppNotificationViewModel _inAppNotificationViewModel;
+        private Widgets.Timer _dismissalTimer;
         private readonly IUiThreadProviderService _uiThreadService;
         private readonly IActivityIndicationService _indicationService;
         private readonly IHiCommunicationNotifier _hiCommunicationNotifier;
@@ -149,14 +150,22 @@ namespace GalneNix.ViewModels
 
         /// <summary>
         /// With no duration the notice stays until it is dismissed or the screen disappears. Each
-        /// call starts its own timer.
+        /// call starts its own timer; only the latest one dismisses.
         /// </summary>
         private void HandleDismissalDuration(int? durationInMs)
         {
+            _dismissalTimer = null;
             if (durationInMs.HasValue)
             {
                 var dispatcherTimer = new Widgets.Timer(durationInMs.Value);
-                dispatcherTimer.Elapsed += (sender, args) => DismissInAppNotification();
+                _dismissalTimer = dispatcherTimer;
+                dispatcherTimer.Elapsed += (sender, args) =>
+                {
+                    if (_dismissalTimer == dispatcherTimer)
+                    {
+                        DismissInAppNotification();
+                    }
+                };
                 dispatcherTimer.Start();
             }
         }
@@ -168,6 +177,7 @@ namespace GalneNix.ViewModels
 
         private void DismissInAppNotification()
         {
+            _dismissalTimer = null;
             IsNotificationVisible = false;
             InAppNotificationViewModel = null;
         }
