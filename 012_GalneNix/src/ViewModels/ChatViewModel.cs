@@ -272,6 +272,8 @@ namespace GalneNix.ViewModels
 		public void NavigatedTo(BaseNavigationArgs arg)
 		{
 			RegisterForStateChanged();
+            UnsubscribeInteractionUpdated();
+			_chatRepository.InteractionUpdated += OnUpdate;
 		    var readStringValue = _localValueStoreService.ReadStringValue(ChatInteraction.SerializationKeyForLocalValueStore);
             
             if (string.IsNullOrEmpty(readStringValue))
