@@ -303,6 +303,7 @@ namespace GalneNix.ViewModels
 
 			} catch (Exception ex) {
 				Log.Exception (ex);
+				_navigationService.BackModal ();
 			}
 		}
 
