@@ -282,9 +282,13 @@ namespace GalneNix.ViewModels.Debugging
             // Guid, and firmware reads are awaited one after another.
             foreach (var idOfHi in selectedBluetoothHi.Guids)
             {
-                // If no available device matches the Guid, this yields null, which is then passed
-                // to the firmware read.
+                // If no available device matches the Guid, this yields null and no details are shown.
                 var selectedIDevice = GetAvailableIDevices().FirstOrDefault((hi) => { return hi.Id.ToString() == idOfHi; });
+                if (selectedIDevice == null)
+                {
+                    StatusMessage = "Cannot Show Details, device is not available yet";
+                    return;
+                }
                 var hiDetails = await GetBluetoothHiDetails(selectedIDevice);
                 bluetoothHiDetails.Add(hiDetails);
             }
@@ -386,13 +390,12 @@ namespace GalneNix.ViewModels.Debugging
                 // side. If no Guid matches, the action never runs.
                 var hiAsIDevice = availableIDevices.FirstOrDefault((iDevice) => { return iDevice.Id.ToString() == hi; });
                 var result = await _bluetoothHiService.GetEarSideFor(hiAsIDevice);
-                // When the ear side cannot be determined, the action still runs on this device,
-                // and the loop stops at the first such device.
+                // When the ear side cannot be determined, the message is shown and the next
+                // device is tried.
                 if (!result.Success)
                 {
                     StatusMessage = result.Message;
-                    toExecute?.Invoke(hiAsIDevice);
-                    return;
+                    continue;
                 }
                 if (result.EarSide == earSide)
                 {
