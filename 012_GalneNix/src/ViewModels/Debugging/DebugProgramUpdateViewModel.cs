@@ -76,15 +76,25 @@ namespace GalneNix.ViewModels.Debugging
             _commandFactoryService = commandFactoryService;
             Action retrieveAvailableSettingsOnlineAction = async () => {
                 // The refresh button is disabled while the request runs, to prevent overlapping
-                // fetches. If the request throws, it is never re-enabled.
+                // fetches. It is re-enabled whether or not the request succeeds.
                 RefreshProgramsButtonViewModel.IsEnabled = false;
                 RefreshProgramsButtonViewModel.Text = "Retrieving...";
-                var setting = await _settingsService.GetSettingsOnlineAsync();
-                // Only settings whose BaseProgramLink is not valid are listed. The Where query is
-                // lazy and is evaluated by whatever enumerates AvailableSettings.
-                AvailableSettings = setting.Settings.Where((arg) => { return !arg.BaseProgramLink.IsValid; });
-                RefreshProgramsButtonViewModel.IsEnabled = true;
-                RefreshProgramsButtonViewModel.Text = RefreshButtonText;                
+                try
+                {
+                    var setting = await _settingsService.GetSettingsOnlineAsync();
+                    // Only settings whose BaseProgramLink is not valid are listed. The Where query is
+                    // lazy and is evaluated by whatever enumerates AvailableSettings.
+                    AvailableSettings = setting.Settings.Where((arg) => { return !arg.BaseProgramLink.IsValid; });
+                }
+                catch (Exception)
+                {
+                    // A failed request leaves the current list as it is.
+                }
+                finally
+                {
+                    RefreshProgramsButtonViewModel.IsEnabled = true;
+                    RefreshProgramsButtonViewModel.Text = RefreshButtonText;
+                }
             };
             var refreshCommand = _commandFactoryService.Create(retrieveAvailableSettingsOnlineAction);
             RefreshProgramsButtonViewModel = new ButtonViewModelBuilder().WithCommand(refreshCommand).WithText(RefreshButtonText).Build();
