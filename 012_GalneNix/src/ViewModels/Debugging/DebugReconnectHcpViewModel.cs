@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.MVVM.Services;
@@ -33,6 +34,7 @@ namespace GalneNix.ViewModels.Debugging
 		private string _firstPartWebCode;
 		private string _secondPartWebCode;
 		private string _webCode;
+		private Task _userDefinedUrlEntered = Task.CompletedTask;
 
 		public ButtonViewModel ReconnectButtonViewModel
 		{
@@ -110,6 +112,7 @@ namespace GalneNix.ViewModels.Debugging
 					// The backend is switched before login, so the web code is checked against the
 					// newly selected environment.
 					SetEnvironmentFromSelectedEnvironment();
+					await _userDefinedUrlEntered;
 
 					//must happen before JourneyDataService.GetJourney because we need the token for the request
 					await _authBackendService.LoginWithWebCodeAndStoreCredentials(WebCode);
@@ -149,8 +152,9 @@ namespace GalneNix.ViewModels.Debugging
 		private void SetEnvironmentFromSelectedEnvironment()
 		{
 			Enum.TryParse(SelectedEnvironment, out AppConfig appConfig);
-			// The input alert only collects the URL through a callback; the assignment below runs
-			// straight away and does not wait for the user to answer.
+			_userDefinedUrlEntered = Task.CompletedTask;
+			// The input alert only collects the URL through a callback; the reconnect waits for
+			// that callback before logging in.
 			if (Equals(appConfig, AppConfig.UserDefined))
 			{
 				HandleUserDefinedAppConfig();
@@ -160,11 +164,17 @@ namespace GalneNix.ViewModels.Debugging
 
 		private void HandleUserDefinedAppConfig()
 		{
+			var urlEntered = new TaskCompletionSource<bool>();
+			_userDefinedUrlEntered = urlEntered.Task;
 			var inputAlertCreationArgs = new InputAlertCreationArgs(
 				"Custom backend URL",
 				"Please insert the URL to connect to",
 				"Done",
-				environmentAsString => _configurationService.UserDefinedBackendUrl = environmentAsString);
+				environmentAsString =>
+				{
+					_configurationService.UserDefinedBackendUrl = environmentAsString;
+					urlEntered.TrySetResult(true);
+				});
 			_alertService.ShowInputAlert(inputAlertCreationArgs);
 		}
 	}
