@@ -89,13 +89,20 @@ namespace GalneNix.ViewModels.Debugging
 
 		private void InitGetVideoCallConfigurationCommand()
 		{
-			// async void: an exception from the fetch is not observed by the command.
+			// async void: an exception from the fetch is not observed by the command, so it is caught here.
 			async void GetVideoCallConfiguration()
 			{
-				// Always asks for the Portal configuration, whatever origin the last push carried.
-				var voipConfiguration = await _voIpCallService.GetVoipConfigurationFromBackend(VoipCallOrigin.Portal);
-				_voIpCallService.SetVoIPModel(voipConfiguration);
-				VideoCallConfiguration = voipConfiguration.ToString();
+				try
+				{
+					// Always asks for the Portal configuration, whatever origin the last push carried.
+					var voipConfiguration = await _voIpCallService.GetVoipConfigurationFromBackend(VoipCallOrigin.Portal);
+					_voIpCallService.SetVoIPModel(voipConfiguration);
+					VideoCallConfiguration = voipConfiguration.ToString();
+				}
+				catch (System.Exception ex)
+				{
+					VideoCallConfiguration = ex.Message;
+				}
 			}
 
 			VideoCallConfigurationCommand = _commandFactoryService.Create((System.Action) GetVideoCallConfiguration);
