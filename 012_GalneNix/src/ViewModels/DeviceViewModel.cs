@@ -554,8 +554,12 @@ namespace GalneNix.ViewModels
                 if (_programManager.GetPrograms().Count > 0)
                 {
                     _currentProgramNumber = activeProgramInfo.UserControl.CurrentProgram;
-                    soundBalance = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
-                        _programManager.GetProgram(_currentProgramNumber).SoundControlShape);
+                    var currentProgram = _programManager.GetProgram(_currentProgramNumber);
+                    if (currentProgram != null)
+                    {
+                        soundBalance = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
+                            currentProgram.SoundControlShape);
+                    }
                 }
                 SoundBalanceSliderViewModel.Value = soundBalance;
             }
@@ -982,8 +986,12 @@ namespace GalneNix.ViewModels
                 {
                     var soundBalance = activeProgramInfo.UserControl.SoundBalance;
                     _currentProgramNumber = activeProgramInfo.UserControl.CurrentProgram;
-                    balanceValue = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
-                        _programManager.GetProgram(_currentProgramNumber).SoundControlShape);
+                    var currentProgram = _programManager.GetProgram(_currentProgramNumber);
+                    if (currentProgram != null)
+                    {
+                        balanceValue = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
+                            currentProgram.SoundControlShape);
+                    }
                 }
             }
 
@@ -1575,11 +1583,11 @@ namespace GalneNix.ViewModels
         private void HandleOnSelectedProgramChangedIn4BandMode(ISetting setting)
         {
                 // In 4-band mode a selection that did not come from the UI is dropped entirely,
-                // without accept or journey refresh. The flag is not reset on this path;
-                // HandleExecute4BandEqualizerUpdate and
-                // HandleApplySettingFor4BandEqualizerModeAsync set it again.
+                // without accept or journey refresh. The flag is reset to true before returning,
+                // so the next change counts as a UI change again.
                 if (!_programChangeComingFromUi)
                 {
+                _programChangeComingFromUi = true;
                 return;
                 }
                 HandleExecute4BandEqualizerUpdate(setting);
