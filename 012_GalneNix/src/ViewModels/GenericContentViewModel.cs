@@ -167,8 +167,8 @@ namespace GalneNix.ViewModels
         }
 
         /// <summary>
-        /// Only BackendException is caught here; any other failure propagates to InitLesson and
-        /// leaves _isFetching set to true.
+        /// BackendException and WebException are caught here; any other failure propagates to
+        /// InitLesson and leaves _isFetching set to true.
         /// </summary>
         async Task InitCategoryLesson()
         {
@@ -181,6 +181,10 @@ namespace GalneNix.ViewModels
             catch (BackendException)
             {
                 _alertMessageService.ShowInfoAlert(AppResources.App_Info_error);
+            }
+            catch (WebException e)
+            {
+                Log.Exception(e);
             }
         }
 
