@@ -25,8 +25,8 @@ namespace GalneNix.ViewModels
         public const int TotalWearTime = 12;
         public const string StatisticsDateTimeFormat = "dd.MM.yyyy";
         /// <summary>
-        /// Filled on every NavigatedTo without being cleared first, so returning to the screen
-        /// appends the same days again and the date list can hold duplicates.
+        /// Cleared and refilled on every NavigatedTo, so returning to the screen replaces the
+        /// days from the previous load.
         /// </summary>
         readonly List<AggregatedData> _currentData = new List<AggregatedData>();
         DateTime[] _dates;
@@ -165,6 +165,7 @@ namespace GalneNix.ViewModels
             // shows the empty message instead of failing.
             var aggregatedData = _locator.IsRegistered<IDataLoggingService>() ? await _locator.Resolve<IDataLoggingService>().GetAggregatedData() : new List<AggregatedData>();
             var data = aggregatedData.ToList();
+            _currentData.Clear();
             foreach (var aggregatedDataModel in data)
             {
                 _currentData.Add(aggregatedDataModel);
