@@ -500,10 +500,10 @@ namespace GalneNix.ViewModels
 			}
 
 			var currentJourneyProgress = journeyData.JourneyCurrentJourneyProgress;
-			JourneyProgressIndicator.CurrentStep = currentJourneyProgress;
-			// CurrentStep is treated as a fraction here. For example, a progress of 0.456 becomes
-			// 45.6, which is shown as "46%".
-			var currentProgress = JourneyProgressIndicator.CurrentStep * 100;
+			JourneyProgressIndicator.CurrentStep = currentJourneyProgress * 100;
+			// The progress is a fraction and CurrentStep is on the 0 to 100 scale. For example, a
+			// progress of 0.456 becomes 45.6, which is shown as "46%".
+			var currentProgress = JourneyProgressIndicator.CurrentStep;
 			ApplyJourneyProgressText(currentProgress);
 		}
 
@@ -655,10 +655,9 @@ namespace GalneNix.ViewModels
 
 		public void NavigateFrom(BaseNavigationArgs arg)
 		{
-			// Runs any pending refresh off the calling thread, so leaving the screen does not wait
-			// for it. The status is set to no update pending before UpdateData starts, so a later
-			// NavigatedTo does not repeat the refresh.
-			Task.Run(() => HandlePendingUiUpdate());
+			// Runs any pending refresh on the calling thread. The status is set to no update
+			// pending before UpdateData starts, so a later NavigatedTo does not repeat the refresh.
+			HandlePendingUiUpdate();
 		}
 
 		#endregion
