@@ -168,7 +168,8 @@ namespace GalneNix.ViewModels
             MessagingCenter.Subscribe<ISubmitQuizResultService, AssignmentResultSubmittedMessage>(
                 this, typeof(AssignmentResultSubmittedMessage).Name, (sender, args) =>
                 {
-                    State = OnboardingStep.Complete;
+                    if (State != OnboardingStep.Complete)
+                        State = OnboardingStep.Complete;
                 });
         }
 
@@ -318,10 +319,8 @@ namespace GalneNix.ViewModels
                 State = GetNextStepAfterConnect();
             };
 
-            // RemoveAt shifts the list left while i keeps rising, so this loop can leave more than
-            // one page behind. For example, with 4 pages it removes indexes 0 and 1 and leaves 2
-            // pages.
-            for (int i = 0; i < ChildrenPages.Count - 1; i++)
+            // Removes every page except the last one, working from the end so indexes stay valid.
+            for (int i = ChildrenPages.Count - 2; i >= 0; i--)
             {
                 ChildrenPages.RemoveAt(i);
             }
@@ -367,7 +366,7 @@ namespace GalneNix.ViewModels
                 State = GetNextStepAfterConnect();
             };
 
-            for (int i = 0; i < ChildrenPages.Count - 1; i++)
+            for (int i = ChildrenPages.Count - 2; i >= 0; i--)
             {
                 ChildrenPages.RemoveAt(i);
             }
@@ -450,7 +449,8 @@ namespace GalneNix.ViewModels
                     MessagingCenter.Subscribe<ISubmitQuizResultService, AssignmentResultSubmittedMessage>(
                         this, typeof(AssignmentResultSubmittedMessage).Name, (sender, args) =>
                     {
-                        this.State = OnboardingStep.Complete;
+                        if (this.State != OnboardingStep.Complete)
+                            this.State = OnboardingStep.Complete;
                         MessagingCenter.Unsubscribe<ISubmitQuizResultService, AssignmentResultSubmittedMessage>(this, typeof(AssignmentResultSubmittedMessage).Name);
                     });
                     break;
