@@ -228,6 +228,7 @@ namespace GalneNix.ViewModels
                 // failure.
                 var args = new CommandProcessStatusEventArgs(pairingActionResult.Item2, DoPairing);
                 commandProcessingStatusHandler.OnCommandProcessed(this, args);
+                return;
             }
             _acousticDeviceAccess.SaveAcousticPairingAddress(pairingActionResult.Item1, pairingActionResult.Item1);
         }
