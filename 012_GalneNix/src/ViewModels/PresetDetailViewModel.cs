@@ -188,6 +188,7 @@ namespace GalneNix.ViewModels
 		}
 
 		DevicePreset _presetFromNavigation;
+		bool _isEditMode;
 
 		IEnumerable<DeviceProgram> _programsRetrieved;
 		readonly IHearingDeviceService _hearingDeviceService;
@@ -349,9 +350,12 @@ namespace GalneNix.ViewModels
 		{
 			string title = AppResources.CaptionSave;
 
+			Action action = () => OnSave (_isEditMode);
+
 			var buttonArgs = new BottomActionButtonArgsBuilder<BottomActionButtonIds> ()
 				.WithTitle (title)
 				.WithSelector (BottomActionButtonIds.Save)
+				.WithAction (action)
 				.WithVisibility (true)
 				.Build ();
 
@@ -367,6 +371,7 @@ namespace GalneNix.ViewModels
 		{
 			var devicePreset = arg.Payload as DevicePreset?;
 			var shouldEdit = devicePreset.HasValue;
+			_isEditMode = shouldEdit;
 
 			InitToolBar (shouldEdit);
 
