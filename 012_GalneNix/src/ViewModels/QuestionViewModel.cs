@@ -293,7 +293,7 @@ namespace GalneNix.ViewModels
         
         public async void ChoiceSelected(int choiceId)
         {
-            _currentChoiceId = choiceId;
+            _currentChoiceId = Question.Options.ToList().IndexOf(Question.Options.OrderBy(item => item.Order).ElementAt(choiceId));
 
             // choiceId must be a valid index into Question.Options, otherwise this throws.
             Option optionSelected = Question.Options[_currentChoiceId.Value];
@@ -306,7 +306,16 @@ namespace GalneNix.ViewModels
 
             if (hasNextQuestion)
             {
-                hasNextQuestion = await _quizService.CheckNextQuestion();
+                try
+                {
+                    hasNextQuestion = await _quizService.CheckNextQuestion();
+                }
+                catch (Exception ex)
+                {
+                    Log.Exception(ex);
+                    _alertMessageService.ShowInfoAlert(AppResources.TextNextQuestionError);
+                    return;
+                }
             }
 
             QuestionState stateOfFinishButton = hasNextQuestion
