@@ -151,6 +151,7 @@ namespace GalneNix.ViewModels
             // Other ratings are un-rated after this, so the preselected one ends up as the only
             // rated rating.
             preSelectedRating.IsRated = true;
+            _suppressCallbackInPropertyChangedMethod = false;
             ResetWithSelectedRating(isRatedPropertyName, SelectedRating);
         }
 
