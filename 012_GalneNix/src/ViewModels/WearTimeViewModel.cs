@@ -44,6 +44,7 @@ namespace GalneNix.ViewModels
                 // re-read.
                 NotifyPropertyChange(nameof(Progress));
                 NotifyPropertyChange(nameof(Goal));
+                NotifyPropertyChange(nameof(WornFor));
             }
         }
 
