@@ -22,10 +22,10 @@ namespace GalneNix.Views {
             ApperanceHandle.SetAppearing(this, true);
 
             BindingContextChanged += OnBindingContextChanged;
-            // Subscribes with MainContentLayout as the sender filter, so only messages sent from
-            // that layout are handled. _viewModel is only set once the binding context has been
-            // assigned, so a message arriving before that would dereference null.
-            MessagingCenter.Subscribe(MainContentLayout, VideoTrackingMessage,
+            // The page is the subscriber and the callback's target, so the messaging center holds it
+            // weakly and a closed page is not kept alive. _viewModel is only set once the binding
+            // context has been assigned, so a message arriving before that would dereference null.
+            MessagingCenter.Subscribe(this, VideoTrackingMessage,
                 (StackLayout s, WatchedVideo video) => { _viewModel.AddWatchedVideo(video); });
         }
 
