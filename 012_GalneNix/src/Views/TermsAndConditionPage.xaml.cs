@@ -16,7 +16,13 @@ namespace GalneNix.Views
 
         private StackLayout mainLayout { get; set; }
 
-        public string LocalizedUriToTermsAndConditionsHtml { get; private set; }
+        private string _localizedUriToTermsAndConditionsHtml;
+
+        public string LocalizedUriToTermsAndConditionsHtml
+        {
+            get { return _localizedUriToTermsAndConditionsHtml; }
+            private set { _localizedUriToTermsAndConditionsHtml = value; OnPropertyChanged(); }
+        }
 
         public TermsAndConditionPage()
         {
