@@ -249,9 +249,9 @@ namespace GalneNix.Widgets
             //Find button & update its item
             var currentButton = Items.FirstOrDefault(item => Equals(item.Title, clickedButton.Text));
             // Items are matched by title, so when titles repeat the first item with that title is
-            // always the one toggled. A button whose text matches no item leaves currentButton
-            // null.
+            // always the one toggled. A button whose text matches no item is left as it is.
             int indexOfCurrentButton = Items.IndexOf(currentButton);
+            if (indexOfCurrentButton < 0) return;
 
             //Select or deselect the button
             currentButton.Selected = !currentButton.Selected;
