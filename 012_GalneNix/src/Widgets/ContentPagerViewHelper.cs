@@ -23,11 +23,11 @@ namespace GalneNix.Widgets
         }
 
         /// <summary>
-        /// Adds the view on a task from the thread pool instead of adding it directly.
+        /// Adds the view on the main thread and completes once it has been added.
         /// </summary>
         public async Task AddItemView(StackLayout parentLayout, View item)
         {
-            await Task.Run(() => { parentLayout.Children.Add(item); });
+            await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => parentLayout.Children.Add(item));
         }
 
         public async Task AddItem(StackLayout parentLayout, Content item)
