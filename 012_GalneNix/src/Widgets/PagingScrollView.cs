@@ -111,7 +111,7 @@ namespace GalneNix.Widgets
             // Rebuilds every page, so any per-page view state is lost.
             _stack.Children.Clear();
 
-            foreach (var item in ItemsSource)
+            foreach (var item in ItemsSource ?? new object[0])
             {
                 var child = (View)ItemTemplate.CreateContent();
                 if (child != null)
@@ -135,7 +135,7 @@ namespace GalneNix.Widgets
             }
 
             // Restores the position only when the old selection was found.
-            if (_selectedIndex >= 0)
+            if (_selectedIndex >= 0 && _selectedIndex < _stack.Children.Count)
             {
                 SelectedIndex = _selectedIndex;
             }
@@ -186,7 +186,7 @@ namespace GalneNix.Widgets
         private void SelectedItemTimerElapsed(object sender, EventArgs e)
         {
             // An index of -1 clears SelectedItem.
-            SelectedItem = SelectedIndex > -1 ? Children[SelectedIndex].BindingContext : null;
+            SelectedItem = SelectedIndex > -1 && SelectedIndex < Children.Count ? Children[SelectedIndex].BindingContext : null;
 
             if (ScrollToTop != null)
             {
