@@ -6,7 +6,7 @@ namespace GalneNix.Widgets
 {
     public partial class PopupFooterButtonWidget : ContentView
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create("TextProperty", typeof(string), typeof(PopupFooterButtonWidget));
+        public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(PopupFooterButtonWidget));
 
         public string Text
         {
@@ -14,7 +14,7 @@ namespace GalneNix.Widgets
             set { SetValue(TextProperty, value); }
         }
 
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create("CommandProperty", typeof(ICommand), typeof(PopupFooterButtonWidget));
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(PopupFooterButtonWidget));
 
         public ICommand Command
         {
@@ -22,7 +22,7 @@ namespace GalneNix.Widgets
             set { SetValue(CommandProperty, value); }
         }
 
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColorProperty", typeof(string), typeof(PopupFooterButtonWidget));
+        public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(string), typeof(PopupFooterButtonWidget));
 
         public string TextColor
         {
@@ -30,7 +30,7 @@ namespace GalneNix.Widgets
             set { SetValue(TextColorProperty, value); }
         }
 
-        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColorProperty", typeof(string), typeof(PopupFooterButtonWidget));
+        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create("BackgroundColor", typeof(string), typeof(PopupFooterButtonWidget));
 
         public new string BackgroundColor
         {
