@@ -6,7 +6,7 @@ namespace GalneNix.Widgets
 {
     public partial class PopupFooterWidget : ContentView
     {
-        public static readonly BindableProperty PopupFooterButtonViewModel1Property = BindableProperty.Create("PopupFooterButtonViewModel1Property", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
+        public static readonly BindableProperty PopupFooterButtonViewModel1Property = BindableProperty.Create("PopupFooterButton1", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
 
         public PopupFooterButtonViewModel PopupFooterButton1
         {
@@ -14,7 +14,7 @@ namespace GalneNix.Widgets
             set { SetValue(PopupFooterButtonViewModel1Property, value); }
         }
 
-        public static readonly BindableProperty PopupFooterButtonViewModel2Property = BindableProperty.Create("PopupFooterButtonViewModel2Property", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
+        public static readonly BindableProperty PopupFooterButtonViewModel2Property = BindableProperty.Create("PopupFooterButton2", typeof(PopupFooterButtonViewModel), typeof(PopupFooterWidget));
 
         public PopupFooterButtonViewModel PopupFooterButton2
         {
