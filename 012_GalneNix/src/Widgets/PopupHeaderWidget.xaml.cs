@@ -11,7 +11,7 @@ namespace GalneNix.Widgets
             set { SetValue(HeaderImageSourceProperty, value); }
         }
 
-        public static readonly BindableProperty HeaderImageSourceProperty = BindableProperty.Create("HeaderImageSourceProperty", typeof(string), typeof(PopupHeaderWidget));
+        public static readonly BindableProperty HeaderImageSourceProperty = BindableProperty.Create("HeaderImageSource", typeof(string), typeof(PopupHeaderWidget));
 
         public string Title
         {
@@ -19,7 +19,7 @@ namespace GalneNix.Widgets
             set { SetValue(TitleProperty, value); }
         }
 
-        public static readonly BindableProperty TitleProperty = BindableProperty.Create("TitleProperty", typeof(string), typeof(PopupHeaderWidget));
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(PopupHeaderWidget));
 
         public PopupHeaderWidget()
         {
