@@ -14,6 +14,11 @@ namespace GalneNix.Widgets
             typeof(ICommand),
             typeof(WebCodeEntry));
 
+        /// <summary>
+        /// The same property under the field name that markup looks up for "ConnectNowTapped".
+        /// </summary>
+        public static readonly BindableProperty ConnectNowTappedProperty = ConnectNowTappedCommandProperty;
+
         public ICommand ConnectNowTapped
         {
             get => (ICommand)GetValue(ConnectNowTappedCommandProperty);
