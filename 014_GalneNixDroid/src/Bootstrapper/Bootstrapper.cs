@@ -140,9 +140,9 @@ namespace GalneNix.Droid.Bootstrapper
             // Same file name and folder as the foundation and Bluetooth LE databases, so all
             // layers share one SQLite file.
             var dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "galnenix.db");
-            // The factory runs when the async connection needs a connection, not here.
+            // The connection is created once, when the async connection first needs it, not here.
             // SQLiteConnectionWithLock serializes access to that connection.
-            var asyncConnection = new SQLiteAsyncConnection(() =>
+            var sharedConnection = new Lazy<SQLite.Net.SQLiteConnectionWithLock>(() =>
             {
                 var platformAndroid = new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid();
                 // The true argument stores DateTime values as ticks; changing it would misread
@@ -150,6 +150,7 @@ namespace GalneNix.Droid.Bootstrapper
                 var connectionWithLock = new SQLite.Net.SQLiteConnectionWithLock(platformAndroid, new SQLite.Net.SQLiteConnectionString(dbPath, true));
                 return connectionWithLock;
             });
+            var asyncConnection = new SQLiteAsyncConnection(() => sharedConnection.Value);
 
             containerBuilder.RegisterInstance(asyncConnection).As<SQLiteAsyncConnection>().SingleInstance();
         }
