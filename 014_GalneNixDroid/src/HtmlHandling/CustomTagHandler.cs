@@ -116,9 +116,9 @@ namespace GalneNix.Droid.HtmlHandling
             Java.Lang.Object obj = GetLast(text, Java.Lang.Class.FromType(typeof(AbstractListTag)));
             int where = text.GetSpanStart(obj);
             text.RemoveSpan(obj);
-            // A mark at position 0 is skipped, so an item at the very start of the text gets no
-            // indentation or bullet.
-            if (where < len && where > 0)
+            // A missing mark (start of -1) is skipped; an item at the very start of the text is
+            // still indented.
+            if (where < len && where >= 0)
             {
                 foreach (Java.Lang.Object replace in replaces)
                 {
@@ -211,9 +211,9 @@ namespace GalneNix.Droid.HtmlHandling
             text.RemoveSpan(obj);
             if (where < len)
             {
-                // Centring is applied from position 0 to the end, not from the marked start, so
-                // all text before the closing tag is centred.
-                text.SetSpan(new AlignmentSpanStandard(Android.Text.Layout.Alignment.AlignCenter), 0, len, SpanTypes.ExclusiveExclusive);
+                // Centring is applied from the marked start to the end, so only the block is
+                // centred.
+                text.SetSpan(new AlignmentSpanStandard(Android.Text.Layout.Alignment.AlignCenter), where, len, SpanTypes.ExclusiveExclusive);
             }
         }
     }
