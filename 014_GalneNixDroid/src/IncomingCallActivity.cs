@@ -130,9 +130,20 @@ namespace GalneNix.Droid
                         // is still set up.
                         try
                         {
-                            // The download is synchronous and runs on the UI thread during
-                            // OnCreate, so a slow image delays the ringing screen.
-                            hcpImageView.SetImageBitmap(GetImageBitmap(sortVoIpModel.ImageUrl));
+                            // The download runs off the UI thread and the image is set once it
+                            // arrives, so a slow image does not delay the ringing screen.
+                            System.Threading.Tasks.Task.Run(() =>
+                            {
+                                try
+                                {
+                                    var bitmap = GetImageBitmap(sortVoIpModel.ImageUrl);
+                                    RunOnUiThread(() => hcpImageView.SetImageBitmap(bitmap));
+                                }
+                                catch (Exception ex)
+                                {
+                                    Log.Exception(ex);
+                                }
+                            });
                         }
                         catch (Exception e)
                         {
@@ -174,6 +185,11 @@ namespace GalneNix.Droid
                 {
                     handler.Dispose();
                     handler = null;
+
+                    if (!IsFinishing && !IsDestroyed)
+                    {
+                        _videoCallComponent.ProcessEndCallByUser();
+                    }
 
                     this.StopRingtoneAndVibration();
 
@@ -286,9 +302,14 @@ namespace GalneNix.Droid
 
         private void TrackCallAcceptedRejected(bool isCallAccepted)
         {
-            // Reads the model's Object without checking IsValid, so it relies on a call model
-            // having been present.
-            var videoCallModel = _voipCallService.GetVoIPModel().Object;
+            // Nothing is tracked when no valid call model is present.
+            var maybeVideoCallModel = _voipCallService.GetVoIPModel();
+            if (!maybeVideoCallModel.IsValid)
+            {
+                return;
+            }
+
+            var videoCallModel = maybeVideoCallModel.Object;
 
             var contextData = new TrackableActionContextDataBuilder().WithDataSet(TrackableVideoCall.CallId, videoCallModel.SessionId)
                                                                      .WithDataSet(TrackableVideoCall.CallAcceptedDeclined, isCallAccepted ? "yes" : "no")

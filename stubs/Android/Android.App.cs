@@ -64,6 +64,19 @@ namespace Android.App
             ActivityHost.Record(new PlatformCall(CallKind.Finish, this));
         }
 
+        // Runs the action now on the main thread, else posts it to the main thread's queue.
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MainLooper.IsCurrentThread)
+            {
+                action();
+            }
+            else
+            {
+                Looper.MainLooper.Post(action, 0);
+            }
+        }
+
         public bool MoveTaskToBack(bool nonRoot)
         {
             ActivityHost.Record(new PlatformCall(CallKind.MoveTaskToBack, this));
@@ -123,6 +136,8 @@ namespace Android.App
         public ActivityState LifecycleState { get; private set; }
 
         public bool IsFinishing { get; private set; }
+
+        public bool IsDestroyed => LifecycleState == ActivityState.Destroyed;
 
         // The theme id given to SetTheme (0 when none).
         public int ThemeResource { get; private set; }
