@@ -16,9 +16,9 @@ namespace GalneNix.Droid.Services
             var builder = new AlertDialog.Builder(context);
             builder.SetTitle(inputAlertCreationArgs.Title);
             builder.SetMessage(inputAlertCreationArgs.Message);
-            // The dialog text is read back from the focused view on dismiss, so this EditText has
-            // to be the one holding focus.
-            builder.SetView(new EditText(context) { Text = "" });
+            // The dialog text is read back from this EditText on dismiss.
+            var inputEditText = new EditText(context) { Text = "" };
+            builder.SetView(inputEditText);
             // The button needs no action of its own; pressing it closes the dialog, which raises
             // DismissEvent.
             builder.SetNeutralButton(inputAlertCreationArgs.CancelButtonTitle, delegate
@@ -31,7 +31,7 @@ namespace GalneNix.Droid.Services
             // callback always runs once.
             alertDialog.DismissEvent += (sender, args) =>
             {
-                var editText = alertDialog.CurrentFocus as TextView;
+                TextView editText = inputEditText;
 
                 inputAlertCreationArgs.CallbackOnCloseAlert(editText.Text);
             };
