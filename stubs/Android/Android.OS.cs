@@ -155,8 +155,18 @@ namespace Android.OS
             {
             }
 
+            private int _count;
+
+            public bool IsHeld => _count > 0;
+
             public void Acquire()
             {
+                _count++;
+            }
+
+            public void Release()
+            {
+                _count--;
             }
         }
     }

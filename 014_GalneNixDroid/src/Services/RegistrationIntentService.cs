@@ -50,6 +50,16 @@ namespace GalneNix.Droid.Services
                 // stored for that run.
                 Telravio.Core.Logging.Log.Exception(e);
             }
+            finally
+            {
+                lock (locker)
+                {
+                    if (sWakeLock != null && sWakeLock.IsHeld)
+                    {
+                        sWakeLock.Release();
+                    }
+                }
+            }
         }
 
         public static void RunIntentInService(Context context, Intent intent)
