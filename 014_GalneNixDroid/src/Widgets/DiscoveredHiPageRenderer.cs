@@ -159,8 +159,14 @@ namespace GalneNix.Droid.Widgets
                     }
                 case LocationStatus.LocationSettingsStatusInadequate:
                     {
-                        // An inadequate status asks again straight away, with no limit on how many
-                        // times.
+                        // An inadequate status asks again straight away, up to the same limit as a
+                        // cancelled location dialog.
+                        _locationRequestDeniedCount++;
+                        if (_locationRequestDeniedCount >= MAX_BLE_LOCATION_REQUEST_COUNT)
+                        {
+                            this._discoverHiPage.IsBluetoothLocationEnabled = false;
+                            break;
+                        }
                         this.GetLocationStatus();
                         break;
                     }
