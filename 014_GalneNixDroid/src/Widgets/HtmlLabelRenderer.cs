@@ -45,7 +45,7 @@ namespace GalneNix.Droid.Widgets
             // Only a Text change parses the HTML again.
             if ( e.PropertyName == Label.TextProperty.PropertyName && Control != null )
             {
-                Control.SetText( Html.FromHtml( Element.Text ), TextView.BufferType.Spannable );
+                Control.SetText( Html.FromHtml( Element.Text, null, new CustomTagHandler() ), TextView.BufferType.Spannable );
             }
         }
     }
