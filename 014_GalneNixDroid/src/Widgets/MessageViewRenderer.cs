@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -30,6 +31,7 @@ namespace GalneNix.Droid.Widgets
         /// </summary>
         private static readonly Dictionary<string, Bitmap> BitmapCache = new Dictionary<string, Bitmap>();
         private static readonly Dictionary<string, HashSet<ImageView>> ImageViewsWaitingForBitmap = new Dictionary< string, HashSet<ImageView> >();
+        private static readonly ConditionalWeakTable<ImageView, string> ImageViewUrls = new ConditionalWeakTable<ImageView, string>();
 
         protected override View GetCellCore(Cell item, View convertView, ViewGroup parent, Context context)
        {
@@ -76,6 +78,8 @@ namespace GalneNix.Droid.Widgets
         private void HandleAvatarImage(MessageViewCell viewCell, ImageView imageAvatar)
         {
             string senderImageViewUrl = viewCell.SenderImageViewUrl;
+            ImageViewUrls.Remove( imageAvatar );
+            ImageViewUrls.Add( imageAvatar, senderImageViewUrl ?? string.Empty );
             if (senderImageViewUrl == null)
             {
                 imageAvatar.SetImageResource( Resource.Drawable.Icon_Placeholder );
@@ -83,6 +87,12 @@ namespace GalneNix.Droid.Widgets
             }
 
             HandleDownloadAvatarImage(senderImageViewUrl, imageAvatar);
+        }
+
+        private static bool IsShowingUrl( ImageView imageView, string url )
+        {
+            string currentUrl;
+            return !ImageViewUrls.TryGetValue( imageView, out currentUrl ) || currentUrl == url;
         }
 
         /// <summary>
@@ -121,7 +131,10 @@ namespace GalneNix.Droid.Widgets
             {
                 foreach ( ImageView imageView in ImageViewsWaitingForBitmap[senderImageViewUrl] )
                 {
-                    imageView.SetImageBitmap( bitmap );
+                    if ( IsShowingUrl( imageView, senderImageViewUrl ) )
+                    {
+                        imageView.SetImageBitmap( bitmap );
+                    }
                 }
 
                 // Set to null instead of removed. The cache entry written above means later
@@ -199,7 +212,10 @@ namespace GalneNix.Droid.Widgets
             }
 
             Bitmap croppedBitmap = GetCroppedBitmap(imageBitmap);
-            imageview.SetImageBitmap( croppedBitmap );
+            if ( IsShowingUrl( imageview, imageUrl ) )
+            {
+                imageview.SetImageBitmap( croppedBitmap );
+            }
             return croppedBitmap;
         }
         
