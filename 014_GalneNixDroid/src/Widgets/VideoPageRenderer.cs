@@ -48,6 +48,7 @@ namespace GalneNix.Droid.Widgets
                 this.SetupPlayer();
                    
                 Page.Disappearing += PageOnDisappearing;
+                Page.Appearing += PageOnAppearing;
             }
             catch (Exception e2)
             {
@@ -81,9 +82,15 @@ namespace GalneNix.Droid.Widgets
             _videoView.Start();
         }
 
+        private void PageOnAppearing(object sender, EventArgs eventArgs)
+        {
+            this.HideStatusBar();
+        }
+
         private void PageOnDisappearing(object sender, EventArgs eventArgs)
         {
             Activity.RequestedOrientation = ScreenOrientation.Portrait;
+            Activity.Window.ClearFlags(Android.Views.WindowManagerFlags.Fullscreen);
 
             // The position is saved before stopping, while the view still reports it.
             Page.SetLastPosition(_videoView.CurrentPosition, _videoView.Duration);
@@ -109,7 +116,11 @@ namespace GalneNix.Droid.Widgets
         protected override void Dispose(bool disposing)
         {
             _shownErrorAlready = false;
-            this.Page.Disappearing -= this.PageOnDisappearing;
+            if (this.Page != null)
+            {
+                this.Page.Disappearing -= this.PageOnDisappearing;
+                this.Page.Appearing -= this.PageOnAppearing;
+            }
             base.Dispose(disposing);
         }
 
