@@ -71,8 +71,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
             if (_initialized)
             {
                 // On a repeated registration, the old wrapper's handlers are detached first so
-                // they cannot fire against the new connection. The old wrapper is not stopped
-                // here.
+                // they cannot fire against the new connection. The old wrapper is then stopped.
                 PrepareNewHubConnection();
             }
 
@@ -103,8 +102,9 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
 
         private void PrepareNewHubConnection()
         {
-            _hubWrapper.UnsubscribeFromStateChanged(OnHubStateChanged);
-            _hubWrapper.UnsubscribeFromError(OnHubError);
+            _hubWrapper?.UnsubscribeFromStateChanged(OnHubStateChanged);
+            _hubWrapper?.UnsubscribeFromError(OnHubError);
+            _hubWrapper?.Stop();
             _hubProxy = null;
             _hubWrapper = null;
             _initialized = false;
@@ -204,6 +204,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
                 // one. Its result is not checked, so a failed reconnect stays disconnected until
                 // the next state change.
                 PrepareNewHubConnection();
+                _initialized = true;
                 await this.InitConnection();
             }
         }
