@@ -254,21 +254,22 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
         {
             _logger.Log(new LogMessage("EndFittingSession called."));
 
-            try
+            var allStopped = true;
+            // An exception for one aid is logged and the loop goes on with the next aid.
+            foreach (var hearingAid in ListOfConnectedDevices)
             {
-                // The first exception stops the loop, so the aids after it are not taken out of
-                // programming mode.
-                foreach (var hearingAid in ListOfConnectedDevices)
+                try
                 {
                     await hearingAid.ProgrammingService.StopProgrammingMode();
                 }
+                catch (Exception exc)
+                {
+                    _logger.LogLocalAndAnalytics(new LogMessage("Exception when calling stop programming mode", exc.Message, LogMessageType.Error),
+                        properties: new Dictionary<string, string> { { "Handled Exception type", exc.GetType().ToString() } }, methodName: nameof(EndFittingSession));
+                    allStopped = false;
+                }
             }
-            catch (Exception exc)
-            {
-                _logger.LogLocalAndAnalytics(new LogMessage("Exception when calling stop programming mode", exc.Message, LogMessageType.Error),
-                    properties: new Dictionary<string, string> { { "Handled Exception type", exc.GetType().ToString() } }, methodName: nameof(EndFittingSession));
-                return;
-            }
+            if (!allStopped) return;
 
             _logger.Log(new LogMessage("EndFittingSession successful."));
         }
@@ -281,9 +282,17 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
             {
                 if (hearingAid.ProgrammingService != null)
                 {
-                    // An exception from ShutdownAndCleanup is not caught. It would skip the
-                    // disconnect, the list clear and the unsubscribe.
-                    await hearingAid.ProgrammingService.ShutdownAndCleanup();
+                    // An exception from ShutdownAndCleanup is logged, so the disconnect, the list
+                    // clear and the unsubscribe still run.
+                    try
+                    {
+                        await hearingAid.ProgrammingService.ShutdownAndCleanup();
+                    }
+                    catch (Exception exc)
+                    {
+                        _logger.LogLocalAndAnalytics(new LogMessage($"ProgrammingService.ShutdownAndCleanup failed: {exc}"),
+                            properties: new Dictionary<string, string> { { "Handled Exception type", exc.GetType().ToString() } }, methodName: nameof(CleanupAndShutdown));
+                    }
                 }
 
                 try
