@@ -34,9 +34,21 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
 
             _hiService = await device.GetServiceAsync(TaltalinHiServiceGuid);
             
-            // If the aid lacks this service, _hiService may be null, and the dereference here
-            // throws.
+            // If the aid lacks this service, _hiService may be null, and a CloudProException
+            // is thrown.
+            if (_hiService == null)
+            {
+                var errStr = "DetectHiSideConfig: Could not read side of hearing aid. Service not found.";
+                _logger.Log(new LogMessage(errStr, LogMessageType.Error));
+                throw new CloudProException(CloudProErrorCode.Unknown, errStr);
+            }
             _earCharacteristics = await _hiService.GetCharacteristicAsync(EarConfigCharacteristicsGuid);
+            if (_earCharacteristics == null)
+            {
+                var errStr = "DetectHiSideConfig: Could not read side of hearing aid. Characteristic not found.";
+                _logger.Log(new LogMessage(errStr, LogMessageType.Error));
+                throw new CloudProException(CloudProErrorCode.Unknown, errStr);
+            }
             
             var result = await _earCharacteristics.ReadAsync();
             if (result == null)
