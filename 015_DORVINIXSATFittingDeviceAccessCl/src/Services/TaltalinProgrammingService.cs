@@ -369,6 +369,7 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
                 {
                     {"Handled Exception type",e.GetType().ToString() }
                 }, nameof(WriteMtuSizedPackageToHearingAid));
+                throw;
             }
         }
 
@@ -446,9 +447,11 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
             await InitCharacteristics();
 
             // Handlers are attached before updates start, so no early notification is missed.
+            ControlResponse.ValueUpdated -= ControlResponseOnValueUpdated;
             ControlResponse.ValueUpdated += ControlResponseOnValueUpdated;
             await ControlResponse.StartUpdatesAsync();
 
+            DataResponse.ValueUpdated -= DataResponseOnValueUpdated;
             DataResponse.ValueUpdated += DataResponseOnValueUpdated;
             await DataResponse.StartUpdatesAsync();
             Logger.Log(new LogMessage($"Services subscribed. [{_hearingAid.Id.ToString().Substring(24, 12)}]", LogMessageType.Information));
