@@ -104,6 +104,10 @@ namespace TeleCare.Hi.Services
                         command = firstNode.Value;
                     }
                 }
+                else
+                {
+                    _commandProcessorTask = null;
+                }
             }
 
             return command;
@@ -112,16 +116,23 @@ namespace TeleCare.Hi.Services
         /// <summary>
         /// Executes the commands in queue.
         /// </summary>
-        private async void ProcessQueue()
+        private void ProcessQueue()
         {
             var command = Dequeue();
             while (command != null)
             {
-                // The cast throws InvalidCastException for an ICommand that is not a Command.
-                var forceCommandMode = ((Command) command).ForceCommandMode;
+                try
+                {
+                    // The cast throws InvalidCastException for an ICommand that is not a Command.
+                    var forceCommandMode = ((Command) command).ForceCommandMode;
 
-                // Awaited so that only one command is sent to the aids at a time.
-                await _locator.Resolve<IBleCommandManager>().ExecuteCommand(command, null);
+                    // Waited on so that only one command is sent to the aids at a time.
+                    _locator.Resolve<IBleCommandManager>().ExecuteCommand(command, null).GetAwaiter().GetResult();
+                }
+                catch (Exception)
+                {
+                    Log.Message("Exception while executing command in ProcessQueue()");
+                }
 
                 try
                 {
