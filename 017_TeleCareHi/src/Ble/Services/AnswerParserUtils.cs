@@ -195,9 +195,8 @@ namespace BluetoothLE.Core.BusinessLayer.AnswerParser
             try
             {
                 var buffer = ByteArrayToBinaryString(array);
-                // The bit string is parsed as a decimal number, so the result is true when any bit
-                // is set. Beyond about nine bytes the parse overflows.
-                return Convert.ToBoolean(int.Parse(buffer.Substring(0, buffer.Length)));
+                // The result is true when any bit is set.
+                return buffer.IndexOf('1') >= 0;
             }
             catch (ArgumentOutOfRangeException ex)
             {
