@@ -101,11 +101,19 @@ namespace TeleCare.Hi.Ble.Services
         /// </summary>
         public async void UnRegisterBatteryStatus(IDevice hi)
         {
-            if (hi != null)
+            try
             {
-                var batteryService = await _bleAdapter.GetService(hi, "0000180F-0000-1000-8000-00805F9B34FB");
-                var characteristic = await _bleAdapter.GetCharacteristic(batteryService, "00002A19-0000-1000-8000-00805F9B34FB");
-                _bleAdapter.StopNotify(characteristic);
+                if (hi != null)
+                {
+                    var batteryService = await _bleAdapter.GetService(hi, "0000180F-0000-1000-8000-00805F9B34FB");
+                    var characteristic = await _bleAdapter.GetCharacteristic(batteryService, "00002A19-0000-1000-8000-00805F9B34FB");
+                    _bleAdapter.StopNotify(characteristic);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Message("Exception occured in UnRegisterBatteryStatus()\n" + ex.Message + "\n" + ex.StackTrace);
+                Log.Exception(ex);
             }
         }
 
