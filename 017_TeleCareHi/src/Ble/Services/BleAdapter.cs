@@ -108,7 +108,11 @@ namespace TeleCare.Hi.Ble.Services
         /// <returns></returns>
         public async void Disconnect(IDevice device)
         {
-            await _adapter.DisconnectDeviceAsync(device);
+            try {
+                await _adapter.DisconnectDeviceAsync(device);
+            } catch (Exception ex) {
+                Log.Message("Exception occured in Disconnect() " + ex);
+            }
         }
 
         /// <summary>
@@ -198,8 +202,9 @@ namespace TeleCare.Hi.Ble.Services
         public async Task<bool> StartNotify(ICharacteristic characteristic, Action<string, string, byte[]> callback)
         {
             try {
-                // The handler is attached on every call, even when the Id is already in the
-                // dictionary. Each StartNotify therefore adds another ValueUpdated subscription.
+                // Any earlier subscription is removed first, so each characteristic keeps a single
+                // ValueUpdated subscription however often StartNotify is called.
+                characteristic.ValueUpdated -= CharacValueUpdated;
                 characteristic.ValueUpdated += CharacValueUpdated;
                 await characteristic.StartUpdatesAsync();
                 // Registration happens after StartUpdatesAsync succeeds, so a failed start leaves
@@ -251,13 +256,14 @@ namespace TeleCare.Hi.Ble.Services
             // StateChanged is subscribed whether or not Bluetooth is on, so on/off changes are
             // always reported.
             _bluetoothLe.StateChanged += BluetoothLeStateChanged;
-            // Device events are hooked only when Bluetooth is on at registration time. If it is
-            // off, connect and disconnect events are not reported until RegisterConnectionState is
-            // called again.
+            // Device events are hooked here when Bluetooth is on at registration time. If it is
+            // off, they are hooked when Bluetooth turns on.
             if (GetBleState())
             {
-                // Calling this twice subscribes each handler twice, and every event then reaches
-                // the callback twice.
+                // Earlier subscriptions are removed first, so each handler is subscribed once.
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
                 _adapter.DeviceConnected += DeviceConnect;
                 _adapter.DeviceDisconnected += DeviceDisconnect;
                 _adapter.DeviceConnectionLost += DeviceConnectionLoss;
@@ -387,6 +393,12 @@ namespace TeleCare.Hi.Ble.Services
             Log.Message("BluetoothLeStateChanged event fired");
             // Only On and Off are forwarded. Other states reach no callback.
             if (args.NewState == BluetoothState.On) {
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
+                _adapter.DeviceConnected += DeviceConnect;
+                _adapter.DeviceDisconnected += DeviceDisconnect;
+                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
                 // A null device marks an adapter-level event rather than a device event.
                 _connectionChangeCallback?.Invoke(null, EnumBleConnectionState.BluetoothTurnedOn);
                 return;
