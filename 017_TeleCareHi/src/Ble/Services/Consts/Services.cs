@@ -16,10 +16,9 @@ namespace TeleCare.Hi.Ble.Services.Consts
     public const string TaltalinBonding = "0A23AE62-C4C2-43D1-87B1-E8C83839A063";
 
     /// <summary>
-    /// Unlike the other entries, this value has only four hyphen-separated groups. It should be
-    /// checked before being parsed as a Guid.
+    /// MFi service identifier.
     /// </summary>
-    public const string Mfi = "7D74F4BDC74A-4431-862C-CCE884371592";
+    public const string Mfi = "7D74F4BD-C74A-4431-862C-CCE884371592";
     public const string MfiAuthentication = "8341F2B4-C013-4F04-8197-C4CDB42E26DC";
 
     public const string TaltalinTerminalIo = "8B82105D-0F0C-40BB-B422-3770FA72A864";
