@@ -137,9 +137,9 @@ namespace BluetoothLE.Core.BusinessLayer.DataFetchingService
             catch (Exception exception)
             {
                 _logger.File(LogTag, exception.Message + exception.StackTrace);
-                // Dispose cancels the token sources of every hearing aid, so a failure here also
-                // ends reads in progress on other devices.
-                Dispose();
+                // Only this hearing aid's token source is cancelled, so reads in progress on other
+                // devices continue.
+                CancelForHi(hiDeviceId);
                 return null;
             }
             finally
@@ -399,13 +399,29 @@ namespace BluetoothLE.Core.BusinessLayer.DataFetchingService
             }
             catch (Exception exception)
             {
-                Dispose();
+                CancelForHi(hiId);
                 // The completion source is indexed by hiId, which was already checked at the top
                 // of the method.
                 if (_taskCompletionSourceForHi[hiId] != null)
                 {
                     _taskCompletionSourceForHi[hiId].TrySetException(new Exception("Exception occured in DataReceived", exception));
                 }
+            }
+        }
+
+        private void CancelForHi(string hiId)
+        {
+            try
+            {
+                CancellationTokenSource cancellationTokenSource;
+                if (_cancellationTokenForHi.TryGetValue(hiId, out cancellationTokenSource) && cancellationTokenSource != null)
+                {
+                    cancellationTokenSource.Cancel();
+                }
+            }
+            catch (Exception exception)
+            {
+                _logger.File(LogTag, exception.Message + exception.StackTrace);
             }
         }
 
