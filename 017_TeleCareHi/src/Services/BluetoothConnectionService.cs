@@ -280,10 +280,11 @@ namespace TeleCare.Hi.Services
                 connectionState = EnumBleConnectionState.AcousticModeFallback;
             }
 
-            // On other platforms this returns before reconnecting, so the UI is never notified of
-            // the drop there.
+            // On other platforms the UI is notified of the drop and this returns before
+            // reconnecting.
             if (GetNotOniOsPlatform())
             {
+                NotifyConnectionChangeToUi(connectionState);
                 return;
             }
 
