@@ -88,10 +88,11 @@ namespace ARC.Droid
 
                 //Set the position of the notification marker at half the size of the track buffer
                 at.SetNotificationMarkerPosition(tone.Length / 2);
+                var track = at;
 
                 //event handler for notification about the end of the play, releasing player and device
                 at.MarkerReached += (sender, e) =>
-                { at.Release(); SetPlaying(false); releaseCount++;
+                { track.Release(); SetPlaying(false); releaseCount++;
                     // Both events are raised after the track is released and IsPlaying is cleared,
                     // so handlers see the player as idle.
                     if (TonePlayed != null)
