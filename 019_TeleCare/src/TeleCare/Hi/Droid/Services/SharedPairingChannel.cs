@@ -106,9 +106,13 @@ namespace TeleCare.Hi.Droid.Services
             String[] lines = ReadFile();
             if (lines != null && lines.Any())
             {
-                // Each line is split on '='. A line with no '=' throws IndexOutOfRange, and a
-                // duplicate key throws ArgumentException; neither is caught here.
-                dict = lines.Select(l => l.Split('=')).ToDictionary(a => a[0], a => a[1]);
+                // Each line is split on '='. A line with no '=' is skipped, and a duplicate key
+                // keeps its last value.
+                dict = new Dictionary<string, string>();
+                foreach (var parts in lines.Select(l => l.Split('=')).Where(p => p.Length > 1))
+                {
+                    dict[parts[0]] = parts[1];
+                }
             }
 
             return dict;
@@ -154,12 +158,12 @@ namespace TeleCare.Hi.Droid.Services
                 try
                 {
                     // Convert.ToByte throws FormatException or OverflowException for values like
-                    // "abc" or "300", and only InvalidCastException is caught.
+                    // "abc" or "300"; these are caught along with InvalidCastException.
                     byte pairingNumber = Convert.ToByte(dict[GetBrand()]);
                     ConfigurationManager.Instance.IsPaired = true;
                     ConfigurationManager.Instance.PairingAdress = pairingNumber;
                 }
-                catch (InvalidCastException ex)
+                catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
                 {
                 }
             }
@@ -201,7 +205,7 @@ namespace TeleCare.Hi.Droid.Services
                     {
                         getBrandPC = Convert.ToByte(dict[GetBrand()]);
                     }
-                    catch (InvalidCastException ex)
+                    catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
                     {
                     }
                 }
@@ -227,7 +231,7 @@ namespace TeleCare.Hi.Droid.Services
                 {
                     pairingNumber = Convert.ToByte(dict[GetBrand()]);
                 }
-                catch (InvalidCastException ex)
+                catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
                 {
                 }
             }
