@@ -101,7 +101,7 @@ namespace Telecare.VideoCall
             var type = e.Type;
 
             // While hearing-instrument communication is active, audio is muted both ways. Any
-            // other status unmutes both and overrides the user's own mute. The event is ignored
+            // other status unmutes remote audio and restores the user's own microphone mute. The event is ignored
             // until both media objects exist.
             if (object.Equals(type, GalneNix.Enums.HiCommunicationType.Sending))
             {
@@ -111,7 +111,7 @@ namespace Telecare.VideoCall
             else //inactive
             {
                 _remoteMedia.AudioMuted = false;
-                _localMedia.AudioMuted = false;
+                _localMedia.AudioMuted = AudioMuted;
             }
         }
 
@@ -417,6 +417,12 @@ namespace Telecare.VideoCall
                 })
                 .ContinueWith(task =>
                 {
+                    if (task.IsFaulted)
+                    {
+                        Log.Error($"Failed to create media: {task.Exception}");
+                        return;
+                    }
+
                     // The timeout is in milliseconds, so the join request fails after 60 seconds.
                     var joinArgs = new JoinConferenceArgs("/" + sessionId)
                     {
@@ -640,7 +646,11 @@ namespace Telecare.VideoCall
 
                     // The remote view is hidden for voice calls, as VideoMuted was just derived
                     // from IsVideoCall.
-                    _remoteMedia.View.Visibility = VideoMuted ? ViewStates.Invisible : ViewStates.Visible;
+                    var remoteViewVisibility = VideoMuted ? ViewStates.Invisible : ViewStates.Visible;
+                    _uiThreadProviderService.ExecuteOnUiThread(async () =>
+                    {
+                        remoteView.Visibility = remoteViewVisibility;
+                    });
                 }
             }
 
@@ -683,6 +693,11 @@ namespace Telecare.VideoCall
             _localMedia.Stop()
                 .Then(obj =>
                 {
+                    if (LayoutManager == null)
+                    {
+                        return;
+                    }
+
                     LayoutManager.RemoveRemoteViews();
                     LayoutManager.UnsetLocalView();
                     LayoutManager = null;
@@ -722,6 +737,7 @@ namespace Telecare.VideoCall
                 return;
             }
 
+            _connectionToPeer.OnStateChange -= OnConnectionStateChange;
             _connectionToPeer.Close();
 
             _remoteMedia = null;
