@@ -362,7 +362,9 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             {
                 // The handler is attached before updates start so that no early notification is
                 // missed. One shared handler serves every characteristic and finds the right
-                // callback by Id.
+                // callback by Id. Any earlier subscription is removed first, so a characteristic
+                // keeps one however often StartNotify is called.
+                characteristic.ValueUpdated -= CharacValueUpdated;
                 characteristic.ValueUpdated += CharacValueUpdated;
                 await characteristic.StartUpdatesAsync();
 
@@ -432,10 +434,13 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         {
             _connectionChangeCallback = callback;
             _bluetoothLe.StateChanged += BluetoothLeStateChanged;
-            // Connection events are subscribed only when Bluetooth is on at the moment of
-            // registration. The state-change event is always subscribed.
+            // Connection events are subscribed when Bluetooth is on at the moment of
+            // registration, else when it turns on. The state-change event is always subscribed.
             if (GetBleState())
             {
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
                 _adapter.DeviceConnected += DeviceConnect;
                 _adapter.DeviceDisconnected += DeviceDisconnect;
                 _adapter.DeviceConnectionLost += DeviceConnectionLoss;
@@ -558,6 +563,12 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             // Other states, such as turning on or off or unauthorized, are not passed on.
             if (BluetoothState.On == args.NewState)
             {
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
+                _adapter.DeviceConnected += DeviceConnect;
+                _adapter.DeviceDisconnected += DeviceDisconnect;
+                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
                 // Bluetooth state changes are not tied to a device, so the device argument is
                 // null.
                 _connectionChangeCallback?.Invoke(null, EnumBleConnectionState.BluetoothTurnedOn);
