@@ -21,7 +21,7 @@ namespace Telravio.Mobile.Droid.Audio.Services
 
         private event EventHandler<SpeakerStatus> SpeakerStatusChanged;
 
-        private readonly SpeakerStatus _currentSpeakerStatus;
+        private SpeakerStatus _currentSpeakerStatus;
 
         /// <summary>
         /// Registers a volume observer on all system settings, so any settings change, not only
@@ -46,8 +46,7 @@ namespace Telravio.Mobile.Droid.Audio.Services
                 ? SpeakerStatusChange.HeadphonePluggedIn
                 : SpeakerStatusChange.HeadphonePluggedOut;
 
-            // This snapshot is built once and never updated, so later volume or headset changes do
-            // not change what RegisterForSpeakerStatusChanged returns.
+            // The snapshot that RegisterForSpeakerStatusChanged returns; each change updates it.
             _currentSpeakerStatus = new SpeakerStatusBuilder()
                 .WithPlatform(EnumPlatform.Android)
                 .WithStatusChange(speakerStatusChange)
@@ -76,6 +75,7 @@ namespace Telravio.Mobile.Droid.Audio.Services
                 .WithVolume(volumeAsPercentage)
                 .Build();
 
+            _currentSpeakerStatus = new SpeakerStatusBuilder().WithPlatform(EnumPlatform.Android).WithStatusChange(_currentSpeakerStatus.StatusChange).WithVolume(volumeAsPercentage).Build();
             OnSpeakerStatusChanged(speakerStatus);
         }
 
@@ -98,6 +98,7 @@ namespace Telravio.Mobile.Droid.Audio.Services
                 .WithStatusChange(speakerStatusChange)
                 .Build();
 
+            _currentSpeakerStatus = new SpeakerStatusBuilder().WithPlatform(EnumPlatform.Android).WithStatusChange(speakerStatusChange).WithVolume(_currentSpeakerStatus.Volume).Build();
             OnSpeakerStatusChanged(speakerStatus);
         }
 
