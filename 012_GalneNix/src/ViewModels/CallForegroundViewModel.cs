@@ -322,7 +322,14 @@ namespace GalneNix.ViewModels
 
 		private void TrackCallAcceptedRejected(bool isCallAccepted)
 		{
-			var model = _voipCallService.GetVoIPModel().Object;
+			// Nothing is tracked when no valid call model is present.
+			var maybeModel = _voipCallService.GetVoIPModel();
+			if (!maybeModel.IsValid)
+			{
+				return;
+			}
+
+			var model = maybeModel.Object;
 			var trackCallAcceptanceData = new TrackableActionContextDataBuilder()
 				.WithDataSet(TrackableVideoCall.CallId, model.SessionId)
 				.WithDataSet(TrackableVideoCall.CallAcceptedDeclined, isCallAccepted ? "yes" : "no")
