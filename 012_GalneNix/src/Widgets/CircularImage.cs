@@ -16,7 +16,7 @@ namespace GalneNix.Widgets
 			set { SetValue (BorderColorProperty, value); }
 		} 
 		public static readonly BindableProperty BorderColorProperty = 
-			BindableProperty.Create("BorderColorProperty", typeof(Color), typeof(CircularImage), new Color(), BindingMode.TwoWay);
+			BindableProperty.Create("BorderColor", typeof(Color), typeof(CircularImage), new Color(), BindingMode.TwoWay);
 
 		public int BorderWidth { get { return (int)(GetValue (BorderWidthProperty)); } set { SetValue (BorderWidthProperty, value); } } public static readonly BindableProperty BorderWidthProperty = 
 			BindableProperty.Create("BorderWidth", typeof(int), typeof(CircularImage), 0, BindingMode.TwoWay);

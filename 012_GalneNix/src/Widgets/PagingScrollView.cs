@@ -10,7 +10,7 @@ namespace GalneNix.Widgets
     /// </summary>
     public class PagingScrollView : ScrollView
     {
-        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndexProperty", typeof(int),
+        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndex", typeof(int),
             typeof(PagingScrollView), 0, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
                 ((PagingScrollView) bindable).UpdateSelectedItem());
 
@@ -19,7 +19,7 @@ namespace GalneNix.Widgets
             propertyChanged: (bindableObject, oldValue, newValue) => ((PagingScrollView) bindableObject).ItemsSourceChanged(),
             propertyChanging: (bindableObject, oldValue, newValue) => ((PagingScrollView) bindableObject).ItemsSourceChanging());
 
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItemProperty", typeof(object),
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object),
             typeof(PagingScrollView), null, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
                 ((PagingScrollView) bindable).UpdateSelectedIndex());
         

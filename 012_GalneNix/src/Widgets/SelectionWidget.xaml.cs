@@ -35,7 +35,7 @@ namespace GalneNix.Widgets
 		/// </summary>
 		/// <value>The unselected command.</value>
 		public ICommand UnselectedCommand { get { return (ICommand)GetValue (UnselectedCommandProperty); } set { SetValue (UnselectedCommandProperty, value); } }
-		public static readonly BindableProperty UnselectedCommandProperty = BindableProperty.Create ("SelectedCommand", typeof(ICommand), typeof(SelectionWidget), null, BindingMode.TwoWay);
+		public static readonly BindableProperty UnselectedCommandProperty = BindableProperty.Create ("UnselectedCommand", typeof(ICommand), typeof(SelectionWidget), null, BindingMode.TwoWay);
 
 		/// <summary>
 		/// Gets or sets the selection status command which notifies when atleast one choice becomes selected.
