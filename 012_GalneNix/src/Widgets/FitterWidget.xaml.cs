@@ -5,23 +5,15 @@ namespace GalneNix.Widgets
 {
 	public partial class FitterWidget : ContentView
 	{
-		/// <summary>
-		/// Registered under nameof(FitterImageUriProperty), so the bindable name is
-		/// "FitterImageUriProperty", not "FitterImageUri". XAML bindings and style setters have to
-		/// use that exact name.
-		/// </summary>
 		public static readonly BindableProperty FitterImageUriProperty = BindableProperty.Create(
-			propertyName: nameof(FitterImageUriProperty),
+			propertyName: nameof(FitterImageUri),
 			returnType: typeof(string),
 			declaringType: typeof(FitterWidget),
 			defaultValue: default(string),
 			defaultBindingMode: BindingMode.OneWay);
 
-		/// <summary>
-		/// Likewise registered as "FitterNameProperty".
-		/// </summary>
 		public static readonly BindableProperty FitterNameProperty = BindableProperty.Create(
-			propertyName: nameof(FitterNameProperty),
+			propertyName: nameof(FitterName),
 			returnType: typeof(string),
 			declaringType: typeof(FitterWidget),
 			defaultValue: default(string),
