@@ -319,11 +319,11 @@ namespace TeleCare.Hi.Ble.Services
             try {
                 // Scan stops after 5000 ms.
                 _adapter.ScanTimeout = HiScanDuration;
-                // These lambdas are added on every call and never removed, so repeated scans pile
-                // up handlers on the shared adapter.
-                _adapter.ScanTimeoutElapsed += (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
+                // These lambdas are added on every call and removed once the scan has finished, so
+                // repeated scans do not pile up handlers on the shared adapter.
+                EventHandler scanTimeoutHandler = (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
 
-                _adapter.DeviceDiscovered += (s, args) => {
+                EventHandler<DeviceEventArgs> deviceDiscoveredHandler = (s, args) => {
                     foreach (var advertismentRecord in args.Device.AdvertisementRecords) {
                         if (advertismentRecord.Type.ToString().Equals("ManufacturerSpecificData") &&
                             FilterTaltalinHi(advertismentRecord.Data)) { 
@@ -334,8 +334,15 @@ namespace TeleCare.Hi.Ble.Services
                     }
                     Log.Message("Discovered: " + args.Device.Name);
                 };
+                _adapter.ScanTimeoutElapsed += scanTimeoutHandler;
+                _adapter.DeviceDiscovered += deviceDiscoveredHandler;
                 // Devices are collected by the DeviceDiscovered handler while this await runs.
-                await _adapter.StartScanningForDevicesAsync();
+                try {
+                    await _adapter.StartScanningForDevicesAsync();
+                } finally {
+                    _adapter.ScanTimeoutElapsed -= scanTimeoutHandler;
+                    _adapter.DeviceDiscovered -= deviceDiscoveredHandler;
+                }
             } catch (NotSupportedException ex) {
                 throw new Exception("NotSupportedException occured in GetDevicesAndroid() ", ex);
             }
