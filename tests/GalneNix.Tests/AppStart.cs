@@ -53,12 +53,19 @@ namespace GalneNix.Tests
         public static void Unpair()
         {
             var pairing = App.Locator.Resolve<IBlePairingManager>();
-            while (Wait(Task.Run(() => pairing.Pair(null))) == EnumBlePairingStatus.PairingInProgress)
-            {
-            }
+            AwaitPairing();
             // A failed connection falls back to commands as tones, as the app starts.
             App.Locator.Resolve<IBleConnectionCallback>().ConnectionChanged(EnumBleConnectionState.Disconnected);
             Wait(pairing.Unpair());
+        }
+
+        // Waits until the pairing that the app may have started by itself is over.
+        public static void AwaitPairing()
+        {
+            var pairing = App.Locator.Resolve<IBlePairingManager>();
+            while (Wait(Task.Run(() => pairing.Pair(null))) == EnumBlePairingStatus.PairingInProgress)
+            {
+            }
         }
 
         // The pages on screen: the navigation stack, then the modal pages.

@@ -143,6 +143,18 @@ namespace GalneNix.Tests
         }
 
         [Fact]
+        public void TheDaysOfAWeekAcrossTheNewYearMakeOneWeekOfVoiceActivity()
+        {
+            var utils = _container.Resolve<Fb4HUtils>();
+            Func<string[], string[]> weeks = days => utils.GetVoiceActivityWeeks(days.Select(d => new Fb4HSummary { Date = d }).ToList())
+                .Where(w => !w.IsCurrentWeek).Select(w => w.FromDate).ToArray();
+
+            Assert.Equal(new[] { "30.12.2024" }, weeks(new[] { "12302024", "01022025" }));
+            Assert.Equal(new[] { "28.12.2020" }, weeks(new[] { "12282020", "01012021" }));
+            Assert.Equal(new[] { "30.12.2024", "29.12.2025" }, weeks(new[] { "12302024", "12292025" }));
+        }
+
+        [Fact]
         public async Task ADroppedAidIsConnectedAgain()
         {
             await _container.Resolve<IBlePairingManager>().Pair(_aids);

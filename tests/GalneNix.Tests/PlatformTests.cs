@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using TeleCare.Hi.Core.Services;
 using TeleCare.Hi.Core.Types;
+using TeleCare.Hi.Droid.Services;
+using TeleCare.Hi.Services;
 using Telravio.Mobile.Audio.Builder;
 using Telravio.Mobile.Audio.Models;
 using Telravio.Mobile.Audio.Services;
@@ -46,6 +49,25 @@ namespace GalneNix.Tests
             Assert.Equal(0.4, initial.Volume.Value);
             Assert.Equal(new[] { SpeakerStatusChange.Volume, SpeakerStatusChange.HeadphonePluggedOut }, seen.ConvertAll(s => s.StatusChange));
             Assert.Equal(0.7, seen[0].Volume.Value);
+        }
+
+        [Fact]
+        public void TheSharedPairingChannelIsReadPastALineWithoutAValue()
+        {
+            var root = Android.OS.Environment.ExternalStorageRoot;
+            Android.OS.Environment.ExternalStorageRoot = Path.Combine(Path.GetTempPath(), "galnenix-tests", Guid.NewGuid().ToString("N"));
+            try
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(Android.OS.Environment.ExternalStorageRoot, SharedPairingChannel.SHARED_FOLDER_NAME));
+                File.WriteAllText(Path.Combine(folder.FullName, SharedPairingChannel.SHARED_FILE_NAME), "garbage\nSiemens=17\n");
+                // As the head's container makes it.
+                ISharedPairingChannel channel = new SharedPairingChannel();
+                Assert.Equal(17, channel.GetPairingChannelID());
+            }
+            finally
+            {
+                Android.OS.Environment.ExternalStorageRoot = root;
+            }
         }
 
         [Theory]

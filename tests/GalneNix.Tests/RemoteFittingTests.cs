@@ -7,6 +7,7 @@ using Android.OS;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Contracts;
 using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.PublicServices;
+using DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services;
 using DORVINIX.SAT.FittingApps.FitAppBaseContracts;
 using FitAppBaseShared.CloudPro;
 using GalneNix.Droid;
@@ -14,6 +15,7 @@ using GalneNix.Resources;
 using MvvmCross.Platform;
 using MyHearing.Core;
 using Newtonsoft.Json;
+using Plugin.BLE;
 using Plugin.BLE.Abstractions;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
@@ -131,6 +133,25 @@ namespace GalneNix.Tests
             OpenTheFittingLink();
 
             RunUntilTheHubEndsIt();
+        }
+
+        [Fact]
+        public void AnAidOutOfReachAtTheEndDoesNotKeepTheOtherInProgrammingMode()
+        {
+            OpenTheFittingLink();
+            var session = RunUntilConsented().SessionId;
+            _hub.Send("ConnectToHearingAidsReceived", "cxx", new ConnectToHearingAidsRequestDto { SessionId = session, MessageId = Guid.NewGuid(), ConnectionRetries = 2, ConnectionTimeout = 3000 });
+            AppStart.Pump(() => Invoked("ConnectToHearingAidsAnswer") != null, 20);
+            // The first aid goes out of reach: stopping its programming mode fails.
+            var aids = Mvx.Resolve<IHearingAidDataStore>().ListOfConnectedDevices.Select(a => a.BleDevice).ToList();
+            Assert.True(DeviceSide.LoseConnection(aids[0].Id));
+
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            AssertTheSessionIsOver();
+
+            var control = AppStart.Wait(Task.Run(async () => await (await aids[1].GetServiceAsync(TaltalinProgrammingService.TaltalinProgrammingServiceGuid))
+                .GetCharacteristicAsync(TaltalinProgrammingServiceGatt7.ControlTransmitCharacteristicsUuid)));
+            Assert.Equal(new byte[] { 0x02 }, control.Value);
         }
 
         [Fact]

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using BluetoothLE.Core.BusinessLayer.Communication;
 using BluetoothLE.Core.BusinessLayer.Configuration;
+using BluetoothLE.Core.BusinessLayer.DataStructures.ActiveProgramInfo;
+using BluetoothLE.Core.BusinessLayer.DBManager;
+using BluetoothLE.Core.BusinessLayer.PairingManager;
 using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
 using GalneNix.Droid;
@@ -62,12 +65,43 @@ namespace GalneNix.Tests
                 AppStart.Pump(() => control.Value.SequenceEqual(new byte[] { 0x03, 0x01, 0x00, 0x00, 0x02 }));
                 device.VolumeSliderViewModel.Value = 5;
                 AppStart.Pump(() => control.Value.SequenceEqual(new byte[] { 0x01, 0x01, 0x00, 0x00, 0x05 }));
+
+                // A report naming a program the app does not know leaves the sliders to the user.
+                AppStart.Pump(() => device.SoundBalanceSliderViewModel != null);
+                device.OnActiveProgramInfoUpdated(this, new ActiveProgramInfo { UserControl = new UserControl { CurrentProgram = 99, CurrentVcPosition = 5 } });
+                device.VolumeSliderViewModel.Value = 6;
+                AppStart.Pump(() => control.Value.SequenceEqual(new byte[] { 0x01, 0x01, 0x00, 0x00, 0x06 }));
             }
             finally
             {
                 AppStart.Unpair();
             }
             Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
+        }
+
+        [Fact]
+        public void OnOlderFirmwareAVolumeAfterZeroUnmutesTheAidsFirst()
+        {
+            PairOnBluetooth();
+            var firmware = App.Locator.Resolve<IDeviceInformationManager>();
+            var configuration = App.Locator.Resolve<Foundation.Core.BusinessLayer.DBManager.IFoundationConfigurationManager>();
+            try
+            {
+                // The app pairs the aids again on the connection, reading their firmware: that over, an older one is known.
+                AppStart.AwaitPairing();
+                firmware.FirmwareRevision = "5.0";
+                // Aids before firmware 6 mute for volume zero, so a volume after it unmutes them first.
+                var device = App.Locator.Resolve<IDeviceAccess>();
+                device.SendVolumeCommand(0);
+                AppStart.Pump(() => configuration.IsReceiverMuted);
+                device.SendVolumeCommand(5);
+                AppStart.Pump(() => !configuration.IsReceiverMuted);
+            }
+            finally
+            {
+                firmware.FirmwareRevision = "6.1";
+                AppStart.Unpair();
+            }
         }
 
         [Fact]
@@ -178,6 +212,10 @@ namespace GalneNix.Tests
             // Without a Bluetooth connection the app sends its commands as tones.
             Assert.True(App.Locator.Resolve<IDeviceAccess>().IsAcousticMode);
             SendAnEqualizerUntilTheBusyNoticeEnds();
+
+            // A command the queue refuses (no program 9) is no volume warning: no banner, not even a blank one.
+            App.Locator.Resolve<IDeviceAccess>().SendProgramCommand(9);
+            Assert.Null(App.Locator.Resolve<IInAppNotificationService>().PersistentNotification);
         }
 
         [Fact]
@@ -218,6 +256,15 @@ namespace GalneNix.Tests
             Assert.Equal(new DateTime(2025, 1, 7), statistics.CurrentDate);
             Assert.Equal(82, statistics.SoundExposureViewModel.Value1);
             Assert.Equal((true, true), (statistics.ButtonLeftVisibility, statistics.ButtonRightVisibility));
+
+            // Back on the screen, the days are loaded anew, each once.
+            statistics.NavigatedTo(null);
+            AppStart.Pump(() => statistics.CurrentDate == new DateTime(2025, 1, 8) && !statistics.ButtonRightVisibility);
+            statistics.ButtonLeftCommand.Execute(null);
+            statistics.ButtonLeftCommand.Execute(null);
+            Assert.Equal((new DateTime(2025, 1, 6), false), (statistics.CurrentDate, statistics.ButtonLeftVisibility));
+            statistics.ButtonRightCommand.Execute(null);
+            Assert.Equal(new DateTime(2025, 1, 7), statistics.CurrentDate);
         }
 
         [Fact]
