@@ -10,7 +10,7 @@ namespace GalneNix.Widgets
     /// </summary>
     public class PagingScrollView : ScrollView
     {
-        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndexProperty", typeof(int),
+        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create("SelectedIndex", typeof(int),
             typeof(PagingScrollView), 0, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
                 ((PagingScrollView) bindable).UpdateSelectedItem());
 
@@ -19,7 +19,7 @@ namespace GalneNix.Widgets
             propertyChanged: (bindableObject, oldValue, newValue) => ((PagingScrollView) bindableObject).ItemsSourceChanged(),
             propertyChanging: (bindableObject, oldValue, newValue) => ((PagingScrollView) bindableObject).ItemsSourceChanging());
 
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItemProperty", typeof(object),
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object),
             typeof(PagingScrollView), null, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
                 ((PagingScrollView) bindable).UpdateSelectedIndex());
         
@@ -111,7 +111,7 @@ namespace GalneNix.Widgets
             // Rebuilds every page, so any per-page view state is lost.
             _stack.Children.Clear();
 
-            foreach (var item in ItemsSource)
+            foreach (var item in ItemsSource ?? new object[0])
             {
                 var child = (View)ItemTemplate.CreateContent();
                 if (child != null)
@@ -135,7 +135,7 @@ namespace GalneNix.Widgets
             }
 
             // Restores the position only when the old selection was found.
-            if (_selectedIndex >= 0)
+            if (_selectedIndex >= 0 && _selectedIndex < _stack.Children.Count)
             {
                 SelectedIndex = _selectedIndex;
             }
@@ -186,7 +186,7 @@ namespace GalneNix.Widgets
         private void SelectedItemTimerElapsed(object sender, EventArgs e)
         {
             // An index of -1 clears SelectedItem.
-            SelectedItem = SelectedIndex > -1 ? Children[SelectedIndex].BindingContext : null;
+            SelectedItem = SelectedIndex > -1 && SelectedIndex < Children.Count ? Children[SelectedIndex].BindingContext : null;
 
             if (ScrollToTop != null)
             {

@@ -108,7 +108,11 @@ namespace TeleCare.Hi.Ble.Services
         /// <returns></returns>
         public async void Disconnect(IDevice device)
         {
-            await _adapter.DisconnectDeviceAsync(device);
+            try {
+                await _adapter.DisconnectDeviceAsync(device);
+            } catch (Exception ex) {
+                Log.Message("Exception occured in Disconnect() " + ex);
+            }
         }
 
         /// <summary>
@@ -198,8 +202,9 @@ namespace TeleCare.Hi.Ble.Services
         public async Task<bool> StartNotify(ICharacteristic characteristic, Action<string, string, byte[]> callback)
         {
             try {
-                // The handler is attached on every call, even when the Id is already in the
-                // dictionary. Each StartNotify therefore adds another ValueUpdated subscription.
+                // Any earlier subscription is removed first, so each characteristic keeps a single
+                // ValueUpdated subscription however often StartNotify is called.
+                characteristic.ValueUpdated -= CharacValueUpdated;
                 characteristic.ValueUpdated += CharacValueUpdated;
                 await characteristic.StartUpdatesAsync();
                 // Registration happens after StartUpdatesAsync succeeds, so a failed start leaves
@@ -251,13 +256,14 @@ namespace TeleCare.Hi.Ble.Services
             // StateChanged is subscribed whether or not Bluetooth is on, so on/off changes are
             // always reported.
             _bluetoothLe.StateChanged += BluetoothLeStateChanged;
-            // Device events are hooked only when Bluetooth is on at registration time. If it is
-            // off, connect and disconnect events are not reported until RegisterConnectionState is
-            // called again.
+            // Device events are hooked here when Bluetooth is on at registration time. If it is
+            // off, they are hooked when Bluetooth turns on.
             if (GetBleState())
             {
-                // Calling this twice subscribes each handler twice, and every event then reaches
-                // the callback twice.
+                // Earlier subscriptions are removed first, so each handler is subscribed once.
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
                 _adapter.DeviceConnected += DeviceConnect;
                 _adapter.DeviceDisconnected += DeviceDisconnect;
                 _adapter.DeviceConnectionLost += DeviceConnectionLoss;
@@ -313,11 +319,11 @@ namespace TeleCare.Hi.Ble.Services
             try {
                 // Scan stops after 5000 ms.
                 _adapter.ScanTimeout = HiScanDuration;
-                // These lambdas are added on every call and never removed, so repeated scans pile
-                // up handlers on the shared adapter.
-                _adapter.ScanTimeoutElapsed += (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
+                // These lambdas are added on every call and removed once the scan has finished, so
+                // repeated scans do not pile up handlers on the shared adapter.
+                EventHandler scanTimeoutHandler = (sender, e) => { _adapter.StopScanningForDevicesAsync(); };
 
-                _adapter.DeviceDiscovered += (s, args) => {
+                EventHandler<DeviceEventArgs> deviceDiscoveredHandler = (s, args) => {
                     foreach (var advertismentRecord in args.Device.AdvertisementRecords) {
                         if (advertismentRecord.Type.ToString().Equals("ManufacturerSpecificData") &&
                             FilterTaltalinHi(advertismentRecord.Data)) { 
@@ -328,8 +334,15 @@ namespace TeleCare.Hi.Ble.Services
                     }
                     Log.Message("Discovered: " + args.Device.Name);
                 };
+                _adapter.ScanTimeoutElapsed += scanTimeoutHandler;
+                _adapter.DeviceDiscovered += deviceDiscoveredHandler;
                 // Devices are collected by the DeviceDiscovered handler while this await runs.
-                await _adapter.StartScanningForDevicesAsync();
+                try {
+                    await _adapter.StartScanningForDevicesAsync();
+                } finally {
+                    _adapter.ScanTimeoutElapsed -= scanTimeoutHandler;
+                    _adapter.DeviceDiscovered -= deviceDiscoveredHandler;
+                }
             } catch (NotSupportedException ex) {
                 throw new Exception("NotSupportedException occured in GetDevicesAndroid() ", ex);
             }
@@ -387,6 +400,12 @@ namespace TeleCare.Hi.Ble.Services
             Log.Message("BluetoothLeStateChanged event fired");
             // Only On and Off are forwarded. Other states reach no callback.
             if (args.NewState == BluetoothState.On) {
+                _adapter.DeviceConnected -= DeviceConnect;
+                _adapter.DeviceDisconnected -= DeviceDisconnect;
+                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
+                _adapter.DeviceConnected += DeviceConnect;
+                _adapter.DeviceDisconnected += DeviceDisconnect;
+                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
                 // A null device marks an adapter-level event rather than a device event.
                 _connectionChangeCallback?.Invoke(null, EnumBleConnectionState.BluetoothTurnedOn);
                 return;
