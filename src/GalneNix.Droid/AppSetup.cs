@@ -13,7 +13,7 @@ namespace GalneNix.Droid
     /// The app's start on Android (MainActivity: new App(new AppSetup())): the layers are the Foundation, Bluetooth LE
     /// and Acoustic bootstrappers, and the foundation runs as the Android app GalneNix of the brand MyHearing, with its
     /// log and its one SQLite file (galnenix.db) in the app's private files folder. The bodies are the Droid
-    /// Bootstrapper's (014); the platform services are registered by Bootstrapper.Init (MainActivity's
+    /// Bootstrapper's (Bootstrapper/Bootstrapper.cs); the platform services are registered by Bootstrapper.Init (MainActivity's
     /// RegisterPlatformDependencies), and the App builds the container.
     /// </summary>
     public class AppSetup : GalneNix.AppSetup

@@ -1,6 +1,6 @@
 // The Android head's resource ids (what aapt generates into Resource.Designer.cs from res/): only the ids the code reads.
 // There are no res/ files here; the numbers follow aapt's scheme (0x7f, type, index) and name nothing outside this class.
-// 014's Resource.Designer.cs (the other half of this partial class: UpdateIdValues) stays out of the build.
+// Resource.Designer.cs (the other half of this partial class: UpdateIdValues) stays out of the build.
 namespace GalneNix.Droid
 {
     public partial class Resource

@@ -15,9 +15,9 @@ using Android.Widget;
 using Telravio.Core.Logging;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
-using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.Android;
-using VALMEBEX.IceLink.WebSync4;
+using FM.IceLink;
+using FM.IceLink.Android;
+using FM.IceLink.WebSync4;
 using FM.WebSync;
 using FM.WebSync.Subscribers;
 using GalneNix.Enums;
@@ -31,9 +31,9 @@ using TeleCare.VideoCall.Models;
 using TeleCare.VideoCall.Shared.Enums;
 using Telecare.VideoCall.BusinessLayer;
 using Xamarin.Forms;
-using Connection = VALMEBEX.IceLink.Connection;
-using VideoStream = VALMEBEX.IceLink.VideoStream;
-using Log = VALMEBEX.IceLink.Log;
+using Connection = FM.IceLink.Connection;
+using VideoStream = FM.IceLink.VideoStream;
+using Log = FM.IceLink.Log;
 using IHiCommunicationNotifier = GalneNix.Services.IHiCommunicationNotifier;
 using HiCommunicationStatus = TeleCare.Models.HiCommunicationStatus;
 
@@ -434,7 +434,7 @@ namespace Telecare.VideoCall
 
                     // The client is bound with the name record before the join request is sent, so
                     // peers receive the record when this client joins.
-                    _websyncClient.Bind(new BindArgs(new Record("name", VALMEBEX.IceLink.JsonSerializer.SerializeString("TCApp"))));
+                    _websyncClient.Bind(new BindArgs(new Record("name", FM.IceLink.JsonSerializer.SerializeString("TCApp"))));
                     _websyncClient.JoinConference(joinArgs);
                 });
         }
@@ -476,7 +476,7 @@ namespace Telecare.VideoCall
             var audioStream = CreateAudioStream();
             var videoStream = CreateVideoStream();
 
-            _connectionToPeer = new Connection(IsOnlyAudioStreamInAudioCall && !_joinConferenceArgs.IsVideoCall ? new VALMEBEX.IceLink.Stream[] {audioStream} : new VALMEBEX.IceLink.Stream[] {audioStream, videoStream})
+            _connectionToPeer = new Connection(IsOnlyAudioStreamInAudioCall && !_joinConferenceArgs.IsVideoCall ? new FM.IceLink.Stream[] {audioStream} : new FM.IceLink.Stream[] {audioStream, videoStream})
             {
                 LocalDtlsCertificate = _dtlsCertificate
             };

@@ -3,16 +3,16 @@ using System;
 
 namespace Telecare.VideoCall
 {
-    public class TelecareLogProvider : VALMEBEX.IceLink.LogProvider
+    public class TelecareLogProvider : FM.IceLink.LogProvider
     {
         public TelecareLogProvider()
         {
             // IceLink passes only messages at this level or above to DoLog, so Debug and Verbose
             // output is dropped unless Level is lowered.
-            Level = VALMEBEX.IceLink.LogLevel.Info;
+            Level = FM.IceLink.LogLevel.Info;
         }
 
-        protected override void DoLog(DateTime timestamp, VALMEBEX.IceLink.LogLevel level, string tag, string message, Exception ex)
+        protected override void DoLog(DateTime timestamp, FM.IceLink.LogLevel level, string tag, string message, Exception ex)
         {
             string logMessage = string.Format("VC: {0}: {1}", tag, message);
             if (ex != null)
@@ -24,16 +24,16 @@ namespace Telecare.VideoCall
 
             switch (level)
             {
-                case VALMEBEX.IceLink.LogLevel.Debug:
+                case FM.IceLink.LogLevel.Debug:
                     Log.Message(logMessage);
                     Log.Message(logMessage);
                     break;
-                case VALMEBEX.IceLink.LogLevel.Warn:
+                case FM.IceLink.LogLevel.Warn:
                     Log.Warning(logMessage);
                     break;
-                case VALMEBEX.IceLink.LogLevel.Error:
+                case FM.IceLink.LogLevel.Error:
                 // Fatal has no separate severity in the app log, so it is recorded as an error.
-                case VALMEBEX.IceLink.LogLevel.Fatal:
+                case FM.IceLink.LogLevel.Fatal:
                     Log.Error(logMessage);
                     break;
                 // Info and any other level are logged as plain messages.

@@ -1,4 +1,4 @@
-// Stand-in for the video SDK's Android layout manager (VALMEBEX.IceLink.Android.LayoutManager): it puts the local
+// Stand-in for the video SDK's Android layout manager (FM.IceLink.Android.LayoutManager): it puts the local
 // preview and the remote views into the container it was made with (ViewGroup.AddView/RemoveView) and keeps them.
 // Nothing is measured or drawn. Safe to call from any thread.
 using System.Collections.Generic;
@@ -6,7 +6,7 @@ using System.Linq;
 using Android.Views;
 using Android.Widget;
 
-namespace VALMEBEX.IceLink.Android
+namespace FM.IceLink.Android
 {
     public class LayoutManager
     {

@@ -1,10 +1,10 @@
-// Stand-in for the video SDK's Android camera and microphone media (VALMEBEX.IceLink.Android.LocalCameraMedia): the
+// Stand-in for the video SDK's Android camera and microphone media (FM.IceLink.Android.LocalCameraMedia): the
 // core LocalMedia (tracks, mute flags, Start/Stop futures) plus the camera preview view. There is no camera or
 // microphone: Start "starts" capture at once and resolves its future, Stop likewise; the preview is a plain view.
 using Android.Content;
 using Android.Views;
 
-namespace VALMEBEX.IceLink.Android
+namespace FM.IceLink.Android
 {
     public class LocalCameraMedia : LocalMedia
     {

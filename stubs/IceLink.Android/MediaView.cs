@@ -3,7 +3,7 @@
 using Android.Content;
 using Android.Views;
 
-namespace VALMEBEX.IceLink.Android
+namespace FM.IceLink.Android
 {
     internal sealed class MediaView : View
     {

@@ -1,11 +1,11 @@
-// Stand-in for the video SDK's audio media types (VALMEBEX.IceLink AudioConfig, AudioFormat, AudioBuffer,
+// Stand-in for the video SDK's audio media types (FM.IceLink AudioConfig, AudioFormat, AudioBuffer,
 // AudioFrame, IAudioOutput, AudioEncoder, AudioDecoder, and Pcm.Format). The encoder and decoder bases run for
 // real: ProcessFrame picks the frame's buffer in the pipe's input format and hands it to DoProcessFrame;
 // RaiseFrame hands the frame to the pipes chained after it and to OnRaiseFrame handlers.
 using System;
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public class AudioConfig
     {
@@ -251,7 +251,7 @@ namespace VALMEBEX.IceLink
     }
 }
 
-namespace VALMEBEX.IceLink.Pcm
+namespace FM.IceLink.Pcm
 {
     /// <summary>Raw 16-bit PCM.</summary>
     public class Format : AudioFormat

@@ -1,11 +1,11 @@
-// Stand-in for small shared pieces of the video SDK (VALMEBEX.IceLink): the Action1/Action2 delegates of its
+// Stand-in for small shared pieces of the video SDK (FM.IceLink): the Action1/Action2 delegates of its
 // events, Error, ParseAssistant, MathAssistant, JsonSerializer.SerializeString and the dynamic-value store that
 // Connection and the WebSync client and arguments carry. Plain .NET underneath.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public delegate void Action1<T>(T p);
 

@@ -1,5 +1,5 @@
-// Stand-in for the video SDK's peer connection (VALMEBEX.IceLink Connection, ConnectionCollection,
-// SessionDescription, Candidate, ConnectionState, SignallingState) and the call set-up types 021 builds it from
+// Stand-in for the video SDK's peer connection (FM.IceLink Connection, ConnectionCollection,
+// SessionDescription, Candidate, ConnectionState, SignallingState) and the call set-up types IcelinkVideoComponent builds it from
 // (Stream, AudioStream, VideoStream, LocalMedia, RemoteMedia, IceServer, DtlsCertificate, License, AecContext).
 // There is no network: a Connection runs the offer/answer state machine for real and goes Connected ("link up")
 // once offer and answer are both set; Close() takes it to Closed ("link down"). The remote side is whoever sends the
@@ -11,7 +11,7 @@ using System.Text;
 using System.Text.Json;
 using IceLinkStandIn;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public enum ConnectionState
     {

@@ -1,9 +1,9 @@
-// Stand-in for the video SDK's DataBuffer (VALMEBEX.IceLink): a window (Index, Length) onto a managed byte
+// Stand-in for the video SDK's DataBuffer (FM.IceLink): a window (Index, Length) onto a managed byte
 // array, with the byte order used for 16-bit values. Free() only marks the buffer: the memory is managed,
 // so data a handler kept after a frame was raised stays readable.
 using System;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public class DataBuffer
     {

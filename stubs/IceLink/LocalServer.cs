@@ -6,7 +6,7 @@
 //   peer.Leave()       the remote hangs up: its links close (Closed) and it leaves the conference
 //   peer.DropLinks()   the remote's network breaks: its links fail (Failed); it stays in the conference
 //   LocalServer.SimulateStreamFailure(), LocalServer.Reachable = false   the app's own link to the server breaks
-//   LocalServer.Publications, OnPublish, OnActivity   what was sent (e.g. 021's {"callState":"join"} metadata)
+//   LocalServer.Publications, OnPublish, OnActivity   what was sent (e.g. IcelinkVideoComponent's {"callState":"join"} metadata)
 // Every request is queued and delivered in order, on the thread that made it (when none is delivering yet), so when a
 // call from outside returns, all it set off has happened; Flush() waits for deliveries running on another thread.
 using System;
@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Threading;
 using FM.WebSync;
 using FM.WebSync.Chat;
-using VALMEBEX.IceLink;
+using FM.IceLink;
 
 namespace IceLinkStandIn
 {
@@ -51,7 +51,7 @@ namespace IceLinkStandIn
 
     public static class LocalServer
     {
-        /// <summary>Nickname under which the IceLink WebSync extension (005) joins chats.</summary>
+        /// <summary>Nickname under which the IceLink WebSync extension (FM.IceLink.WebSync4) joins chats.</summary>
         public const string IceLinkNickname = "fm.icelink.websync";
 
         private const string InstanceChannelPrefix = "/fm.icelink.websync.instance";
@@ -131,7 +131,7 @@ namespace IceLinkStandIn
             return users.ToArray();
         }
 
-        /// <summary>The channel 005 gives a conference member for offers, answers and candidates sent to it.</summary>
+        /// <summary>The channel FM.IceLink.WebSync4 gives a conference member for offers, answers and candidates sent to it.</summary>
         public static string GetInstanceChannel(string conferenceChannel, string userId)
         {
             return InstanceChannelPrefix + conferenceChannel + "/" + userId;
@@ -689,7 +689,7 @@ namespace IceLinkStandIn
     }
 
     /// <summary>
-    /// The remote side of a call: a conference member that speaks 005's signalling (offers, answers and candidates on
+    /// The remote side of a call: a conference member that speaks FM.IceLink.WebSync4's signalling (offers, answers and candidates on
     /// the instance channels, nickname fm.icelink.websync). With AutoNegotiate (the default) it offers to each IceLink
     /// user that joins after it and answers every offer; a link is up once offer and answer crossed.
     /// </summary>
@@ -894,7 +894,7 @@ namespace IceLinkStandIn
                 {
                     competing = _PendingOffers.Contains(userId);
                 }
-                // Both sides offered at once: as in 005, the greater tie-breaker keeps its offer and the other answers.
+                // Both sides offered at once: as in FM.IceLink.WebSync4, the greater tie-breaker keeps its offer and the other answers.
                 if (competing && description.TieBreaker != null && TieBreaker.CompareTo(description.TieBreaker) > 0)
                 {
                     return;

@@ -1,10 +1,10 @@
-// Stand-in for the video SDK's logging (IceLink 3's Log, LogProvider, LogLevel and Unhandled, under the
-// repo's renamed namespace VALMEBEX.IceLink). Log writes to the registered providers; with none registered
-// nothing is written. TelecareLogProvider (021) derives LogProvider; ConsoleLogProvider is the plain one.
+// Stand-in for the video SDK's logging (IceLink 3's Log, LogProvider, LogLevel and Unhandled, in the
+// FM.IceLink namespace). Log writes to the registered providers; with none registered
+// nothing is written. TelecareLogProvider derives LogProvider; ConsoleLogProvider is the plain one.
 using System;
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     /// <summary>Log levels, least severe first: a provider writes its Level and every level after it.</summary>
     public enum LogLevel

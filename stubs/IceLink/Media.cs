@@ -1,11 +1,11 @@
-// Stand-in for the video SDK's media pipe base and RTCP control frames (VALMEBEX.IceLink MediaPipe,
+// Stand-in for the video SDK's media pipe base and RTCP control frames (FM.IceLink MediaPipe,
 // MediaControlFrame, ReportControlFrame, ReportBlock, PliControlFrame). Pipes are chained: a pipe added as the
 // input of another hands it every frame it raises; control frames travel the other way, from a pipe to its
 // inputs. The generic MediaPipe and MediaFrame bases hold what the audio and video pipes and frames share.
 using System;
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     /// <summary>What the audio and video encoders and decoders share.</summary>
     public abstract class MediaPipe

@@ -1,4 +1,4 @@
-// Stand-in for what the Opus part (003) leaves out: its format (VALMEBEX.IceLink.Opus.Format) and the native
+// Stand-in for what the Opus part (FM.IceLink.Opus) leaves out: its format (FM.IceLink.Opus.Format) and the native
 // layer under its Encoder/Decoder (Opus.Native, NativeEncoderConfig), which in the SDK wraps the vendor's libopus
 // build. Here Native runs the served Concentus package (managed Opus): the codes of NativeEncoderConfig are
 // libopus's own (application 2048/2049/2051, bandwidth 1101-1105, signal 3001/3002, frame duration 5000-5010,
@@ -8,7 +8,7 @@ using System;
 using Concentus;
 using Concentus.Enums;
 
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
     /// <summary>Opus, packetized, written "opus/48000/2" in SDP whatever the channel count.</summary>
     public class Format : AudioFormat
@@ -39,7 +39,7 @@ namespace VALMEBEX.IceLink.Opus
     /// most, as EncoderConfig's typed defaults say; libopus's own for the rest: bandwidth auto (within the maximum; a
     /// forced full band keeps Opus above about 16 kbps, so lower bitrate caps would not hold), channels auto, DTX off,
     /// complexity 10, FEC off, VBR on, constrained VBR on, prediction on. PacketLossPercent starts at 5, not libopus's
-    /// 0, because the 003 Encoder reads it back as the loss percent that switches FEC on (PercentLossToTriggerFEC): 0
+    /// 0, because its Encoder reads it back as the loss percent that switches FEC on (PercentLossToTriggerFEC): 0
     /// would switch it on at any loss report, even one of 0 %.
     /// </summary>
     public class NativeEncoderConfig
@@ -84,7 +84,7 @@ namespace VALMEBEX.IceLink.Opus
         private int _Bitrate = -1;
         private int _LastPacketSamples;
 
-        /// <summary>Raised with every new instance (a hook for tests: the 003 Encoder/Decoder keep theirs private).</summary>
+        /// <summary>Raised with every new instance (a hook for tests: FM.IceLink.Opus's Encoder/Decoder keep theirs private).</summary>
         public static event Action<Native> OnCreate;
 
         /// <param name="isEncoder">Encoder or decoder.</param>

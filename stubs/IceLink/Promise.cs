@@ -1,11 +1,11 @@
-// Stand-in for the video SDK's promises (VALMEBEX.IceLink Future<T>, PromiseBase<T>, Promise<T>).
+// Stand-in for the video SDK's promises (FM.IceLink Future<T>, PromiseBase<T>, Promise<T>).
 // A real, thread-safe promise: Resolve/Reject settle it once; Then/Fail callbacks run at once when it is
 // already settled, otherwise on the thread that settles it. Then returns a new future for chaining; a
 // rejection runs the step's reject callback and passes on down the chain.
 using System;
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public enum FutureState
     {

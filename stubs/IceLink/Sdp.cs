@@ -1,4 +1,4 @@
-// Stand-in for the video SDK's SDP model (VALMEBEX.IceLink.Sdp MediaDescription, PacketTimeAttribute,
+// Stand-in for the video SDK's SDP model (FM.IceLink.Sdp MediaDescription, PacketTimeAttribute,
 // MaxPacketTimeAttribute, and Sdp.Rtp MapAttribute, FormatParametersAttribute): a real, small store of one
 // media section's attributes that parses and writes the SDP lines it knows (m=, a=rtpmap, a=fmtp, a=ptime,
 // a=maxptime) and keeps any other a= line as it is.
@@ -6,9 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using VALMEBEX.IceLink.Sdp.Rtp;
+using FM.IceLink.Sdp.Rtp;
 
-namespace VALMEBEX.IceLink.Sdp
+namespace FM.IceLink.Sdp
 {
     /// <summary>Base of an a= line.</summary>
     public abstract class SdpAttribute
@@ -273,7 +273,7 @@ namespace VALMEBEX.IceLink.Sdp
     }
 }
 
-namespace VALMEBEX.IceLink.Sdp.Rtp
+namespace FM.IceLink.Sdp.Rtp
 {
     /// <summary>a=rtpmap:PT name/clock[/params], with the a=fmtp of the same payload type.</summary>
     public class MapAttribute : SdpAttribute

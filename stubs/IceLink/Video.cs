@@ -1,13 +1,13 @@
-// Stand-in for the video SDK's video media types (VALMEBEX.IceLink VideoFormat, VideoBuffer, VideoFrame,
-// IVideoOutput, VideoEncoder, VideoDecoder), the VP8/VP9 formats and keyframe checks the VPX part (004) leaves
-// out (Vp8/Vp9 Format and Utility), and the base of 004's native wrapper (VALMEBEX.IceLink.Native).
-// Video encoding itself is 004's and needs the vendor's native libvpxfm, which no registry serves: nothing here
-// loads it; 004's own DllImports do, when a Vpx encoder or decoder is created.
+// Stand-in for the video SDK's video media types (FM.IceLink VideoFormat, VideoBuffer, VideoFrame,
+// IVideoOutput, VideoEncoder, VideoDecoder), the VP8/VP9 formats and keyframe checks the VPX part (FM.IceLink Vpx) leaves
+// out (Vp8/Vp9 Format and Utility), and the base of the Vpx native wrapper (FM.IceLink.Native).
+// Video encoding itself is the Vpx part's and needs the vendor's native libvpxfm, which no registry serves: nothing here
+// loads it; the Vpx part's own DllImports do, when a Vpx encoder or decoder is created.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-namespace VALMEBEX.IceLink
+namespace FM.IceLink
 {
     public class VideoFormat : IMediaFormat<VideoFormat>
     {
@@ -240,7 +240,7 @@ namespace VALMEBEX.IceLink
     }
 
     /// <summary>
-    /// Base of a native codec wrapper (004's Vpx.Native). The callbacks are handed to the native library: it asks
+    /// Base of a native codec wrapper (FM.IceLink.Vpx.Native). The callbacks are handed to the native library: it asks
     /// AllocCallback for each output block (a pinned managed array; the address is returned), and the wrapper takes
     /// the block back with PullBuffer (unpinned, as a DataBuffer). ReleaseCallback unpins a block the library drops.
     /// The log callbacks take UTF-8 text.
@@ -313,7 +313,7 @@ namespace VALMEBEX.IceLink
     }
 }
 
-namespace VALMEBEX.IceLink.Vp8
+namespace FM.IceLink.Vp8
 {
     public class Format : VideoFormat
     {
@@ -337,7 +337,7 @@ namespace VALMEBEX.IceLink.Vp8
     }
 }
 
-namespace VALMEBEX.IceLink.Vp9
+namespace FM.IceLink.Vp9
 {
     public class Format : VideoFormat
     {

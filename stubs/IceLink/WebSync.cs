@@ -18,7 +18,7 @@ namespace FM.WebSync
     }
 
     /// <summary>Named values the caller attaches, plus extensions carried along with a request.</summary>
-    public class Extensible : VALMEBEX.IceLink.Dynamic
+    public class Extensible : FM.IceLink.Dynamic
     {
         private readonly Dictionary<string, string> _Extensions = new Dictionary<string, string>();
 
@@ -254,7 +254,7 @@ namespace FM.WebSync
         public bool Retry { get; set; }
     }
 
-    public class Client : VALMEBEX.IceLink.Dynamic
+    public class Client : FM.IceLink.Dynamic
     {
         private readonly object _Lock = new object();
         internal readonly Dictionary<string, Record> Records = new Dictionary<string, Record>();

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VALMEBEX.IceLink;
+using FM.IceLink;
 using Xunit;
-using OpusDecoder = VALMEBEX.IceLink.Opus.Decoder;
-using OpusEncoder = VALMEBEX.IceLink.Opus.Encoder;
+using OpusDecoder = FM.IceLink.Opus.Decoder;
+using OpusEncoder = FM.IceLink.Opus.Encoder;
 
 namespace GalneNix.Tests
 {
@@ -19,7 +19,7 @@ namespace GalneNix.Tests
                 var value = (short)(8000 * Math.Sin(2 * Math.PI * 440 * (index * samples + i) / rate));
                 for (var c = 0; c < channels; c++) data.Write16(value, (i * channels + c) * 2);
             }
-            return new AudioFrame(20, new AudioBuffer(data, new VALMEBEX.IceLink.Pcm.Format(rate, channels)));
+            return new AudioFrame(20, new AudioBuffer(data, new FM.IceLink.Pcm.Format(rate, channels)));
         }
 
         private static List<AudioBuffer> Packets(OpusEncoder encoder, int count)
@@ -56,7 +56,7 @@ namespace GalneNix.Tests
             {
                 var encoder = new OpusEncoder();
                 encoder.ProcessFrame(Sine(0));
-                encoder.ProcessSdpMediaDescription(VALMEBEX.IceLink.Sdp.MediaDescription.Parse(string.Format(sdp, fec)), true, false);
+                encoder.ProcessSdpMediaDescription(FM.IceLink.Sdp.MediaDescription.Parse(string.Format(sdp, fec)), true, false);
                 return encoder;
             };
             var decodesFec = encoderFor(1);

@@ -6,8 +6,8 @@ using Xamarin.Forms.Platform.Android;
 namespace GalneNix.Droid.Widgets
 {
     /// <summary>
-    /// The call page on Android (020's VideoCallPage, 012's ActiveCallPage), which the lost video-call library of the
-    /// head drew: it hands the call's container view to the video component (021: SetCurrentVideoContainerView, where
+    /// The call page on Android (Telecare.VideoCall's VideoCallPage, GalneNix's ActiveCallPage), which the lost video-call library of the
+    /// head drew: it hands the call's container view to the video component (IcelinkVideoComponent.SetCurrentVideoContainerView, where
     /// the local and remote media are laid out and the joined call's media start), and fills the page's public
     /// controls: mute, camera and hang-up, each reaching the component.
     /// </summary>

@@ -7,7 +7,7 @@ using TeleCare.VideoCall.Models;
 namespace TeleCare.VideoCall
 {
     /// <summary>
-    /// The Android side of a video call (021's IcelinkVideoComponent): the call's media, its layout in the call page's
+    /// The Android side of a video call (IcelinkVideoComponent): the call's media, its layout in the call page's
     /// container, mute states, and the permission answer MainActivity and IncomingCallActivity forward.
     /// </summary>
     public interface IVideoCallPlatformSpecifics

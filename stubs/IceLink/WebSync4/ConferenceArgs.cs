@@ -1,11 +1,11 @@
-// Stand-in for the argument classes of the video SDK's WebSync extension that part 005 (VALMEBEX.IceLink.WebSync4)
+// Stand-in for the argument classes of the video SDK's WebSync extension that FM.IceLink.WebSync4
 // uses but does not hold: JoinConferenceArgs, LeaveConferenceArgs and their success/failure/receive args.
-// Compiled with 005, not into the IceLink stand-in: they name 005's PeerClient and set internal fields from 005.
+// Compiled with FM.IceLink.WebSync4, not into the IceLink stand-in: they name its PeerClient and set internal fields from it.
 using System;
 using FM.WebSync;
 using FM.WebSync.Chat;
 
-namespace VALMEBEX.IceLink.WebSync4
+namespace FM.IceLink.WebSync4
 {
     public class JoinConferenceArgs : BaseInputArgs
     {

@@ -1,10 +1,10 @@
-// Stand-in for the internal state classes of the video SDK's WebSync extension that part 005
-// (VALMEBEX.IceLink.WebSync4) uses but does not hold: State (one joined conference) and
-// PendingRenegotiationProperties. Compiled with 005, not into the IceLink stand-in: State holds 005's own
+// Stand-in for the internal state classes of the video SDK's WebSync extension that FM.IceLink.WebSync4
+// uses but does not hold: State (one joined conference) and
+// PendingRenegotiationProperties. Compiled with FM.IceLink.WebSync4, not into the IceLink stand-in: State holds its own
 // internal ConnectionCollection.
 using FM.WebSync;
 
-namespace VALMEBEX.IceLink.WebSync4
+namespace FM.IceLink.WebSync4
 {
     internal class State
     {

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
 	/// <summary>
 	/// Defines the signal being encoded.

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Vpx
+namespace FM.IceLink.Vpx
 {
 	/// <summary>
 	/// Represents a VPX (VP8 or VP9) decoder.
@@ -48,7 +48,7 @@ namespace VALMEBEX.IceLink.Vpx
 		/// <summary>
 		/// Gets or sets the Codec used for decoding.
 		/// </summary>
-		public VALMEBEX.IceLink.Vpx.Codec Codec
+		public FM.IceLink.Vpx.Codec Codec
 		{
 			get
 			{

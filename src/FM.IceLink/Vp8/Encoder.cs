@@ -1,7 +1,7 @@
-namespace VALMEBEX.IceLink.Vp9
+namespace FM.IceLink.Vp8
 {
 	/// <summary>
-    /// Represents a VP9 encoder.
+	/// Represents a VP8 encoder.
 	/// </summary>
 	public class Encoder
 		: Vpx.Encoder
@@ -12,9 +12,7 @@ namespace VALMEBEX.IceLink.Vp9
 		public Encoder()
 			: base(new Format())
 		{
-			// The native encoder defaults to VP8, so this switch is what makes it actually produce
-			// VP9.
-			this.Codec = VALMEBEX.IceLink.Vpx.Codec.Vp9;
+
 		}
 
 		/// <summary>
@@ -24,7 +22,8 @@ namespace VALMEBEX.IceLink.Vp9
 		public Encoder(IVideoOutput input)
 			: this()
 		{
-			// The codec is already VP9 by the time frames can come in from this input.
+			// The native encoder is built in the chained constructor before the input is
+			// connected.
 			this.AddInput(input);
 		}
 
@@ -33,15 +32,16 @@ namespace VALMEBEX.IceLink.Vp9
 		/// </summary>
 		public override string Label
 		{
-			get { return "VP9 Encoder"; }
+			get { return "VP8 Encoder"; }
 		}
 
 		/// <summary>
 		/// Processes a buffer to determine if it represents a keyframe.
 		/// </summary>
-		/// <param name="buffer">The encoded VP9 buffer.</param>
+		/// <param name="buffer">The encoded VP8 buffer.</param>
 		protected override bool IsKeyFrame(DataBuffer buffer)
 		{
+			// Detection applies the VP8 bitstream rules to the encoded output.
 			return Utility.IsKeyFrame(buffer);
 		}
 	}

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Vpx
+namespace FM.IceLink.Vpx
 {
 	/// <summary>
 	/// Represents a VPX (VP8 or VP9) encoder.
@@ -110,7 +110,7 @@ namespace VALMEBEX.IceLink.Vpx
 		/// <summary>
 		/// Gets or sets the Codec used for encoding.
 		/// </summary>
-		public VALMEBEX.IceLink.Vpx.Codec Codec
+		public FM.IceLink.Vpx.Codec Codec
 		{
 			get
 			{
@@ -144,7 +144,7 @@ namespace VALMEBEX.IceLink.Vpx
 			{
 				// The VP8 keyframe check runs on VP9 output too, so this log line only tells
 				// something for VP8.
-				if (VALMEBEX.IceLink.Vp8.Utility.IsKeyFrame(outputBuffer.DataBuffer))
+				if (FM.IceLink.Vp8.Utility.IsKeyFrame(outputBuffer.DataBuffer))
 				{
 					Log.Debug("Encoder generated VP8 keyframe.");
 				}

@@ -1,9 +1,9 @@
 using System;
-using PcmFormat = VALMEBEX.IceLink.Pcm.Format;
-using VALMEBEX.IceLink.Sdp;
-using VALMEBEX.IceLink.Sdp.Rtp;
+using PcmFormat = FM.IceLink.Pcm.Format;
+using FM.IceLink.Sdp;
+using FM.IceLink.Sdp.Rtp;
 
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
 	/// <summary>
 	/// An Opus audio encoder.

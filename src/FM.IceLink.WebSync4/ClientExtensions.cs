@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink.WebSync4
+namespace FM.IceLink.WebSync4
 {
     /// <summary>
     /// Represents the extensions for the WebSync client.

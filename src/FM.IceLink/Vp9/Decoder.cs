@@ -1,7 +1,7 @@
-namespace VALMEBEX.IceLink.Vp8
+namespace FM.IceLink.Vp9
 {
 	/// <summary>
-	/// Represents a VP8 decoder.
+	/// Represents a VP9 decoder.
 	/// </summary>
 	public class Decoder
 		: Vpx.Decoder
@@ -10,9 +10,11 @@ namespace VALMEBEX.IceLink.Vp8
 		/// Initializes a new instance.
 		/// </summary>
 		public Decoder()
-			: base(new Format())
+			: base(new FM.IceLink.Vp9.Format())
 		{
-
+			// The native state starts as VP8, so it has to be switched here; the input format
+			// alone never selects VP9.
+			this.Codec = FM.IceLink.Vpx.Codec.Vp9;
 		}
 
 		/// <summary>
@@ -22,8 +24,8 @@ namespace VALMEBEX.IceLink.Vp8
 		public Decoder(IVideoOutput input)
 			: this()
 		{
-			// Chains through the default constructor so the native decoder exists before the input
-			// is attached.
+			// Runs after the codec is set to VP9, so the first frame from this input is decoded as
+			// VP9.
 			this.AddInput(input);
 		}
 
@@ -32,17 +34,16 @@ namespace VALMEBEX.IceLink.Vp8
 		/// </summary>
 		public override string Label
 		{
-			get { return "VP8 Decoder"; }
+			get { return "VP9 Decoder"; }
 		}
 
 		/// <summary>
 		/// Processes a buffer to determine if it represents a keyframe.
 		/// </summary>
-		/// <param name="dataBuffer">The encoded VP8 buffer.</param>
+		/// <param name="dataBuffer">The encoded VP9 buffer.</param>
 		protected override bool IsKeyFrame(DataBuffer dataBuffer)
 		{
-			// VP8 bitstream keyframe detection is delegated to the shared VP8 utility.
-			return VALMEBEX.IceLink.Vp8.Utility.IsKeyFrame(dataBuffer);
+			return FM.IceLink.Vp9.Utility.IsKeyFrame(dataBuffer);
 		}
 	}
 }

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 
-namespace VALMEBEX.IceLink.WebSync4
+namespace FM.IceLink.WebSync4
 {
 	/// <summary>
 	/// Keeps a lock-guarded index by remote user id alongside the base collection.
 	/// </summary>
-	internal class ConnectionCollection : VALMEBEX.IceLink.ConnectionCollection
+	internal class ConnectionCollection : FM.IceLink.ConnectionCollection
 	{
 		#region Fields
 

@@ -1,7 +1,7 @@
-namespace VALMEBEX.IceLink.Vp9
+namespace FM.IceLink.Vp8
 {
 	/// <summary>
-	/// Represents a VP9 decoder.
+	/// Represents a VP8 decoder.
 	/// </summary>
 	public class Decoder
 		: Vpx.Decoder
@@ -10,11 +10,9 @@ namespace VALMEBEX.IceLink.Vp9
 		/// Initializes a new instance.
 		/// </summary>
 		public Decoder()
-			: base(new VALMEBEX.IceLink.Vp9.Format())
+			: base(new Format())
 		{
-			// The native state starts as VP8, so it has to be switched here; the input format
-			// alone never selects VP9.
-			this.Codec = VALMEBEX.IceLink.Vpx.Codec.Vp9;
+
 		}
 
 		/// <summary>
@@ -24,8 +22,8 @@ namespace VALMEBEX.IceLink.Vp9
 		public Decoder(IVideoOutput input)
 			: this()
 		{
-			// Runs after the codec is set to VP9, so the first frame from this input is decoded as
-			// VP9.
+			// Chains through the default constructor so the native decoder exists before the input
+			// is attached.
 			this.AddInput(input);
 		}
 
@@ -34,16 +32,17 @@ namespace VALMEBEX.IceLink.Vp9
 		/// </summary>
 		public override string Label
 		{
-			get { return "VP9 Decoder"; }
+			get { return "VP8 Decoder"; }
 		}
 
 		/// <summary>
 		/// Processes a buffer to determine if it represents a keyframe.
 		/// </summary>
-		/// <param name="dataBuffer">The encoded VP9 buffer.</param>
+		/// <param name="dataBuffer">The encoded VP8 buffer.</param>
 		protected override bool IsKeyFrame(DataBuffer dataBuffer)
 		{
-			return VALMEBEX.IceLink.Vp9.Utility.IsKeyFrame(dataBuffer);
+			// VP8 bitstream keyframe detection is delegated to the shared VP8 utility.
+			return FM.IceLink.Vp8.Utility.IsKeyFrame(dataBuffer);
 		}
 	}
 }

@@ -1,7 +1,7 @@
-namespace VALMEBEX.IceLink.Vp8
+namespace FM.IceLink.Vp9
 {
 	/// <summary>
-	/// Represents a VP8 encoder.
+    /// Represents a VP9 encoder.
 	/// </summary>
 	public class Encoder
 		: Vpx.Encoder
@@ -12,7 +12,9 @@ namespace VALMEBEX.IceLink.Vp8
 		public Encoder()
 			: base(new Format())
 		{
-
+			// The native encoder defaults to VP8, so this switch is what makes it actually produce
+			// VP9.
+			this.Codec = FM.IceLink.Vpx.Codec.Vp9;
 		}
 
 		/// <summary>
@@ -22,8 +24,7 @@ namespace VALMEBEX.IceLink.Vp8
 		public Encoder(IVideoOutput input)
 			: this()
 		{
-			// The native encoder is built in the chained constructor before the input is
-			// connected.
+			// The codec is already VP9 by the time frames can come in from this input.
 			this.AddInput(input);
 		}
 
@@ -32,16 +33,15 @@ namespace VALMEBEX.IceLink.Vp8
 		/// </summary>
 		public override string Label
 		{
-			get { return "VP8 Encoder"; }
+			get { return "VP9 Encoder"; }
 		}
 
 		/// <summary>
 		/// Processes a buffer to determine if it represents a keyframe.
 		/// </summary>
-		/// <param name="buffer">The encoded VP8 buffer.</param>
+		/// <param name="buffer">The encoded VP9 buffer.</param>
 		protected override bool IsKeyFrame(DataBuffer buffer)
 		{
-			// Detection applies the VP8 bitstream rules to the encoded output.
 			return Utility.IsKeyFrame(buffer);
 		}
 	}

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
 	/// <summary>
 	/// Opus frequency bandwidth.

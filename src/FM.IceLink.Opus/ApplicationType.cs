@@ -1,6 +1,6 @@
 using System;
 
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
 	/// <summary>
 	/// Application Type

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Opus
+namespace FM.IceLink.Opus
 {
 	/// <summary>
 	/// Shared sentinel that the Opus enum-like classes and EncoderConfig.Auto use to ask the native

@@ -1,4 +1,4 @@
-namespace VALMEBEX.IceLink.Vpx
+namespace FM.IceLink.Vpx
 {
 	/// <summary>
 	/// Represents supported codecs.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using FM.WebSync;
 
-namespace VALMEBEX.IceLink.WebSync4
+namespace FM.IceLink.WebSync4
 {
 	/// <summary>
 	/// Represents a peer that is currently connected.

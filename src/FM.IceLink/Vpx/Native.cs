@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VALMEBEX.IceLink.Vpx
+namespace FM.IceLink.Vpx
 {
 	/// <summary>
 	/// Encapsulates base IceLink native operations.
 	/// </summary>
-	internal class Native : VALMEBEX.IceLink.Native
+	internal class Native : FM.IceLink.Native
 	{
 		/// <summary>
 		/// The DLL name.
@@ -259,16 +259,16 @@ namespace VALMEBEX.IceLink.Vpx
 		/// <summary>
 		/// Gets or sets the Codec used for encoding and decoding.
 		/// </summary>
-		public VALMEBEX.IceLink.Vpx.Codec Codec
+		public FM.IceLink.Vpx.Codec Codec
 		{
 			get
 			{
-				return _isVP9 ? VALMEBEX.IceLink.Vpx.Codec.Vp9 : VALMEBEX.IceLink.Vpx.Codec.Vp8;
+				return _isVP9 ? FM.IceLink.Vpx.Codec.Vp9 : FM.IceLink.Vpx.Codec.Vp8;
 			}
 			set
 			{
 				// Any value other than Vp9, including an undefined enum value, selects VP8.
-				bool vp9 = (value == VALMEBEX.IceLink.Vpx.Codec.Vp9);
+				bool vp9 = (value == FM.IceLink.Vpx.Codec.Vp9);
 				_isVP9 = vp9;
 				// Only the state that was created in the constructor receives the codec change.
 				if (_isEncoder)
