@@ -1,9 +1,9 @@
-// Namespaces that 012 imports and uses nothing from; one declaration each makes the usings bind.
+// Namespaces that GalneNix imports and uses nothing from; one declaration each makes the usings bind.
 
 namespace Acoustic.Core.Api
 {
     /// <summary>
-    /// Imported by 012 JourneyModuleSectionViewModel.
+    /// Imported by GalneNix's JourneyModuleSectionViewModel.
     /// </summary>
     internal static class ApiNamespace
     {
@@ -13,7 +13,7 @@ namespace Acoustic.Core.Api
 namespace Acoustic.Core.BusinessLayer.Configuration.Interfaces
 {
     /// <summary>
-    /// Imported by 012 AppSetup.
+    /// Imported by GalneNix's AppSetup.
     /// </summary>
     internal static class ConfigurationInterfacesNamespace
     {

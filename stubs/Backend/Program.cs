@@ -1,4 +1,4 @@
-// Stand-in for the app's backend server: the REST endpoints GalneNix calls (shared/gaps/core.md §3), served
+// Stand-in for the app's backend server: the REST endpoints GalneNix calls, served
 // by ASP.NET Core's own web server (Kestrel) on 127.0.0.1 from the JSON files of the data folder. What the app
 // posts is kept and served back. Sign-in is a plain stand-in: a web code of data/webcodes.json registers the
 // password the app sent with it, /oauth/token exchanges that username and password for a bearer token, and

@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross's IoC provider contract (MvvmCross.Platform.IoC.IMvxIoCProvider) and its
-// options class MvxIocOptions: the registration and resolution calls the cloud programmer (015) makes.
+// options class MvxIocOptions: the registration and resolution calls the cloud programmer (CloudProMobile) makes.
 using System;
 
 namespace MvvmCross.Platform.IoC

@@ -28,7 +28,7 @@ namespace GalneNix.Tests
 {
     public class BluetoothTests : IDisposable
     {
-        // The app's side of the stack, as 012 implements these callbacks: it records what reaches it.
+        // The app's side of the stack, as GalneNix implements these callbacks: it records what reaches it.
         class App : IBleConnectionCallback, IBleNotificationCallback, IFb4HNewDataCallback, ARC.Core.IPlayer
         {
             public readonly List<EnumBleConnectionState> States = new List<EnumBleConnectionState>();

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.BLE's Plugin.BLE.Abstractions.Extensions namespace (017 imports it and uses none of
+// Stand-in for Plugin.BLE's Plugin.BLE.Abstractions.Extensions namespace (TeleCare.Hi imports it and uses none of
 // its members). The stand-in's own hex helper lives here so that the namespace exists.
 using System;
 using System.Text;
