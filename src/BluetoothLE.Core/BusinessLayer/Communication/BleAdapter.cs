@@ -438,13 +438,22 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             // registration, else when it turns on. The state-change event is always subscribed.
             if (GetBleState())
             {
-                _adapter.DeviceConnected -= DeviceConnect;
-                _adapter.DeviceDisconnected -= DeviceDisconnect;
-                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
-                _adapter.DeviceConnected += DeviceConnect;
-                _adapter.DeviceDisconnected += DeviceDisconnect;
-                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
+                SubscribeToDeviceConnectionEvents();
             }
+        }
+
+        /// <summary>
+        /// Subscribes the device connection events; earlier subscriptions are removed first, so
+        /// each handler is subscribed once however often this runs.
+        /// </summary>
+        private void SubscribeToDeviceConnectionEvents()
+        {
+            _adapter.DeviceConnected -= DeviceConnect;
+            _adapter.DeviceDisconnected -= DeviceDisconnect;
+            _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
+            _adapter.DeviceConnected += DeviceConnect;
+            _adapter.DeviceDisconnected += DeviceDisconnect;
+            _adapter.DeviceConnectionLost += DeviceConnectionLoss;
         }
 
         /// <summary>
@@ -563,12 +572,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
             // Other states, such as turning on or off or unauthorized, are not passed on.
             if (BluetoothState.On == args.NewState)
             {
-                _adapter.DeviceConnected -= DeviceConnect;
-                _adapter.DeviceDisconnected -= DeviceDisconnect;
-                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
-                _adapter.DeviceConnected += DeviceConnect;
-                _adapter.DeviceDisconnected += DeviceDisconnect;
-                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
+                SubscribeToDeviceConnectionEvents();
                 // Bluetooth state changes are not tied to a device, so the device argument is
                 // null.
                 _connectionChangeCallback?.Invoke(null, EnumBleConnectionState.BluetoothTurnedOn);

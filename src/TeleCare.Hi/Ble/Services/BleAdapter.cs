@@ -260,14 +260,22 @@ namespace TeleCare.Hi.Ble.Services
             // off, they are hooked when Bluetooth turns on.
             if (GetBleState())
             {
-                // Earlier subscriptions are removed first, so each handler is subscribed once.
-                _adapter.DeviceConnected -= DeviceConnect;
-                _adapter.DeviceDisconnected -= DeviceDisconnect;
-                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
-                _adapter.DeviceConnected += DeviceConnect;
-                _adapter.DeviceDisconnected += DeviceDisconnect;
-                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
+                SubscribeToDeviceConnectionEvents();
             }
+        }
+
+        /// <summary>
+        /// Subscribes the device connection events; earlier subscriptions are removed first, so
+        /// each handler is subscribed once however often this runs.
+        /// </summary>
+        private void SubscribeToDeviceConnectionEvents()
+        {
+            _adapter.DeviceConnected -= DeviceConnect;
+            _adapter.DeviceDisconnected -= DeviceDisconnect;
+            _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
+            _adapter.DeviceConnected += DeviceConnect;
+            _adapter.DeviceDisconnected += DeviceDisconnect;
+            _adapter.DeviceConnectionLost += DeviceConnectionLoss;
         }
 
         /// <summary>
@@ -400,12 +408,7 @@ namespace TeleCare.Hi.Ble.Services
             Log.Message("BluetoothLeStateChanged event fired");
             // Only On and Off are forwarded. Other states reach no callback.
             if (args.NewState == BluetoothState.On) {
-                _adapter.DeviceConnected -= DeviceConnect;
-                _adapter.DeviceDisconnected -= DeviceDisconnect;
-                _adapter.DeviceConnectionLost -= DeviceConnectionLoss;
-                _adapter.DeviceConnected += DeviceConnect;
-                _adapter.DeviceDisconnected += DeviceDisconnect;
-                _adapter.DeviceConnectionLost += DeviceConnectionLoss;
+                SubscribeToDeviceConnectionEvents();
                 // A null device marks an adapter-level event rather than a device event.
                 _connectionChangeCallback?.Invoke(null, EnumBleConnectionState.BluetoothTurnedOn);
                 return;
