@@ -554,12 +554,7 @@ namespace GalneNix.ViewModels
                 if (_programManager.GetPrograms().Count > 0)
                 {
                     _currentProgramNumber = activeProgramInfo.UserControl.CurrentProgram;
-                    var currentProgram = _programManager.GetProgram(_currentProgramNumber);
-                    if (currentProgram != null)
-                    {
-                        soundBalance = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
-                            currentProgram.SoundControlShape);
-                    }
+                    soundBalance = GetSoundBalanceSliderValueOfCurrentProgram(soundBalance) ?? soundBalance;
                 }
                 SoundBalanceSliderViewModel.Value = soundBalance;
             }
@@ -970,6 +965,15 @@ namespace GalneNix.ViewModels
                 .WithCommandFactory(_commandFactoryService).Build();
         }
 
+        /// <summary>
+        /// The device's sound balance on the slider scale of the current program; null for a program the app does not know.
+        /// </summary>
+        private int? GetSoundBalanceSliderValueOfCurrentProgram(int soundBalance)
+        {
+            var currentProgram = _programManager.GetProgram(_currentProgramNumber);
+            return currentProgram == null ? (int?)null : _commandUtils.GetSoundBalanceSliderValue(soundBalance, currentProgram.SoundControlShape);
+        }
+
         private async Task<int> GetBalanceValue()
         {
             var balanceValue = _localValueStoreService.ReadIntValue(
@@ -986,12 +990,7 @@ namespace GalneNix.ViewModels
                 {
                     var soundBalance = activeProgramInfo.UserControl.SoundBalance;
                     _currentProgramNumber = activeProgramInfo.UserControl.CurrentProgram;
-                    var currentProgram = _programManager.GetProgram(_currentProgramNumber);
-                    if (currentProgram != null)
-                    {
-                        balanceValue = _commandUtils.GetSoundBalanceSliderValue(soundBalance,
-                            currentProgram.SoundControlShape);
-                    }
+                    balanceValue = GetSoundBalanceSliderValueOfCurrentProgram(soundBalance) ?? balanceValue;
                 }
             }
 
