@@ -151,6 +151,14 @@ namespace GalneNix.Behaviours
             }
         }
 
+        /// <summary>
+        /// The settings the picker lists, in its order: a picker index is an index into this list.
+        /// </summary>
+        private static List<Setting> GetSettingsInPicker(IEnumerable<Setting> collection)
+        {
+            return collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ToList();
+        }
+
         private static Func<Setting, bool> GetSettingIsValidToBeInCollectionPredecate()
         {
             return setting => !string.IsNullOrEmpty(setting.Name);
@@ -198,7 +206,7 @@ namespace GalneNix.Behaviours
         /// </summary>
         private void HandleNameOfSettingChanged(Setting changedSetting)
         {
-            var indexOfChangedSetting = Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ToList().IndexOf(changedSetting);
+            var indexOfChangedSetting = GetSettingsInPicker(Collection).IndexOf(changedSetting);
             if (indexOfChangedSetting < 0)
             {
                 return;
@@ -234,7 +242,7 @@ namespace GalneNix.Behaviours
             }
             else
             {
-                SelectedItem = Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ElementAt(selectedIndex);
+                SelectedItem = GetSettingsInPicker(Collection)[selectedIndex];
             }
 
         }
@@ -392,7 +400,7 @@ namespace GalneNix.Behaviours
 
             var targetPicker = behavior.Picker;
             var selectedSetting = newItem as Setting;
-            var indexOfSetting = behavior.Collection.Where(GetSettingIsValidToBeInCollectionPredecate()).ToList().IndexOf(selectedSetting);
+            var indexOfSetting = GetSettingsInPicker(behavior.Collection).IndexOf(selectedSetting);
             targetPicker.SelectedIndex = indexOfSetting;
         }
     }
