@@ -183,6 +183,10 @@ namespace GalneNix
                 _videoRemoteFittingComponent.IsFittingSessionInProcess = true;
                 
                 await StartEndNetworkProgram(pushNotificationContent);
+                // No session took the push (no call to fit in, or its start failed before the
+                // session was stored), so the other pushes are let through again.
+                if (_videoRemoteFittingComponent.ConnexxId == Guid.Empty)
+                    _videoRemoteFittingComponent.IsFittingSessionInProcess = false;
             }
             catch (Exception ex)
             {
