@@ -321,6 +321,10 @@ namespace GalneNix.ViewModels
 			var retrievedPrograms = (await _deviceProgramService.GetProgramsAsync ()).ToList ();
 
 			_programsRetrieved = retrievedPrograms;
+			BaseProgramSelectionViewModel = new ComboItemSelectionViewModelBuilder ()
+				.WithItems (retrievedPrograms.Select (program => new Setting (program)))
+				.WithVisibility (true)
+				.Build ();
 		}
 
 		void InitStaticTranslatedTexts ()
