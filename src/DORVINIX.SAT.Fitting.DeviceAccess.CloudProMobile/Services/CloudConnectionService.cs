@@ -354,9 +354,9 @@ namespace DORVINIX.SAT.Fitting.DeviceAccess.CloudProMobile.Services
                     break;
                 case CloudProSignal.Undefined:
                 default:
-                    // Thrown inside an async void handler, so it does not reach the caller of any
-                    // method shown here.
-                    throw new Exception("Signal not defined");
+                    // Logged, not thrown: this is an async void handler, so nothing could catch it.
+                    _logger.LogLocalAndAnalytics(new LogMessage("Signal not defined", LogMessageType.Error), null, nameof(OnSignalReceived));
+                    break;
             }
         }
 
