@@ -63,14 +63,14 @@ namespace TeleCare.Hi.Ble.Services
                         // calls never subscribe a device twice.
                         if (_registeredUuids.Contains(ActiveProgramInfoNotifUuid) == false)
                         {
-                            // The identifier is recorded before the device calls, so if a call
-                            // throws it stays registered and a later attempt skips it.
-                            _registeredUuids.Add(uuid);
                             PairedHis pairedHis = GetPairedHis();
                             // Left is subscribed before right; if the left call throws, the right
-                            // device is never subscribed.
+                            // device is not subscribed by this attempt.
                             await _activeProgramInfoManager.RegisterActiveProgramInfo(pairedHis.LeftHi);
                             await _activeProgramInfoManager.RegisterActiveProgramInfo(pairedHis.RightHi);
+                            // Recorded after the device calls, so if a call throws a later attempt
+                            // tries again.
+                            _registeredUuids.Add(uuid);
                         }
                     }
 
@@ -79,10 +79,10 @@ namespace TeleCare.Hi.Ble.Services
                     {
                         if (_registeredUuids.Contains(Fb4hDataNotifUuid) == false)
                         {
-                            _registeredUuids.Add(uuid);
                             PairedHis pairedHis = GetPairedHis();
                             await _dataFetchingService.RegisterFb4HNotification(pairedHis.LeftHi);
                             await _dataFetchingService.RegisterFb4HNotification(pairedHis.RightHi);
+                            _registeredUuids.Add(uuid);
                         }
                     }
                 }
