@@ -83,6 +83,7 @@ namespace GalneNix.ViewModels
         {
             IsActivityIndicatorRunning = false;
             _indicationService.IndicatorStatusChanged -= HandleActivityIndicationUpdate;
+            _hiCommunicationNotifier.UnregisterOfStatusChanged(OnHiCommunicationStatusChanged);
         }
 
         private void HandleActivityIndicationUpdate(object sender, ActivityIndicationStateArgs args)
