@@ -100,8 +100,7 @@ namespace FM.IceLink.WebSync4
             }
 
             var state = client.GetDynamicValue(conferenceChannel) as State;
-            // A missing state, meaning the channel is not joined, leaves the returned promise
-            // unsettled.
+            // A missing state means the channel is not joined; the returned promise is rejected.
             DoRenegotiateConference(client, state, promise, new Connection[] { connection });
 
             return promise;
@@ -129,6 +128,10 @@ namespace FM.IceLink.WebSync4
                 }
 
                 RenegotiateConnection(0, client, channel, promise, connections, individualPromises);
+            }
+            else
+            {
+                promise.Reject(new Exception("Conference channel is not joined. Cannot renegotiate"));
             }
         }
 
@@ -230,10 +233,9 @@ namespace FM.IceLink.WebSync4
                             connection.SetDynamicValue(PendingRenegotiationPromise, null);
                             // Stepping back one means ResolveNextConnection's increment lands on
                             // this same index again. On that pass the connection is Stable, so it
-                            // takes the immediate-offer branch. The pending promise already added
-                            // to individualPromises stays in the list. Because its dynamic value
-                            // was cleared, nothing resolves it, and the combined All can stay
-                            // unsettled.
+                            // takes the immediate-offer branch. The pending promise just added to
+                            // individualPromises is taken out again, as nothing would resolve it.
+                            individualPromises.RemoveAt(individualPromises.Count - 1);
                             processed--;
                         }
                     }
@@ -251,8 +253,8 @@ namespace FM.IceLink.WebSync4
                         // Decrement the counter to process this connection again on the next pass.
                         connection.SetDynamicValue(PendingRenegotiationPromise, null);
                         // Same re-visit as in the Stable case above: the index is processed again
-                        // as Connected. The pending promise already queued for this connection is
-                        // left in the list and is never resolved.
+                        // as Connected, and the pending promise just queued is taken out again.
+                        individualPromises.RemoveAt(individualPromises.Count - 1);
                         processed--;
                     }
                 }
@@ -1098,7 +1100,7 @@ namespace FM.IceLink.WebSync4
 	            {
 	                // A new connection is created and cached while the failed one stays in the
 	                // collection until its own Closed or Failed handler removes it.
-	                Connection connection = GetAndCacheConnection(remoteClient);
+	                Connection connection = remoteClient.State != null ? GetAndCacheConnection(remoteClient) : null;
 	                if (connection != null)
 	                {
 	                    if (remoteClient.State != null)
@@ -1113,8 +1115,8 @@ namespace FM.IceLink.WebSync4
 	                }
 	                else
 	                {
-	                    // This branch is reached when OnRemoteClient returns null or throws, and
-	                    // not only after a stream failure.
+	                    // This branch is reached when the peer has no state, or OnRemoteClient
+	                    // returns null or throws, and not only after a stream failure.
 	                    Log.Debug(String.Format("Will not reconnect connection {0} because associated websync client encountered stream failure.", failedConnection.Id));
 	                }
 	            }
