@@ -53,20 +53,19 @@ namespace Telravio.Core.Models
 				return;
 			}
 
-			// Never exits, and an exception inside the loop skips that round's delay, so repeated
-			// failures loop without pausing.
+			// Never exits; a round that throws is logged and still waits out its interval.
 			while (true)
 			{
 				try
 				{
 					toBeExecuted(dedicatedServiceThreadInfrastructure);
-					// Blocks the pool thread for the interval between runs.
-					Task.Delay(interval).Wait();
 				}
 				catch (Exception ex)
 				{
 					Log.Exception(ex);
 				}
+				// Blocks the pool thread for the interval between runs.
+				Task.Delay(interval).Wait();
 			}
 		}
 	}
