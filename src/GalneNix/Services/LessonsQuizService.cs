@@ -125,9 +125,8 @@ namespace GalneNix.Services
             var currentQuestion = await GetQuestionForIdAsync(currentPageId);
             var selectedOption = GetOptionForId(firstSelectedOptionId, currentQuestion);
 
-            // This is async void and is not awaited, so it may read SelectedOptionIds after they
-            // have been cleared by the caller's next step.
-            HandlePrefittingQuizTypeOnFinishSectionAsync(lessonQuiz);
+            // Awaited, so it reads SelectedOptionIds before the caller's next step clears them.
+            await HandlePrefittingQuizTypeOnFinishSectionAsync(lessonQuiz);
             HandleSetNextQuestionId(lessonQuiz, selectedOption);
         }
 
@@ -146,7 +145,7 @@ namespace GalneNix.Services
             lessonQuiz.CurrentQuestionId = nextQuestionId2;
         }
 
-        private async void HandlePrefittingQuizTypeOnFinishSectionAsync(LessonQuiz lessonQuiz)
+        private async Task HandlePrefittingQuizTypeOnFinishSectionAsync(LessonQuiz lessonQuiz)
         {
             if (lessonQuiz.QuizType != LessonQuizType.Prefitting)
                 return;
