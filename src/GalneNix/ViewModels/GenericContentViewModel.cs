@@ -221,13 +221,14 @@ namespace GalneNix.ViewModels
                 // which items are added to the layout.
                 _fetchedLesson.Contents.Sort();
 
+                // The prefitting layout is cleared once and then takes every item, as the default
+                // layout does.
+                if (IsPrefittingLesson)
+                    ContentPageLayout.Children.Clear();
                 foreach (var content in _fetchedLesson.Contents)
                 {
                     if (IsPrefittingLesson)
                     {
-                        // The prefitting layout is cleared before each item, so only the last
-                        // content remains in it; the default layout accumulates every item.
-                        ContentPageLayout.Children.Clear();
                         await new ContentPagerViewHelper(ModuleType.Prefitting, async () => await RateEducationalLessonAndNavigateBack()).AddItem(ContentPageLayout, content);
                     }
                     else
