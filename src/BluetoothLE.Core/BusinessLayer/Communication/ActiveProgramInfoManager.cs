@@ -241,8 +241,8 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
         }
 
         /// <summary>
-        /// Also clears the received flag, so every path that stops the timer ends the current
-        /// pairing window.
+        /// Also clears the received flag and side, so every path that stops the timer ends the
+        /// current pairing window.
         /// </summary>
         private void StopActiveProgramInfoTimer()
         {
@@ -251,6 +251,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                 _timer.StopTimer();
             }
             _isNotificationReceived = false;
+            _receivedSide = EnumEarSide.None;
         }
 
         /// <summary>
@@ -316,9 +317,10 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                 InitiateFb4HOperations(_earSide, activeProgramInfo);
                 if (GetIsBinaural())
                 {
-                    // While the window is open, the current side is recorded as received, so the
-                    // branch below handles it as the first arrival.
-                    if (_timer.IsTimerRunning())
+                    // While the window is open, the first side to arrive is recorded as received,
+                    // so the branch below handles it as the first arrival and the other side's
+                    // arrival closes the window.
+                    if (_timer.IsTimerRunning() && _receivedSide == EnumEarSide.None)
                     {
                         _receivedSide = _earSide;
                     }
@@ -336,10 +338,11 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                                 // Needs both sides' info to be non-null. If either side has not
                                 // been read yet, this throws and the catch below logs it.
                                 MergeActiveInfo();
-                                _rightActiveProgramInfoDictionary[_earSide] = _rightActiveProgramInfo;
+                                _rightActiveProgramInfoDictionary[EnumEarSide.Right] = _rightActiveProgramInfo;
                                 _bleNotificationManager.NotifyUi(characteristicUuid, _leftActiveProgramInfoDictionary);
                             }
                             _isWaitingForRightNotification = true;
+                            _isWaitingForLeftNotification = false;
                         }
                         else if (EnumEarSide.Right == _earSide)
                         {
@@ -353,6 +356,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                                 _bleNotificationManager.NotifyUi(characteristicUuid, _rightActiveProgramInfoDictionary);
                             }
                             _isWaitingForLeftNotification = true;
+                            _isWaitingForRightNotification = false;
                         }
                         _isNotificationReceived = true;
                     }
@@ -372,6 +376,7 @@ namespace BluetoothLE.Core.BusinessLayer.Communication
                         }
                         _isNotificationReceived = true;
                         _receivedSide = EnumEarSide.None;
+                        _isWaitingForLeftNotification = _isWaitingForRightNotification = false;
                         StopActiveProgramInfoTimer();
                     }
                 }
