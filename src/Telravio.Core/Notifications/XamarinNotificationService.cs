@@ -313,8 +313,8 @@ namespace Telravio.Core.Notifications
         }
 
         /// <summary>
-        /// Only flags the item and hides the pop-up. The item is dequeued later, when it reaches
-        /// the head of the queue.
+        /// Only flags the item, and hides the pop-up if it is the one shown. The item is dequeued
+        /// later, when it reaches the head of the queue.
         /// </summary>
         public void DismissNotification(EnqueueNotificationArgs notificationToDismiss)
         {
@@ -329,7 +329,7 @@ namespace Telravio.Core.Notifications
             INotificationSupport viewModelWithNotificationSupport;
             var hasViewModelWithNotificationSupport = TryGetCurrentViewModelWithNotificationSupport(out viewModelWithNotificationSupport);
 
-            if (!hasViewModelWithNotificationSupport)
+            if (!hasViewModelWithNotificationSupport || notificationToDismiss != _currentlyShownNotificationArgs)
             {
                 return;
             }
