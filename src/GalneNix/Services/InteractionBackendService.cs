@@ -65,12 +65,13 @@ namespace GalneNix.Services
             // the one-time sign-in retry that ModelBackendService applies on 401.
             var response = await _backendService.PostJsonStringAsync(interactionUri, messageJson, _userDataService.AccessToken);
 
-            // A failed chat post is only logged, and the caller is not told the message was not
+            // A failed chat post is logged and thrown, so the caller learns the message was not
             // sent.
             if (!response.IsSuccessStatusCode)
             {
                 var backendException = new BackendException(response);
                 Log.Exception(backendException);
+                throw backendException;
             }
             }
             finally
