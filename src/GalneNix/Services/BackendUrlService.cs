@@ -7,7 +7,7 @@ namespace GalneNix.Services
 {
     public class BackendUrlService : IBackendUrlService
     {
-        private static readonly Dictionary<AppConfig, string> _urlForConfig;
+        protected static Dictionary<AppConfig, string> _urlForConfig;
 
         private readonly IConfigurationService _configurationService;
 
