@@ -143,6 +143,39 @@ namespace GalneNix.Tests
         }
 
         [Fact]
+        public async Task TheAidsAnswersReachTheUiAtOnceWhenBothEarsAnswerElseWhenTheWindowCloses()
+        {
+            await _container.Resolve<IBlePairingManager>().Pair(_aids);
+            var access = _container.Resolve<IBleDeviceAccess>();
+            Func<Dictionary<EnumEarSide, ActiveProgramInfo>[]> sent = () => { lock (_app.Notifications) return _app.Notifications.Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
+                .Select(n => (Dictionary<EnumEarSide, ActiveProgramInfo>)n.Item2).ToArray(); };
+
+            // The left aid answers a volume command for its ear, which opens the 2 s window; then the right aid answers
+            // its own inside the window and closes it: the UI is told at once. (One ear at a time: the manager is not
+            // synchronized, so two answers handled at the same moment can both be taken as the first.)
+            var manager = _container.Resolve<IActiveProgramInfoManager>();
+            var left = manager.GetLatestActiveProgramInfo()[EnumEarSide.Left];
+            await access.SendVolumeCommand(5, EnumEarSide.Left);
+            await Until(() => manager.GetLatestActiveProgramInfo()[EnumEarSide.Left] != left);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            await access.SendVolumeCommand(5, EnumEarSide.Right);
+            await Until(() => sent().Length > 0);
+            Assert.InRange(clock.ElapsedMilliseconds, 0, 1000);
+
+            // Then only the right aid answers its own volume: when the window closes, the UI gets the awaited left ear's dictionary.
+            await access.SendVolumeCommand(6, EnumEarSide.Right);
+            await Until(() => sent().Length > 1);
+            Assert.Equal(new[] { EnumEarSide.Left }, sent().Last().Keys);
+
+            // With no window open, both aids report a change made on them: the right ear's dictionary holds the right ear only.
+            await DeviceSide.Send(Aid(EnumEarSide.Left).Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
+                new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x12, 0, 0 });
+            await DeviceSide.Send(Aid(EnumEarSide.Right).Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
+                new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x13, 0, 0 });
+            Assert.Equal(new[] { EnumEarSide.Right }, sent().Last().Keys);
+        }
+
+        [Fact]
         public void TheDaysOfAWeekAcrossTheNewYearMakeOneWeekOfVoiceActivity()
         {
             var utils = _container.Resolve<Fb4HUtils>();

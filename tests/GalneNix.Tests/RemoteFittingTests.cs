@@ -12,6 +12,7 @@ using DORVINIX.SAT.FittingApps.FitAppBaseContracts;
 using FitAppBaseShared.CloudPro;
 using GalneNix.Droid;
 using GalneNix.Resources;
+using GalneNix.Views;
 using MvvmCross.Platform;
 using MyHearing.Core;
 using Newtonsoft.Json;
@@ -132,7 +133,25 @@ namespace GalneNix.Tests
         {
             OpenTheFittingLink();
 
-            RunUntilTheHubEndsIt();
+            // A signal this app does not know is passed over, and the session goes on to its end.
+            var session = RunUntilConsented().SessionId;
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.Undefined });
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            AssertTheSessionIsOver();
+        }
+
+        [Fact]
+        public void AFittingPushOutsideACallLeavesTheAudiologistAbleToCall()
+        {
+            _session.IsVideoCallInProcess = false;
+            var aids = App.Locator.Resolve<PairedHis>();
+            OpenTheFittingLink();
+            // No session starts: the push is over once the aids were let go.
+            AppStart.Pump(() => aids.LeftHi == null && !_session.IsFittingSessionInProcess);
+
+            var ringing = CallTests.Ring("call-after-fitting", out var audiologist);
+            ringing.DeclineCommand.Execute(null);
+            AppStart.Pump(() => !AppStart.Pages().Any(page => page is CallForegroundPage));
         }
 
         [Fact]

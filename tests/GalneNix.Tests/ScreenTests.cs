@@ -10,14 +10,18 @@ using BluetoothLE.Core.BusinessLayer.DBManager;
 using BluetoothLE.Core.BusinessLayer.PairingManager;
 using Foundation.Core.BusinessLayer.Commands;
 using Foundation.Core.BusinessLayer.Configuration;
+using GalneNix.Builder;
 using GalneNix.Droid;
 using GalneNix.Enums;
+using GalneNix.Models;
 using GalneNix.Services;
 using GalneNix.ViewModels;
 using GalneNix.Views;
 using MyHearing.Core;
+using Telravio.Core.Builder;
 using Telravio.Core.MVVM;
 using Telravio.Core.Navigation;
+using Telravio.Core.Notifications;
 using Xunit;
 
 namespace GalneNix.Tests
@@ -198,7 +202,15 @@ namespace GalneNix.Tests
             PairOnBluetooth();
             try
             {
+                // A screen shown and left no longer shows the busy notice.
+                var left = Make<DeviceViewModel>();
+                left.OnViewAppearing(null);
+                left.OnViewDisappearing(null);
+                var busy = false;
+                left.PropertyChanged += (sender, args) => busy |= left.IsActivityIndicatorRunning;
+
                 SendAnEqualizerUntilTheBusyNoticeEnds();
+                Assert.False(busy);
             }
             finally
             {
@@ -219,6 +231,42 @@ namespace GalneNix.Tests
         }
 
         [Fact]
+        public void TheBusyNoticeOfAnEqualizerQueuedBehindAShownNoticeEndsWithoutHidingIt()
+        {
+            var navigation = App.Locator.Resolve<IPlatformNavigationProvider>();
+            var first = navigation.GetCurrentNavigationPage();
+            var notice = App.Locator.CreateInstance<NotificationViewModelGenericBuilder>();
+            try
+            {
+                // The main screen in front, as the onboarding's last step shows it: the device screen appears.
+                AppStart.Wait(App.Instance.ShowFirstPage(false, false));
+                DevicePage devicePage = null;
+                AppStart.Pump(() => (devicePage = ((App.Instance.MainPage as Xamarin.Forms.NavigationPage)?.CurrentPage as MainDrawerPage)?.Detail as DevicePage) != null);
+                var device = (DeviceViewModel)devicePage.BindingContext;
+
+                // A pop-up queued as the app queues them, shown on the device screen.
+                notice.WithHeaderTitle("Tinnitus").WithDoButtonTitle("OK").WithIsFooterVisible(true).Enqueue();
+                var shown = notice.BuiltEnqueueNotificationArgs.NotificationViewModel;
+                AppStart.Pump(() => device.NotificationViewModel == shown);
+
+                // The busy notice queues behind it and ends: the pop-up shown stays, never hidden meanwhile.
+                var hidden = false;
+                device.PropertyChanged += (sender, e) => hidden |= device.NotificationViewModel == null;
+                SendAnEqualizerUntilTheBusyNoticeEnds();
+                Assert.False(hidden);
+                Assert.Same(shown, device.NotificationViewModel);
+            }
+            finally
+            {
+                App.Locator.Resolve<INotificationService>().DismissNotification(notice.BuiltEnqueueNotificationArgs);
+                var modals = App.Instance.MainPage.Navigation.ModalStack;
+                while (modals.Count > 0) AppStart.Wait(App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>().BackModal());
+                navigation.SetCurrentNavigation(first);
+                AppStart.Pump(() => App.Instance.MainPage == first);
+            }
+        }
+
+        [Fact]
         public void TheQuestionScreenPostsTheDaysRatingWithTheOptionPicked()
         {
             // As the journey screen does for a low rating of the day.
@@ -236,6 +284,33 @@ namespace GalneNix.Tests
             var rating = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(state))["interactions"].AsArray().Last();
             Assert.Equal(1, (int)rating["rating"]);
             AppStart.Pump(() => navigation.GetCurrentViewModelMaybe().Object != question);
+        }
+
+        [Fact]
+        public void APrefittingModulesLessonShowsEachOfItsContents()
+        {
+            // The data has no prefitting (negative week) module: its week 0 made into a module as the journey screen makes
+            // one, flagged prefitting. Its lesson "Welcome" has two contents, a text and a pager.
+            var week = AppStart.Wait(App.Locator.Resolve<IJourneyDataService>().GetJourneyDataOnlineAsync()).JourneyAssignments.Where(a => a.Week == 0).ToList();
+            var module = new HearingSuccessModuleBuilder().WithHearingLessons(week.Where(a => a.Lesson.Type == LessonType.Task))
+                .WithEducationalLessons(week.Where(a => a.Lesson.Type == LessonType.Educational)).WithPrefittingFlag(true).Build();
+            var moduleDetail = Make<ModuleDetailViewModel>();
+            moduleDetail.NavigatedTo(new BaseNavigationArgsBuilder().WithPayload(module).BuildBase());
+            var navigation = App.Locator.Resolve<INavigationService<PropertyChangedHandlerBase>>();
+
+            // The lesson's button tapped, on the main thread: its page lays out both contents, the pager's heading last.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => moduleDetail.EducationalLessonsSectionViewModel.InfoButtons.Single().Command.Execute(null));
+            GenericContentViewModel lesson = null;
+            Func<string, bool> shown = heading => lesson.ContentPageLayout.Children.OfType<Xamarin.Forms.Label>().Any(l => l.Text == heading);
+            try
+            {
+                AppStart.Pump(() => (lesson = navigation.GetCurrentViewModelMaybe().Object as GenericContentViewModel) != null && shown("Your first days"));
+                Assert.True(shown("New sounds"));
+            }
+            finally
+            {
+                if (lesson != null) AppStart.Wait(navigation.BackAsync());
+            }
         }
 
         [Fact]

@@ -13,6 +13,7 @@ using Foundation.Core.BusinessLayer.Configuration;
 using GalneNix.Builder;
 using GalneNix.Dao;
 using GalneNix.Enums;
+using GalneNix.Exceptions;
 using GalneNix.Models;
 using GalneNix.Repositories;
 using GalneNix.Services;
@@ -161,6 +162,11 @@ namespace GalneNix.Tests
             AppStart.Wait(chat.UpdateInteractionsAsync());
 
             Eventually(chat.GetStoredInteractions, stored => stored.Any(m => m.Text == text && !m.IsIncoming) && stored.Any(m => m.IsIncoming));
+
+            // One the backend refuses (no text) is not taken as sent.
+            var refused = chat.SendChatMessage("");
+            AppStart.Pump(() => refused.IsCompleted);
+            Assert.IsType<BackendException>(refused.Exception?.InnerException);
         }
 
         [Fact]
