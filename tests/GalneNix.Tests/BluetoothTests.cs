@@ -79,6 +79,13 @@ namespace GalneNix.Tests
             return gatt.Value;
         }
 
+        // The active program infos the UI was told, in order.
+        private Dictionary<EnumEarSide, ActiveProgramInfo>[] ActiveProgramInfosSent()
+        {
+            lock (_app.Notifications) return _app.Notifications.Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
+                .Select(n => (Dictionary<EnumEarSide, ActiveProgramInfo>)n.Item2).ToArray();
+        }
+
         private static async Task Until(Func<bool> condition)
         {
             for (var i = 0; i < 200 && !condition(); i++) await Task.Delay(25);
@@ -126,8 +133,7 @@ namespace GalneNix.Tests
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x12, 0, 0 });
             await DeviceSide.Send(right.Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x09, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x13, 0, 0 });
-            Func<Dictionary<EnumEarSide, ActiveProgramInfo>> rightInfo = () => _app.Notifications.ToArray().Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
-                .Select(n => (Dictionary<EnumEarSide, ActiveProgramInfo>)n.Item2).LastOrDefault(d => d.ContainsKey(EnumEarSide.Right));
+            Func<Dictionary<EnumEarSide, ActiveProgramInfo>> rightInfo = () => ActiveProgramInfosSent().LastOrDefault(d => d.ContainsKey(EnumEarSide.Right));
             await Until(() => _app.Packages.Count > 0 && rightInfo() != null);
 
             var info = rightInfo();
@@ -147,8 +153,6 @@ namespace GalneNix.Tests
         {
             await _container.Resolve<IBlePairingManager>().Pair(_aids);
             var access = _container.Resolve<IBleDeviceAccess>();
-            Func<Dictionary<EnumEarSide, ActiveProgramInfo>[]> sent = () => { lock (_app.Notifications) return _app.Notifications.Where(n => n.Item1 == TaltalinHiService.ActiveProgramInfoV6)
-                .Select(n => (Dictionary<EnumEarSide, ActiveProgramInfo>)n.Item2).ToArray(); };
 
             // The left aid answers a volume command for its ear, which opens the 2 s window; then the right aid answers
             // its own inside the window and closes it: the UI is told at once. (One ear at a time: the manager is not
@@ -159,20 +163,20 @@ namespace GalneNix.Tests
             await Until(() => manager.GetLatestActiveProgramInfo()[EnumEarSide.Left] != left);
             var clock = System.Diagnostics.Stopwatch.StartNew();
             await access.SendVolumeCommand(5, EnumEarSide.Right);
-            await Until(() => sent().Length > 0);
+            await Until(() => ActiveProgramInfosSent().Length > 0);
             Assert.InRange(clock.ElapsedMilliseconds, 0, 1000);
 
             // Then only the right aid answers its own volume: when the window closes, the UI gets the awaited left ear's dictionary.
             await access.SendVolumeCommand(6, EnumEarSide.Right);
-            await Until(() => sent().Length > 1);
-            Assert.Equal(new[] { EnumEarSide.Left }, sent().Last().Keys);
+            await Until(() => ActiveProgramInfosSent().Length > 1);
+            Assert.Equal(new[] { EnumEarSide.Left }, ActiveProgramInfosSent().Last().Keys);
 
             // With no window open, both aids report a change made on them: the right ear's dictionary holds the right ear only.
             await DeviceSide.Send(Aid(EnumEarSide.Left).Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x12, 0, 0 });
             await DeviceSide.Send(Aid(EnumEarSide.Right).Id, Guid.Parse(TaltalinHiService.ActiveProgramInfoV6),
                 new byte[] { 0x07, 0x00, 0x0F, 0x00, 0x32, 0x01, 0, 0, 0, 0, 0, 0, 0x0E, 0x10, 0, 0, 0, 0x13, 0, 0 });
-            Assert.Equal(new[] { EnumEarSide.Right }, sent().Last().Keys);
+            Assert.Equal(new[] { EnumEarSide.Right }, ActiveProgramInfosSent().Last().Keys);
         }
 
         [Fact]

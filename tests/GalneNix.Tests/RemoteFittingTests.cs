@@ -72,9 +72,14 @@ namespace GalneNix.Tests
         // The fitting as the hub runs it once the app is on its way: registration, the consent asked and given, the end.
         private void RunUntilTheHubEndsIt()
         {
-            var consent = RunUntilConsented();
-            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = consent.SessionId, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            Signal(RunUntilConsented().SessionId, CloudProSignal.EndFittingSession);
             AssertTheSessionIsOver();
+        }
+
+        // The hub signals the app in the session.
+        private void Signal(Guid session, CloudProSignal signal)
+        {
+            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = signal });
         }
 
         private ConfirmationRequestDto RunUntilConsented()
@@ -135,8 +140,8 @@ namespace GalneNix.Tests
 
             // A signal this app does not know is passed over, and the session goes on to its end.
             var session = RunUntilConsented().SessionId;
-            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.Undefined });
-            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            Signal(session, CloudProSignal.Undefined);
+            Signal(session, CloudProSignal.EndFittingSession);
             AssertTheSessionIsOver();
         }
 
@@ -165,7 +170,7 @@ namespace GalneNix.Tests
             var aids = Mvx.Resolve<IHearingAidDataStore>().ListOfConnectedDevices.Select(a => a.BleDevice).ToList();
             Assert.True(DeviceSide.LoseConnection(aids[0].Id));
 
-            _hub.Send("SignalReceived", "cxx", new CloudProSignalDto { SessionId = session, MessageId = Guid.NewGuid(), SignalToExecute = CloudProSignal.EndFittingSession });
+            Signal(session, CloudProSignal.EndFittingSession);
             AssertTheSessionIsOver();
 
             var control = AppStart.Wait(Task.Run(async () => await (await aids[1].GetServiceAsync(TaltalinProgrammingService.TaltalinProgrammingServiceGuid))
